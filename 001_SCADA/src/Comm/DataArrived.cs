@@ -1,0 +1,8 @@
+namespace SCADA.Comm
+{
+    public class DataArrived
+    {
+        public int ArrivedDataCount { get; set; }
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace SCADA.Drive.Koyo
+{
+    public class SJEtherNetCmd : BaseCmd
+    {
+        #region Properties
+
+        public int CommandIndex { get; set; }
+
+        #endregion
+    }
+}

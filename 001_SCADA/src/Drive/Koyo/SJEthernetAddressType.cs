@@ -1,0 +1,6 @@
+namespace SCADA.Drive.Koyo
+{
+    internal class SJEthernetAddressType
+    {
+    }
+}

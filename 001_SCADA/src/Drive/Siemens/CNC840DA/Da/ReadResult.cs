@@ -1,0 +1,9 @@
+namespace SCADA.Drive.Siemens.CNC840DA.Da
+{
+    /// <summary>
+    /// Read result
+    /// </summary>
+    public class ReadResult
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace SCADA.SECS
+{
+    public class S1F13 : S1F2
+    {
+        public S1F13() : base()
+        {
+
+        }
+
+        public S1F13(List<byte> bytes) : base(bytes)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace SCADA.SMT.NXT
+{
+    internal class CHANGECOMP : HostInterfaceCommand
+    {
+        public CHANGECOMP() { }
+        public CHANGECOMP(string str)
+        {
+        }
+
+        public List<CHANGECOMPONENT> CHANGECOMPONENTs { get; set; } = new List<CHANGECOMPONENT>();
+
+        /// <summary>
+        /// 时间
+        /// </summary>
+        public DateTime Time { get; set; }
+        public string LineName { get; set; }
+        /// <summary>
+        /// 机器名
+        /// </summary>
+        public string MachineName { get; set; }
+        public int ModuleNo { get; set; }
+
+        public override List<byte> Encoding()
+        {
+            var str = new StringBuilder();
+            str.Append($"{CommandName}\t{SeqID}\t{Time:yyyyMMddHHmmss}\t{LineName}\t{MachineName}\t{ModuleNo}\t");
+            str.Append($"{CHANGECOMPONENTs.Count}\r");
+            str.Append(string.Join("\r", CHANGECOMPONENTs.Select(t => t.ToString())));
+            var s = str.ToString();
+            SendByte = NXTHelper.CommandWarp(s);
+            return SendByte;
+        }
+    }
+
+    internal class CHANGECOMPONENT
+    {
+        public string StageNo { get; set; }
+        public string SlotNo { get; set; }
+        public string PartNo { get; set; }
+        public string FeederID { get; set; }
+        public string ReelID { get; set; }
+        public int Quantity { get; set; }
+    }
+}
