@@ -17,7 +17,7 @@ namespace SCADA
             //预先检查特殊类型的寄存器
             foreach (var itemReg in RegAnnotations)
             {
-                if (itemReg.Value.RegKind == ERegKindType.Vari)
+                if (itemReg.Value.RegKind == RegKind.Vari)
                 {
                     RegInfo listenReg = new RegInfo(this, itemReg.Value.RegName, 0);
                     AddVarToListenReg(itemReg.Value.RegName, listenReg);

@@ -1,4 +1,3 @@
-using SCADA.Drive.Koyo;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using DataView;
 using System;
 using System.IO.Ports;
 using System.Threading;

@@ -1,6 +1,4 @@
-using Opc.Ua;
 using SCADA.Comm;
-using SCADA.CNC.FANUC;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -360,7 +358,7 @@ namespace SCADA.Drive
         protected override List<ListenPackage> GetRegsRange(Dictionary<string, RegInfo> regs)
         {
 
-            var lookups = regs.Values.ToLookup(t => new aa<RegArea, object>(t.RegArea.ParentRegArea, t.Extend));
+            var lookups = regs.Values.ToLookup(t => new { t.RegArea.ParentRegArea, t.Extend });
             List<ListenPackage> listnRegsGroup = new List<ListenPackage>();
             foreach (var item in lookups)
             {
@@ -847,7 +845,7 @@ namespace SCADA.Drive
         public override List<object> GetWriteByte(RegInfo reg, Encoding encoding, string writeStr)
         {
             var anno = reg.Comment;
-            if (anno.ViewType == RegViewType.Byte)
+            if (anno.ViewType == RegViewType.Default)
             {
                 double tmpw = Double.Parse(writeStr);
                 double fw;

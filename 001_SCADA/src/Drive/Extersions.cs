@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using Opc.Ua;
 using SCADA.Comm;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.ComponentModel;
-using SCADA.Utils;
 using Newtonsoft.Json;
 using System.Xml;
 using System.Xml.Serialization;

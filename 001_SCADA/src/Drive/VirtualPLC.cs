@@ -1,4 +1,3 @@
-using SCADA.Assist;
 using SCADA.Attr;
 using SCADA.Comm;
 using System.Collections.Generic;

@@ -283,7 +283,7 @@ namespace SCADA.Drive.Modbus
             {
                 var modbusDataBitReg = regName.ModbusDataBitRegParse();
                 var readRegName = Regex.Replace(regName, @"\.[A-Fa-f0-9]{1,}", "");
-                var readReg = ReadReg(readRegName);
+                var readReg = (int?)ReadReg(readRegName);
                 if (!readReg.HasValue) return false;
                 var newValue = value
                     ? BitHelper.SetBit(readReg.Value, modbusDataBitReg.StartAddress % 16)

@@ -1,5 +1,4 @@
 using SCADA.Attr;
-using SCADA.Tag;
 using System;
 using System.Collections;
 using System.Collections.Generic;

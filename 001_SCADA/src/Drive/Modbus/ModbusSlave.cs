@@ -1,5 +1,4 @@
 using SCADA.Comm;
-using SCADA.Tag;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using SCADA.Attr;
 using SCADA.Comm;
-using SCADA.Tag;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using SCADA.Tag;
 using System;
 using System.Text.RegularExpressions;
 

@@ -1,6 +1,4 @@
 using SCADA.Comm;
-using SCADA.Extensions;
-using SCADA.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

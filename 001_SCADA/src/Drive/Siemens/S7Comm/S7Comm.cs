@@ -32,7 +32,7 @@ namespace SCADA.Drive.Siemens.S7Comm
             }
             bool result = false;
             TPKT tpkt = new TPKT();
-            COTP cotp = new COTP
+            List<byte> cotp = new COTP
             {
                 PDUType = PDUType.CR,
                 Destination = 0,
