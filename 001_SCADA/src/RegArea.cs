@@ -44,7 +44,7 @@ namespace SCADA
         {
             get
             {
-                return _ParentRegArea;
+                return _ParentRegArea ?? this;
             }
             set
             {

@@ -1,5 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace SCADA.Tests
 {
@@ -8,6 +11,12 @@ namespace SCADA.Tests
     /// </summary>
     static class TestNet
     {
+        static TestNet()
+        {
+            // The links connect on pool threads; the test runner holds several of them.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
@@ -15,6 +24,20 @@ namespace SCADA.Tests
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// Waits up to <paramref name="ms"/> for the condition; returns whether it held.
+        /// </summary>
+        public static bool WaitUntil(Func<bool> condition, int ms = 3000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.ElapsedMilliseconds > ms) return false;
+                Thread.Sleep(10);
+            }
+            return true;
         }
     }
 }

@@ -691,7 +691,7 @@ namespace SCADA.Drive
             }
             ExecuteResult<int?> ret = ReadReg(regName);
 
-            return ret != 1;
+            return ret == 1;
         }
 
         public Task<ExecuteResult<bool?>> AsyncReadBit(string regName)

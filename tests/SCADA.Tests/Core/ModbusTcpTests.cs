@@ -1,4 +1,3 @@
-using System.Threading;
 using SCADA.Comm;
 using SCADA.Drive.Modbus;
 using Xunit;
@@ -17,6 +16,7 @@ namespace SCADA.Tests.Core
             using (var master = new ModbusTcp(new TcpComm("127.0.0.1", port)))
             {
                 slave.BeginListen("HR0-HR9,C0-C9");
+                Assert.True(TestNet.WaitUntil(() => slaveComm.ConnectState == ConnectStates.Connected));
                 Assert.True(master.WriteReg("HR2", 1234));
                 Assert.Equal(1234, (int?)master.ReadReg("HR2"));
             }

@@ -34,7 +34,7 @@ namespace SCADA.Drive.Modbus
                             tmpSendByte.Add(0);
                         tmpSendByte.Add(0);
                     }
-                    else if (tmpSendByte[1] == (int)ModbusCmdCode.ReadMultipleCoil)
+                    else if (tmpSendByte[1] == (int)ModbusCmdCode.ReadMultipleCoil || tmpSendByte[1] == (int)ModbusCmdCode.ReadInputStatus)
                     {
                         BitArray param = new BitArray(WriteParams.Select(x => x != 0).ToArray());
                         byte[] bytesArray = new byte[(int)Math.Ceiling(WriteParams.Count / 8.0)];

@@ -44,10 +44,10 @@ namespace SCADA.Drive.Modbus
                                 switch (MessageBody[2])
                                 {
                                     case 0x01:
-                                        ErrorMsg = this.GetType().Name + " 非法数据地址";
+                                        ErrorMsg = this.GetType().Name + " 非法功能码";
                                         break;
                                     case 0x02:
-                                        ErrorMsg = this.GetType().Name + " 非法功能码";
+                                        ErrorMsg = this.GetType().Name + " 非法数据地址";
                                         break;
                                     case 0x03:
                                         ErrorMsg = this.GetType().Name + " 非法数据";

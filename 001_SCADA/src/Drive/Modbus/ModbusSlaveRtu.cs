@@ -49,6 +49,9 @@ namespace SCADA.Drive.Modbus
                 case ModbusCmdCode.WriteMultipleCoil:
                     addressType = ModbusAddressType.C;
                     break;
+                case ModbusCmdCode.ReadInputStatus:
+                    addressType = ModbusAddressType.DI;
+                    break;
                 case ModbusCmdCode.ReadMultipleHoldRegister:
                 case ModbusCmdCode.WriteSingleRegister:
                 case ModbusCmdCode.WriteMultipleRegister:

@@ -14,7 +14,7 @@ namespace SCADA.Drive.Modbus
         public ModbusSlaveTcp(IComm comm, int address = 1) : base(null, address)
         {
             Comm = comm;
-            TargetDevice = "ModbusSlaveRtu";
+            TargetDevice = "ModbusSlaveTcp";
             CodeType = CodeType.Bin;
             if (comm != null)
             {
