@@ -27,6 +27,14 @@ namespace SCADA.Tests
         }
 
         /// <summary>
+        /// Waits until every link reports Connected.
+        /// </summary>
+        public static bool WaitConnected(params SCADA.Comm.IComm[] comms)
+        {
+            return WaitUntil(() => System.Array.TrueForAll(comms, c => c.ConnectState == SCADA.Comm.ConnectStates.Connected));
+        }
+
+        /// <summary>
         /// Waits up to <paramref name="ms"/> for the condition; returns whether it held.
         /// </summary>
         public static bool WaitUntil(Func<bool> condition, int ms = 3000)

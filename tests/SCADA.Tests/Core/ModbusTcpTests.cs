@@ -7,7 +7,7 @@ namespace SCADA.Tests.Core
     public class ModbusTcpTests
     {
         [Fact]
-        public void MasterWritesAndReadsHoldingRegistersOfSlave()
+        public void MasterWritesAndReadsRegistersOfSlave()
         {
             int port = TestNet.FreePort();
             using (var server = new TcpServer(port))
@@ -15,10 +15,23 @@ namespace SCADA.Tests.Core
             using (var slave = new ModbusSlaveTcp(slaveComm))
             using (var master = new ModbusTcp(new TcpComm("127.0.0.1", port)))
             {
-                slave.BeginListen("HR0-HR9,C0-C9");
-                Assert.True(TestNet.WaitUntil(() => slaveComm.ConnectState == ConnectStates.Connected));
-                Assert.True(master.WriteReg("HR2", 1234));
-                Assert.Equal(1234, (int?)master.ReadReg("HR2"));
+                slave.BeginListen("HR0-HR19,C0-C9");
+                Assert.True(TestNet.WaitConnected(slaveComm, master.Comm));
+                // words
+                Assert.True(master.WriteReg("HR2", 1234, 5678));
+                var words = master.ReadNReg("HR2~HR3");
+                Assert.Equal(1234, words["HR2"].Value);
+                Assert.Equal(5678, words["HR3"].Value);
+                // coils
+                Assert.True(master.WriteReg("C3", 1));
+                Assert.Equal(1, (int?)master.ReadReg("C3"));
+                Assert.Equal(0, (int?)master.ReadReg("C4"));
+                // a 32-bit value over two registers
+                Assert.True(master.WriteObject("HR6", null, 123456789));
+                Assert.Equal(123456789, master.ReadNReg("HR6~HR7")["HR6"].Int32);
+                // a string
+                Assert.True(master.WriteReg("HR10", "ABCD"));
+                Assert.Equal("ABCD", (string)master.ReadString("HR10", 4));
             }
         }
     }
