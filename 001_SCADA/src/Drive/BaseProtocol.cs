@@ -684,7 +684,7 @@ namespace SCADA.Drive
         /// <returns>读取的值</returns>
         public ExecuteResult<bool?> ReadBit(string regName)
         {
-            RegArea area = GetRegArea(TagExtersion.AreaParse(regName));
+            RegArea area = GetRegArea(regName);
             if (area.AddressWidth != AddressWidth.AddressLayoutBit)
             {
                 return new ExecuteResult<bool?>() { IsSucceed = false, ErrorMessage = area.AreaName + "区,不支持位读" };

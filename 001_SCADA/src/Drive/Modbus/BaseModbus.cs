@@ -318,6 +318,7 @@ namespace SCADA.Drive.Modbus
 
                 var regRange = aaa.ModbusRangeParse();
                 var regArea = GetRegArea(regNameRange);
+                if (regArea.AddressType == AddressType.MixHex) regArea.ParentRegArea = GetRegArea(aaa);
                 bufferCmd = CreateCmd(aaa, DataDirect.Read, regRange.RangeLength);
                 (bufferCmd as BaseModbusCmd).IsFiveBitAddress = regNameRange.IsFivBitAddress();
                 bufferCmd.RegArea = regArea;
