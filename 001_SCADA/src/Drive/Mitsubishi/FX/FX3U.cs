@@ -13,7 +13,7 @@ namespace SCADA.Drive.Mitsubishi.FX
     [DefaultCommWay(typeof(SerialComm), PortName = "COM1", BaudRate = 9600, DataBits = 7, StopBits = System.IO.Ports.StopBits.One, Parity = System.IO.Ports.Parity.Even)]
     public class FX3U:FX3GA
     {
-        public FX3U(IComm comm, string address) : this(comm, 0)
+        public FX3U(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

@@ -79,6 +79,7 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.C,448},
                     {FxAddressType.D,4096},
                     {FxAddressType.CC,160},
+                    {FxAddressType.CT,3072},
                     {FxAddressType.TC,2048}
                 }
             },
@@ -93,6 +94,7 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.C,448},
                     {FxAddressType.D,4096},
                     {FxAddressType.CC,160},
+                    {FxAddressType.CT,3072},
                     {FxAddressType.TC,2048}
                 }
             },
@@ -107,6 +109,7 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.C,480},
                     {FxAddressType.D,16384},
                     {FxAddressType.CC,2560},
+                    {FxAddressType.CT,3072},
                     {FxAddressType.TC,4096}
                 }
             },
@@ -121,6 +124,7 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.C,480},
                     {FxAddressType.D,16384},
                     {FxAddressType.CC,2560},
+                    {FxAddressType.CT,3072},
                     {FxAddressType.TC,4096}
                 }
             },
@@ -135,9 +139,11 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.C,480},
                     {FxAddressType.D,16384},
                     {FxAddressType.CC,2560},
+                    {FxAddressType.CT,3072},
                     {FxAddressType.Z,3072},
                     {FxAddressType.TC,4096},
-                    {FxAddressType.E,393216}
+                    {FxAddressType.E,393216},
+                    {FxAddressType.R,131072}
                 }
             },
         };

@@ -87,6 +87,9 @@ namespace SCADA.Drive.Mitsubishi.FX
             }
             switch (this.FxType)
             {
+                case FxType.FX0N:
+                case FxType.FX1S:
+                case FxType.FX1N:
                 case FxType.FX2N:
                 case FxType.FX2NC:
                     strCommand += ((char)this.FxCommand).ToString() + RealFxAddress.ToString("X4");

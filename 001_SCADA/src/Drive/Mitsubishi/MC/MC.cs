@@ -93,7 +93,7 @@ namespace SCADA.Drive.Mitsubishi.MC
                 {
                     length = 2 * ((int)this.CodeType);
                 }
-                Comm.ResponseInfo responseInfo = new Comm.ResponseInfo(Comm.ResponseType.Length)
+                Comm.ResponseInfo responseInfo = new Comm.ResponseInfo(SCADA.Comm.ResponseType.Length)
                 {
                     Length = length
                 };
@@ -107,7 +107,7 @@ namespace SCADA.Drive.Mitsubishi.MC
                 }
                 else
                 {
-                    message = null;
+                    message = new MC1EMessage(this, cmd.RegArea) { ErrorMsg = this.GetType().Name + " 设备没有响应" };
                 }
                 if (this.Comm.MinInterval > 0)
                 {

@@ -53,17 +53,17 @@ namespace SCADA.Drive.Mitsubishi.MC
                 {
                     if (_errorCode.ContainsKey(result))
                     {
-                        this.MessageStr = $"{this.GetType()} 返回错误,错误码是{_errorCode[result]}";
+                        this.ErrorMsg = $"{this.GetType()} 返回错误,错误码是{_errorCode[result]}";
                     }
                     else
                     {
-                        this.MessageStr = $"{this.GetType()} 返回错误,错误码是{result.ToString("X2")}";
+                        this.ErrorMsg = $"{this.GetType()} 返回错误,错误码是{result.ToString("X2")}";
                     }
                 }
             }
             else
             {
-                this.MessageStr = $"{this.GetType()} 返回的消息为空";
+                this.ErrorMsg = $"{this.GetType()} 返回的消息为空";
             }
         }
     }

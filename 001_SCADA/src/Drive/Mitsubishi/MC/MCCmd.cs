@@ -18,7 +18,7 @@ namespace SCADA.Drive.Mitsubishi.MC
                 return this.SendByte;
             }
             string sendStr = "";
-            sendStr += (char)Control.ENQ;
+            sendStr += (char)ASCII.ENQ;
             sendStr += this.DeviceAddress.ToString("X2");
             sendStr += "FF";
             if (this.DataDirect == DataDirect.Read)
@@ -35,6 +35,7 @@ namespace SCADA.Drive.Mitsubishi.MC
                 if (this.RegArea.AreaName == "CC")
                 {
                     sendStr += "CN" ;
+                    sendStr += this.Address.ToString("D3");
                 }
                 else
                 {

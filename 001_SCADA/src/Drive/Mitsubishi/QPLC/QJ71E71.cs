@@ -35,7 +35,7 @@ namespace SCADA.Drive.Mitsubishi.QPLC
             {
                 try
                 {
-                    List<byte> bytes = this.Comm.ReadBytes(cmd.Encoding(), new Comm.ResponseInfo(Comm.ResponseType.LengthAndUnknownFlag)
+                    List<byte> bytes = this.Comm.ReadBytes(cmd.Encoding(), new Comm.ResponseInfo(SCADA.Comm.ResponseType.LengthAndUnknownLength)
                     {
                         Length = 21,
                         ComputeLengthFromData = (data) => data[20] * 256 + data[19] //第20,第21字节

@@ -9,7 +9,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
     /// <summary>
     /// 此协议支持三菱PLC通过(ASCII)的方式通讯
     /// </summary>
-    [Company("三菱电机(Mitsubishi)")]
+    [Company(Consts.CompanyNames.Mitsubishi)]
     [DisplayName("三菱 SLMP/MC3E(ASCII)")]
     [Description("此协议支持 三菱 SLMP/MC3E(ASCII)")]
     public class SLMPASCII : SLMPBin
@@ -32,6 +32,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
         public SLMPASCII(IComm comm, int address) : base(comm, address)
         {
             CodeType = CodeType.ASCII;
+            TargetDevice = "SLMP ASCII";
             RegAreas.ForEach(t => t.OnceReadCnt /= 2);
         }
 

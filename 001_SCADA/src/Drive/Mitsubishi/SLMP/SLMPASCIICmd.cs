@@ -17,7 +17,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
             string Header = "500000FF03FF000000";
             var SendStr = "0000";
             SendStr += DataDirect == DataDirect.Read ? "0401" : "1401";
-            switch (RegArea.AddressWidth)
+            switch (RegArea.ParentRegArea.AddressWidth)
             {
                 case AddressWidth.AddressLayoutHalfByte: //半字操作
                     SendStr += "0001";
@@ -29,21 +29,21 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 case AddressWidth.AddressLayoutByte: //字操作
                 case AddressWidth.AddressLayoutInt32: //双字操作
                     SendStr += (RegArea.AreaName + "**").Substring(0, 2);
-                    var TempRegAddr = RegRange.Min;
-                    if (RegArea.RegDataType == RegDataType.Bit && DataDirect == DataDirect.Read)
+                    var TempRegAddr = RegRange.ParentRegRang.Min;
+                    if (RegArea.ParentRegArea.RegDataType == RegDataType.Bit && DataDirect == DataDirect.Read)
                     {
                         TempRegAddr -= TempRegAddr % 16;
                         DataLength = (int) (Math.Ceiling((RegRange.Max - TempRegAddr + 1) * 1.0 / 16) * 16);
                     }
 
-                    if (RegArea.AddressType == AddressType.DEC)
+                    if (RegArea.ParentRegArea.AddressType == AddressType.DEC)
                         SendStr += TempRegAddr.ToString("D6"); //格式化为6位的十进制字符串
-                    else if (RegArea.AddressType == AddressType.OCT)
+                    else if (RegArea.ParentRegArea.AddressType == AddressType.OCT)
                     {
                         string strReg = "000000" + MsgExtersion.IntToOct(TempRegAddr);
                         SendStr += strReg.Substring(strReg.Length - 6);
                     }
-                    else if (RegArea.AddressType == AddressType.HEX)
+                    else if (RegArea.ParentRegArea.AddressType == AddressType.HEX)
                         SendStr += TempRegAddr.ToString("X6"); //直接格式化为6位的HEX字符串
                     SendStr += DataLength.ToString("X4"); //操作长度写入指令部分，16进制，字符串形式
                     if (DataDirect == DataDirect.Write)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SCADA.Drive.Mitsubishi.SLMP
 {
@@ -18,7 +19,9 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                     if (MessageStr[0] == 'D' && Convert.ToInt32(MessageStr.Substring(18, 4), 16) == 0)
                     {
                         DataBody = MsgExtersion.SubBody(ResponseMsg, 22, int.MaxValue);
-                        Data = MsgExtersion.Decoding(DataBody, Protocol, RegArea);
+                        Data = MsgExtersion.Decoding(DataBody, Protocol, RegArea.ParentRegArea);
+                        if (RegArea.AddressType == AddressType.MixHex)
+                            Data = Data.SelectMany(t => Enumerable.Range(0, 16).Select(i => (t >> i) & 0b1)).ToList();
                     }
                     else
                         ErrorMsg = $"{GetType()}响应结果中有错误";

@@ -486,6 +486,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 var tagRange = regNameRange.RangeParse(tagArea.AddressType);
                 if (tagArea.AddressType == AddressType.MixHex)
                 {
+                    tagArea.ParentRegArea = GetRegArea(tagArea.AreaName);
                     tagRange = regNameRange.DataRegBitRangeParse(tagArea.ParentRegArea.AddressType);
                     var parRang = Regex.Replace(regNameRange, @"\.[A-Fa-f0-9]{1,}", "").RangeParse(AddressType.DEC);
                     tagRange.ParentRegRang = parRang;
