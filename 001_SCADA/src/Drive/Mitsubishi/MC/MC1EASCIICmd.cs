@@ -36,7 +36,7 @@ namespace SCADA.Drive.Mitsubishi.MC
             cmdStr += "000A";//指令的长度
             cmdStr += string.Join("", this.SoftCodeDic[this.RegArea.AreaName].Reverse().Select(t => t.ToString("X2")));//软元件类型编码								
             cmdStr += this.Address.ToString("X8");//软元件起始地址
-            if (this.RegArea.RegDataType == RegDataType.Bit)
+            if (this.RegArea.RegDataType == RegDataType.Bit && this.DataDirect == DataDirect.Read)
             {
                 cmdStr += string.Format("{0:X2}", this.DataLength / 16); //软元件个数
             }

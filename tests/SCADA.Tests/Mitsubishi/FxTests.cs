@@ -1,0 +1,77 @@
+using SCADA.Comm;
+using SCADA.Drive.Mitsubishi.FX;
+using StandIns;
+using Xunit;
+
+namespace SCADA.Tests.Mitsubishi
+{
+    public class FxTests
+    {
+        [Fact]
+        public void PlainFormReadsAndWritesWordsBitsTimersCountersAndForces()
+        {
+            using (var plc = new FxStandIn())
+            using (var fx = Plc.On(plc.Port, c => new FX1N(c, 0)))
+            {
+                Assert.True(fx.WriteReg("D10", 1234));
+                Assert.Equal(1234, (int?)fx.ReadReg("D10"));
+                Assert.True(fx.SetBit("M5"));
+                Assert.True(fx.WriteReg("Y5", 1));
+                Assert.Equal(1, (int?)fx.ReadReg("M5"));
+                Assert.Equal(1, (int?)fx.ReadReg("Y5"));
+                Assert.True(fx.ResetBit("M5"));
+                Assert.Equal(0, (int?)fx.ReadReg("M5"));
+                Assert.True(fx.WriteReg("TC5", 77));
+                Assert.Equal(77, (int?)fx.ReadReg("TC5"));
+                Assert.True(fx.WriteReg("CC200", 4321));
+                Assert.Equal(4321, (int?)fx.ReadReg("CC200"));
+            }
+        }
+
+        [Fact]
+        public void EFormReadsAndWritesWordsForcedBitsBitOfWordAndR()
+        {
+            using (var plc = new FxStandIn())
+            using (var fx = Plc.On(plc.Port, c => new FX3U(c, "0")))
+            {
+                Assert.True(fx.WriteReg("D100", 4660));
+                Assert.Equal(4660, (int?)fx.ReadReg("D100"));
+                Assert.True(fx.SetBit("M300"));
+                Assert.Equal(1, (int?)fx.ReadReg("M300"));
+                Assert.True(fx.SetBit("D0.5"));
+                Assert.Equal(1, (int?)fx.ReadReg("D0.5"));
+                Assert.Equal(32, (int?)fx.ReadReg("D0"));
+                Assert.True(fx.WriteReg("R3", 99));
+                Assert.Equal(99, (int?)fx.ReadReg("R3"));
+            }
+        }
+
+        [Fact]
+        public void EnetModelsSendTheSameFramesOverTcp()
+        {
+            using (var plc = new FxStandIn())
+            using (var fx3 = Plc.On(plc.Port, c => new FX3UENET(c, 0)))
+            using (var fx1 = Plc.On(plc.Port, c => new FX1NENET(c, 0)))
+            {
+                Assert.True(fx3.WriteReg("D7", 321));
+                Assert.Equal(321, (int?)fx3.ReadReg("D7"));
+                Assert.True(fx1.SetBit("M9"));
+                Assert.Equal(1, (int?)fx1.ReadReg("M9"));
+            }
+        }
+
+        [Fact]
+        public void EveryCpuModelEncodesAFrame()
+        {
+            using (var plc = new FxStandIn())
+            {
+                foreach (var fx in new BaseFxPLC[] { Plc.On(plc.Port, c => new FX0N(c, 0)), Plc.On(plc.Port, c => new FX1S(c, 0)), Plc.On(plc.Port, c => new FX2N(c, 0)), Plc.On(plc.Port, c => new FX3GA(c, 0)) })
+                    using (fx)
+                    {
+                        Assert.True(fx.WriteReg("D1", 5));
+                        Assert.Equal(5, (int?)fx.ReadReg("D1"));
+                    }
+            }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using SCADA.Comm;
+using SCADA.Drive;
+using SCADA.Drive.Mitsubishi.QPLC;
+using SCADA.Drive.Mitsubishi.SLMP;
+using StandIns;
+using Xunit;
+
+namespace SCADA.Tests.Mitsubishi
+{
+    public class SlmpTests
+    {
+        [Theory]
+        [InlineData(typeof(SLMPBin))]
+        [InlineData(typeof(QSLMPBin))]
+        [InlineData(typeof(SLMPASCII))]
+        [InlineData(typeof(QSLMPASCII))]
+        public void ReadsAndWritesWordsBitsBitOfWordInt32AndString(Type driver)
+        {
+            using (var plc = new SlmpStandIn())
+            using (var slmp = Plc.On(plc.Port, c => (BaseProtocol)Activator.CreateInstance(driver, c, 0)))
+            {
+                Assert.True(slmp.WriteReg("D10", 1234));
+                Assert.Equal(1234, (int?)slmp.ReadReg("D10"));
+                Assert.True(slmp.SetBit("M5"));
+                Assert.Equal(1, (int?)slmp.ReadReg("M5"));
+                Assert.True(slmp.SetBit("D0.5"));
+                Assert.Equal(1, (int?)slmp.ReadReg("D0.5"));
+                Assert.Equal(32, (int?)slmp.ReadReg("D0"));
+                Assert.True(slmp.WriteObject("D20", null, 123456789));
+                Assert.Equal(123456789, slmp.ReadNReg("D20", 2)["D20"].Int32);
+                Assert.True(slmp.WriteReg("D30", "AB12"));
+                Assert.Equal("AB12", (string)slmp.ReadString("D30", 4));
+            }
+        }
+
+        [Fact]
+        public void QJ71E71ReadsAndWritesWordsOverMelsoft()
+        {
+            using (var plc = new MelsoftStandIn())
+            using (var q = Plc.On(plc.Port, c => new QJ71E71(c, 0)))
+            {
+                Assert.True(q.WriteReg("D10", 1234, 5678));
+                Assert.Equal(5678, (int?)q.ReadReg("D11"));
+            }
+        }
+    }
+}
