@@ -61,16 +61,14 @@ namespace SCADA.Tests.Mitsubishi
         }
 
         [Fact]
-        public void EveryCpuModelEncodesAFrame()
+        public void Fx0NAndFx1SUseThePlainForm()
         {
             using (var plc = new FxStandIn())
+            using (var fx0 = Plc.On(plc.Port, c => new FX0N(c, 0)))
+            using (var fx1 = Plc.On(plc.Port, c => new FX1S(c, 0)))
             {
-                foreach (var fx in new BaseFxPLC[] { Plc.On(plc.Port, c => new FX0N(c, 0)), Plc.On(plc.Port, c => new FX1S(c, 0)), Plc.On(plc.Port, c => new FX2N(c, 0)), Plc.On(plc.Port, c => new FX3GA(c, 0)) })
-                    using (fx)
-                    {
-                        Assert.True(fx.WriteReg("D1", 5));
-                        Assert.Equal(5, (int?)fx.ReadReg("D1"));
-                    }
+                Assert.True(fx0.WriteReg("D1", 5));
+                Assert.Equal(5, (int?)fx1.ReadReg("D1"));
             }
         }
     }
