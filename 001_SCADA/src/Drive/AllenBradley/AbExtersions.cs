@@ -42,7 +42,7 @@ namespace SCADA.Drive.AllenBradley
         /// <summary>
         /// 寄存器区域
         /// </summary>
-        public int RegArea { get; set; }
+        public string RegArea { get; set; }
         /// <summary>
         /// 插槽号
         /// </summary>
@@ -61,7 +61,7 @@ namespace SCADA.Drive.AllenBradley
         /// <param name="address"></param>
         public ABReg(string regArea,int slot,int address)
         {
-            this.RegArea = RegArea;
+            this.RegArea = regArea;
             this.Slot = slot;
             this.Address = address;
         }

@@ -15,7 +15,6 @@ using System.Text;
 using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive.CIP;
-using SCADA.Drive.CIP.Util;
 namespace SCADA.Drive.AllenBradley
 {
     /// <summary>

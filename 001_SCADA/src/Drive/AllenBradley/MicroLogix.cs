@@ -1,7 +1,6 @@
 using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive.CIP;
-using SCADA.Extension;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -484,7 +483,7 @@ namespace SCADA.Drive.AllenBradley
                 return false;
             }
 
-            var ra = GetRegAreaByName(regName.AreaParse());
+            var ra = GetRegAreaByName(regName);
 
             if (ra.AddressWidth == AddressWidth.AddressLayoutBit && @params.Length == 1)
             {

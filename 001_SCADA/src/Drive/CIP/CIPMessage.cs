@@ -1,5 +1,3 @@
-using SCADA.Common;
-using SCADA.Common.NetConvert;
 using System;
 using System.Collections.Generic;
 using System.Linq;

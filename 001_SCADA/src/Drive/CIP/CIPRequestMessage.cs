@@ -1,4 +1,3 @@
-using SCADA.Common.NetConvert;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,5 +1,3 @@
-using SCADA.Common.NetConvert;
-
 namespace SCADA.Drive.CIP
 {
     /// <summary>

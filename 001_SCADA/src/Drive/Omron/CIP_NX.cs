@@ -43,18 +43,19 @@ namespace SCADA.Drive.Omron
                 var cmd = (CIPCmd)CreateCmd(regNameRange, DataDirect.Read);
                 cmd.SessionID = SessionID;
                 cmd.ConnectionID = ConnectedID;
-                var result = SendCmd(cmd);
+                var result = (CIPMessage)SendCmd(cmd);
                 if (result.ErrorMsg == null)
                 {
                     // Only the first element of each value list is kept; a reply with several
                     // values still gives one entry, keyed by the tag name.
                     RegInfo reg = new RegInfo(this, regNameRange, new RegArea(), 0);
-                    if (result.Data.Count > 0)
-                        reg.Value = result.Data[0];
-                    if (result.Int32.Count > 0)
-                        reg.Int32 = result.Int32[0];
-                    if (result.Int64.Count > 0)
-                        reg.Int64 = result.Int64[0];
+                    var item = result.MessageItems[0];
+                    if (item.Data.Count > 0)
+                        reg.Value = item.Data[0];
+                    if (item.Int32.Count > 0)
+                        reg.Int32 = item.Int32[0];
+                    if (item.Int64.Count > 0)
+                        reg.Int64 = item.Int64[0];
                     return new Dictionary<string, RegInfo> { { regNameRange, reg } };
                 }
             }
@@ -88,9 +89,8 @@ namespace SCADA.Drive.Omron
                         {
                             //判定头部长度
                             var cipHeader = new CIPHeader(recv);
-                            // The message body starts after the first 46 bytes of the reply, so a
-                            // reply of 24 to 46 bytes gives an empty body rather than an error.
-                            result.MessageBody = recv.Skip(46).ToList();
+                            // CIPMessage decodes the whole reply, header included.
+                            result.MessageBody = recv;
                             return result;
                         }
                         else ///请求返回头部总长度不对
@@ -119,6 +119,16 @@ namespace SCADA.Drive.Omron
                 //这里一定要等于1个字节,可以返回该变量的详细信息(除了数组)      
                 DataLength = 1
             };
+        }
+
+        protected override BaseCmd CreateCmd(RegArea regArea, int startAddress, int length, int slot, DataDirect dataDirect)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)
+        {
+            throw new NotImplementedException();
         }
 
         public override Dictionary<string, RegInfo> ReadNReg(string regName, int length = 1)

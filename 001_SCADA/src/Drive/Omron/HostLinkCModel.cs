@@ -37,7 +37,7 @@ namespace SCADA.Drive.Omron
             {
                 // The reply is read until a 0x0D byte. The sleep stays inside the lock, so the
                 // next caller on this channel also waits the minimum interval.
-                message.MessageBody = Comm.ReadBytes(cmd.Encoding(), new Comm.ResponseInfo(Comm.ResponseType.EndFlag) { EndFlags = new byte[] { 0x0D } });
+                message.MessageBody = Comm.ReadBytes(cmd.Encoding(), new Comm.ResponseInfo(SCADA.Comm.ResponseType.EndFlag) { EndFlags = new byte[] { 0x0D } });
                 System.Threading.Thread.Sleep(Comm.MinInterval);
             }
             return message;
