@@ -257,6 +257,9 @@ namespace SCADA.Drive.AllenBradley
                     }
             });
 
+            // T/C 子元素区(ACC、PRE...)按所属 T/C 文件类型编码
+            foreach (var sub in tempTRegArea.Values) sub.ParentRegArea = RegAreas.Last(t => t.AreaName == "T");
+            foreach (var sub in tempCRegArea.Values) sub.ParentRegArea = RegAreas.Last(t => t.AreaName == "C");
         }
 
         readonly Dictionary<string, RegArea> tempTRegArea = new Dictionary<string, RegArea>()
@@ -335,7 +338,9 @@ namespace SCADA.Drive.AllenBradley
                         tempRegName = regNameRange.Split(":".ToCharArray())[0] + ":";
                     }
 
-                    var rcmd = CreateCmd(regArea, startAddress, length,fileNo,DataDirect.Read);
+                    var cmdAddress = startAddress;
+                    var subArea = SubElementArea(regNameRange, ref cmdAddress);
+                    var rcmd = CreateCmd(subArea ?? regArea, cmdAddress, length,fileNo,DataDirect.Read);
 
                     var msg = SendCmd(rcmd);
 
@@ -358,7 +363,7 @@ namespace SCADA.Drive.AllenBradley
                             for (int i = regRange.Min- (startAddress); i < Math.Min(length, regRange.Max + 1 - (startAddress)); i++)
                             {
                                 var tempAddress = startAddress + i;
-                                string keyReg = $"{tempRegName}{tempAddress}";
+                                string keyReg = $"{tempRegName}{tempAddress}" + (subArea == null ? "" : "." + subArea.AreaName);
                                 result.Add(keyReg, new RegInfo(this, keyReg, tempAddress) { Value = msg.Data[i], Int32 = msg.Int32[i], Int64 = msg.Int64[i] });
                             }
 
@@ -499,7 +504,8 @@ namespace SCADA.Drive.AllenBradley
 
             var regRange = regName.ABRegRangeParese();
 
-            var wcmd = this.CreateCmd(ra, regRange.Min, @params.Length, GetFileNo(regName), DataDirect.Write) as MicroLogixCmd;
+            var address = regRange.Min;
+            var wcmd = this.CreateCmd(SubElementArea(regName, ref address) ?? ra, address, @params.Length, GetFileNo(regName), DataDirect.Write) as MicroLogixCmd;
 
             wcmd.DataMask = @params.Select(t => (short)(-1)).ToList();
             wcmd.WriteParams = @params.ToList();
@@ -646,6 +652,17 @@ namespace SCADA.Drive.AllenBradley
             return result;
         }
 
+        /// <summary>
+        /// T/C 元素的字子元素(如 T4:0.ACC):返回子元素区域,子元素号(PRE=1,ACC=2)放在地址高字节;否则返回 null
+        /// </summary>
+        RegArea SubElementArea(string regName, ref int address)
+        {
+            var sub = Regex.Match(regName, @"(?<=\.)(ACC|PRE)\b").Value;
+            if (sub.Length == 0) return null;
+            address |= (sub == "ACC" ? 2 : 1) << 8;
+            return (regName.AreaParse() == "T" ? tempTRegArea : tempCRegArea)[sub];
+        }
+
         int GetFileNo(string regName)
         {
             var fileNo = 0;
@@ -706,7 +723,7 @@ namespace SCADA.Drive.AllenBradley
 
             var cipClass = new CIPClassGeneric()
             {
-                MicroLogixRegType  = (MicroLogixRegTypes)Enum.Parse(typeof(MicroLogixRegTypes), RegArea.AreaName),
+                MicroLogixRegType  = (MicroLogixRegTypes)Enum.Parse(typeof(MicroLogixRegTypes), RegArea.ParentRegArea.AreaName),
                 CmdIndex = CmdIndex,
                 SlotCode = SlotCode,
                 OriginatorSerialNumber = OriginatorSerialNumber,
@@ -718,7 +735,7 @@ namespace SCADA.Drive.AllenBradley
             if (DataDirect == DataDirect.Write)
             {
                 cipClass.DataMask = DataMask;
-                cipClass.Data = WriteParams.Select(t => (Int16)t).ToList();
+                cipClass.Data = WriteParams;
             }
 
             var attributeData = cipClass.Enconding();
@@ -789,7 +806,7 @@ namespace SCADA.Drive.AllenBradley
         public DataDirect DataDirect { get; set; }
 
         public List<Int16> DataMask { get; set; }
-        public List<Int16> Data { get; set; }
+        public List<int> Data { get; set; }
 
         public List<byte> Enconding()
         {
@@ -821,7 +838,7 @@ namespace SCADA.Drive.AllenBradley
                 bytes.AddRange(BitConverter.GetBytes(DataMask[0]));
                 for (int i = 0; i < DataMask.Count; i++)
                 {
-                    bytes.AddRange(BitConverter.GetBytes(Data[i]));
+                    bytes.AddRange(BitConverter.GetBytes(Data[i]).Take(RequestBytes / DataMask.Count));
                 }
             }
 

@@ -115,9 +115,9 @@ namespace SCADA.Drive.Omron
         /// <param name="str"></param>
         private void ProcessStrMsg(string str, SmartCameraTestComplted testComplted)
         {
-            // Field i goes to register Item{i} and to TestItem in the same order, with the update
-            // time set to now.
-            var recv = str.Trim().Split(',');
+            // The first field is the status word; value field i goes to register Item{i} and to
+            // TestItem in the same order, with the update time set to now.
+            var recv = str.Trim().Split(',').Skip(1).ToArray();
             for (int i = 0; i < recv.Length; i++)
             {
                 var val = float.Parse(recv[i]);
