@@ -1,7 +1,6 @@
 using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive.CIP;
-using SCADA.Extension;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -258,6 +257,9 @@ namespace SCADA.Drive.AllenBradley
                     }
             });
 
+            // T/C 子元素区(ACC、PRE...)按所属 T/C 文件类型编码
+            foreach (var sub in tempTRegArea.Values) sub.ParentRegArea = RegAreas.Last(t => t.AreaName == "T");
+            foreach (var sub in tempCRegArea.Values) sub.ParentRegArea = RegAreas.Last(t => t.AreaName == "C");
         }
 
         readonly Dictionary<string, RegArea> tempTRegArea = new Dictionary<string, RegArea>()
@@ -336,7 +338,9 @@ namespace SCADA.Drive.AllenBradley
                         tempRegName = regNameRange.Split(":".ToCharArray())[0] + ":";
                     }
 
-                    var rcmd = CreateCmd(regArea, startAddress, length,fileNo,DataDirect.Read);
+                    var cmdAddress = startAddress;
+                    var subArea = SubElementArea(regNameRange, ref cmdAddress);
+                    var rcmd = CreateCmd(subArea ?? regArea, cmdAddress, length,fileNo,DataDirect.Read);
 
                     var msg = SendCmd(rcmd);
 
@@ -359,7 +363,7 @@ namespace SCADA.Drive.AllenBradley
                             for (int i = regRange.Min- (startAddress); i < Math.Min(length, regRange.Max + 1 - (startAddress)); i++)
                             {
                                 var tempAddress = startAddress + i;
-                                string keyReg = $"{tempRegName}{tempAddress}";
+                                string keyReg = $"{tempRegName}{tempAddress}" + (subArea == null ? "" : "." + subArea.AreaName);
                                 result.Add(keyReg, new RegInfo(this, keyReg, tempAddress) { Value = msg.Data[i], Int32 = msg.Int32[i], Int64 = msg.Int64[i] });
                             }
 
@@ -484,7 +488,7 @@ namespace SCADA.Drive.AllenBradley
                 return false;
             }
 
-            var ra = GetRegAreaByName(regName.AreaParse());
+            var ra = GetRegAreaByName(regName);
 
             if (ra.AddressWidth == AddressWidth.AddressLayoutBit && @params.Length == 1)
             {
@@ -500,7 +504,8 @@ namespace SCADA.Drive.AllenBradley
 
             var regRange = regName.ABRegRangeParese();
 
-            var wcmd = this.CreateCmd(ra, regRange.Min, @params.Length, GetFileNo(regName), DataDirect.Write) as MicroLogixCmd;
+            var address = regRange.Min;
+            var wcmd = this.CreateCmd(SubElementArea(regName, ref address) ?? ra, address, @params.Length, GetFileNo(regName), DataDirect.Write) as MicroLogixCmd;
 
             wcmd.DataMask = @params.Select(t => (short)(-1)).ToList();
             wcmd.WriteParams = @params.ToList();
@@ -647,6 +652,17 @@ namespace SCADA.Drive.AllenBradley
             return result;
         }
 
+        /// <summary>
+        /// T/C 元素的字子元素(如 T4:0.ACC):返回子元素区域,子元素号(PRE=1,ACC=2)放在地址高字节;否则返回 null
+        /// </summary>
+        RegArea SubElementArea(string regName, ref int address)
+        {
+            var sub = Regex.Match(regName, @"(?<=\.)(ACC|PRE)\b").Value;
+            if (sub.Length == 0) return null;
+            address |= (sub == "ACC" ? 2 : 1) << 8;
+            return (regName.AreaParse() == "T" ? tempTRegArea : tempCRegArea)[sub];
+        }
+
         int GetFileNo(string regName)
         {
             var fileNo = 0;
@@ -707,7 +723,7 @@ namespace SCADA.Drive.AllenBradley
 
             var cipClass = new CIPClassGeneric()
             {
-                MicroLogixRegType  = (MicroLogixRegTypes)Enum.Parse(typeof(MicroLogixRegTypes), RegArea.AreaName),
+                MicroLogixRegType  = (MicroLogixRegTypes)Enum.Parse(typeof(MicroLogixRegTypes), RegArea.ParentRegArea.AreaName),
                 CmdIndex = CmdIndex,
                 SlotCode = SlotCode,
                 OriginatorSerialNumber = OriginatorSerialNumber,
@@ -719,7 +735,7 @@ namespace SCADA.Drive.AllenBradley
             if (DataDirect == DataDirect.Write)
             {
                 cipClass.DataMask = DataMask;
-                cipClass.Data = WriteParams.Select(t => (Int16)t).ToList();
+                cipClass.Data = WriteParams;
             }
 
             var attributeData = cipClass.Enconding();
@@ -790,7 +806,7 @@ namespace SCADA.Drive.AllenBradley
         public DataDirect DataDirect { get; set; }
 
         public List<Int16> DataMask { get; set; }
-        public List<Int16> Data { get; set; }
+        public List<int> Data { get; set; }
 
         public List<byte> Enconding()
         {
@@ -822,7 +838,7 @@ namespace SCADA.Drive.AllenBradley
                 bytes.AddRange(BitConverter.GetBytes(DataMask[0]));
                 for (int i = 0; i < DataMask.Count; i++)
                 {
-                    bytes.AddRange(BitConverter.GetBytes(Data[i]));
+                    bytes.AddRange(BitConverter.GetBytes(Data[i]).Take(RequestBytes / DataMask.Count));
                 }
             }
 
