@@ -890,9 +890,8 @@ namespace SCADA
 
         public virtual ExecuteResult<bool> ResetBit(string regName)
         {
-            // Resetting writes a single value of 0 straight to the named register through
-            // WriteReg; unlike SetBit, it does not go through WriteBit's bit-in-word handling.
-            return WriteReg(regName, new int[1]);
+            // Like SetBit, resetting goes through WriteBit, so "D0.12" clears only that bit.
+            return WriteBit(regName, false);
         }
 
         public virtual Task<ExecuteResult<bool>> AsyncResetBit(string regName)

@@ -19,8 +19,8 @@ namespace SCADA
             {
                 if (itemReg.Value.RegKind == RegKind.Vari)
                 {
-                    RegInfo listenReg = new RegInfo(this, itemReg.Value.RegName, 0);
-                    AddVarToListenReg(itemReg.Value.RegName, listenReg);
+                    RegInfo listenReg = new RegInfo(this, itemReg.Key, 0);
+                    AddVarToListenReg(itemReg.Key, listenReg);
                 }
             }
 

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using System.ComponentModel;
 using System.Threading;
 using System.Linq;
-using SCADA.Helper.Util;
 
 namespace SCADA.BarcodeReader
 {
@@ -83,7 +82,7 @@ namespace SCADA.BarcodeReader
 
         public override void Dispose()
         {
-            Comm?.Dispose();
+            base.Dispose();
         }
 
         public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)

@@ -440,7 +440,7 @@ namespace SCADA.Comm
                         int result = 0;
                         if (Socket.ProtocolType == ProtocolType.Udp)
                         {
-                            result = Socket.SendTo(bytes.ToArray<byte>(),new IPEndPoint(System.Net.IPAddress.Broadcast,LocalPort));
+                            result = Socket.SendTo(bytes.ToArray<byte>(),new IPEndPoint(System.Net.IPAddress.Parse(IPAddress), Port));
                         }
                         else
                         {

@@ -189,7 +189,8 @@ namespace SCADA.Comm
         {
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)
             {
-                ReceiveTimeout = RespondTimeOut
+                ReceiveTimeout = RespondTimeOut,
+                EnableBroadcast = true
             };
             try
             {

@@ -32,6 +32,20 @@ namespace SCADA.Comm
         public override List<byte> ReadBytes(List<byte> bytesToSend, CommEndFlag EF)
         {
             SendBytes(bytesToSend);
+            return ReadBytes((ResponseInfo)null);
+        }
+
+        /// <summary>
+        /// 回复都包在GOT报文里(以 DLE ETX 加2字节结束),所以按GOT结束标记接收,再去掉GOT包头包尾
+        /// </summary>
+        public override List<byte> ReadBytes(List<byte> bytesToSend, ResponseInfo responseInfo)
+        {
+            SendBytes(bytesToSend);
+            return ReadBytes(responseInfo);
+        }
+
+        public override List<byte> ReadBytes(ResponseInfo responseInfo)
+        {
             var temp = base.ReadBytes(new CommEndFlag { FixedEndChars = new List<ASCII>() { ASCII.DLE, ASCII.ETX }, EndBytesLength = 2 });
             byte[] buff = new byte[1];
             if (temp != null && temp.Count > 68)

@@ -149,7 +149,7 @@ namespace SCADA.Drive
                     {
                         regArea = RegAreasDic[areaName].Where(t => t.RegDataType != RegDataType.Bit).FirstOrDefault();
                     }
-                    if (areaName != null)
+                    if (regArea != null)
                     {
                         return regArea;
                     }
@@ -416,7 +416,7 @@ namespace SCADA.Drive
 
                 }
                 //补足备选寄存器读取
-                foreach (ListenPackage package in listnRegsGroup.Where(t => t.RegArea == item.Key.ParentRegArea && t.Regs.First().Extend == item.Key.Extend))
+                foreach (ListenPackage package in listnRegsGroup.Where(t => t.RegArea == item.Key.ParentRegArea && Equals(t.Regs.First().Extend, item.Key.Extend)))
                 {
                     RegInfo src = package.Regs.Last();
                     int exRegWidth = src.ParentReg.RegArea.RegDataType == RegDataType.Bit ? 0 : 64 / (int)src.RegArea.ParentRegArea.RegDataType - 1;

@@ -70,7 +70,7 @@ namespace SCADA.Drive
 
         public static string AreaParse(this string tagName)
         {
-            return Regex.Match(tagName.Trim(), "^[a-zA-z]{1,}").Value;
+            return Regex.Match(tagName.Trim(), "^[a-zA-Z]{1,}").Value;
         }
         /// <summary>
         /// 从寄存器名称转换为皆然数

@@ -26,6 +26,7 @@ namespace SCADA.LogAnalysis
         {
             Len = len;
             Line = line;
+            StartIndex = startIndex;
         }
 
         public override List<T> Resolve()
@@ -35,7 +36,7 @@ namespace SCADA.LogAnalysis
                 throw new IndexOutOfRangeException("指定行超出范围");
             }
             List<T> resilit = new List<T>();
-            string str = Body[Line].Substring(Math.Max(StartIndex, 0), Len);
+            string str = Body[Line < 0 ? Body.Length - 1 : Line].Substring(Math.Max(StartIndex, 0), Len);
             if (Regex.IsMatch(str, Pattern))
             {
                 resilit.Add((T)Convert.ChangeType(Regex.Match(str, Pattern).Value, typeof(T)));
