@@ -155,7 +155,6 @@ namespace SCADA.Comm
             }
 
             Port = port;
-            LocalPort = port;
             ProtocolType = protocolType;
 
             CommInfo = $"{protocolType}:{IPAddress}:{port}({RespondTimeOut},{MinInterval})";

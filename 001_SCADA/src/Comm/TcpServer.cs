@@ -415,7 +415,7 @@ namespace SCADA.Comm
                 }
                 // Disposes any rule that is in the middle of extracting frames when shutdown
                 // happens.
-                foreach (var responseInfo in ReceivingSessionResponseInfo)
+                foreach (var responseInfo in ReceivingSessionResponseInfo.ToList())
                 {
                     responseInfo.Value.Dispose();
                 }
