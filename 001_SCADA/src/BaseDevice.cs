@@ -1140,7 +1140,7 @@ namespace SCADA
             var registerByteList = new Dictionary<RegInfo, List<int>>();
             foreach (var item in registers)
             {
-                registerByteList[item.Key] = GetWriteByte(item.Key, encoding ?? Encoding.UTF8, item.Value);
+                registerByteList[item.Key] = GetWriteByte(item.Key, encoding ?? item.Key.Comment?.GetEncoding() ?? Encoding.UTF8, item.Value);
             }
 
             // 对寄存器进行预打包处理；

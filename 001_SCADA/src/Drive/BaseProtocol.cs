@@ -287,7 +287,7 @@ namespace SCADA.Drive
                                             for (int i = 0; i < Math.Min(addRegIndex, allvarRegs.Count - oldRegIndex); i++)
                                             {
                                                 var value = allvarRegs[oldRegIndex + i].OriginalBytes.ToList();
-                                                if (reg.Comment.ByteSequence != (int)reg.RegArea.TowByteSeq)
+                                                if (reg.Comment.ByteSequence != 0 && reg.Comment.ByteSequence != (int)reg.RegArea.TowByteSeq)
                                                 {
                                                     value.Reverse();
                                                 }

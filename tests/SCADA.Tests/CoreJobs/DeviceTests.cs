@@ -66,7 +66,7 @@ namespace SCADA.Tests.CoreJobs
                     if (e.NewValue == 1) plc.OnAlarmTrigger(alarm); else plc.OnAlarmReset(alarm);
                 };
                 plc.BeginListen("HR5", 20);
-                Assert.True(TestNet.WaitUntil(() => slaveComm.ConnectState == ConnectStates.Connected));
+                Assert.True(TestNet.WaitUntil(() => slaveComm.ConnectState == ConnectStates.Connected, 10000));
                 Assert.True(plc.WriteReg("HR5", 1));
                 Assert.True(TestNet.WaitUntil(() => plc.IsAlarmed));
                 plc.OnAlarmTrigger(new Alarm { AlarmCode = "HR5" }); // already active: nothing raised

@@ -57,7 +57,7 @@ namespace SCADA.Tests.CoreJobs
                 Assert.NotEqual(ConnectStates.Connected, comm.ConnectState);
                 using (var device = new TcpClient("127.0.0.1", port))
                 {
-                    Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected));
+                    Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected, 10000));
                     // the device answers a 2-byte request with the bytes incremented
                     var peer = new Thread(() => { var r = Receive(device, 2); device.GetStream().Write(new[] { (byte)(r[0] + 1), (byte)(r[1] + 1) }, 0, 2); }) { IsBackground = true };
                     peer.Start();
