@@ -890,9 +890,8 @@ namespace SCADA
 
         public virtual ExecuteResult<bool> ResetBit(string regName)
         {
-            // Resetting writes a single value of 0 straight to the named register through
-            // WriteReg; unlike SetBit, it does not go through WriteBit's bit-in-word handling.
-            return WriteReg(regName, new int[1]);
+            // Like SetBit, resetting goes through WriteBit, so "D0.12" clears only that bit.
+            return WriteBit(regName, false);
         }
 
         public virtual Task<ExecuteResult<bool>> AsyncResetBit(string regName)
@@ -1141,7 +1140,7 @@ namespace SCADA
             var registerByteList = new Dictionary<RegInfo, List<int>>();
             foreach (var item in registers)
             {
-                registerByteList[item.Key] = GetWriteByte(item.Key, encoding ?? Encoding.UTF8, item.Value);
+                registerByteList[item.Key] = GetWriteByte(item.Key, encoding ?? item.Key.Comment?.GetEncoding() ?? Encoding.UTF8, item.Value);
             }
 
             // 对寄存器进行预打包处理；
