@@ -183,7 +183,7 @@ namespace SCADA.SECS
         /// <summary>
         /// 子消息中的文本信息:一个子消息的元素或项
         /// </summary>
-        public object Message { get; set; }
+        public dynamic Message { get; set; }
         #endregion
 
         #region 编码实现
@@ -219,7 +219,7 @@ namespace SCADA.SECS
             }
             else if (this.FormatCode == SECSFormatCode.String)
             {
-                datas.AddRange(System.Text.Encoding.UTF8.GetBytes(Convert.ToString(this.Message)));
+                datas.AddRange(System.Text.Encoding.UTF8.GetBytes(Convert.ToString((object)this.Message)));
             }
             else if (this.FormatCode == SECSFormatCode.Int64)
             {
@@ -333,7 +333,7 @@ namespace SCADA.SECS
                 }
                 else
                 {
-                    strb.Append(string.Format("{0} '{1}'>\r\n", this.BodyItemCount, Convert.ToString(this.Message)));
+                    strb.Append(string.Format("{0} '{1}'>\r\n", this.BodyItemCount, Convert.ToString((object)this.Message)));
                 }
             }
             return strb;

@@ -6,7 +6,7 @@ namespace SCADA.SECS
     {
         public S1F13() : base()
         {
-
+            Header.RequireReply = true;
         }
 
         public S1F13(List<byte> bytes) : base(bytes)

@@ -1,4 +1,3 @@
-using Opc.Ua;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -60,7 +60,7 @@ namespace SCADA.SECS
                         SECSEx.ObjToMessage(STIME.ToString("yyyyMMddHHmmssff")),
                         new MessageBody()
                         {
-                            SubMessageBody = SV.Select(t =>SECSEx.ObjToMessage(t)).ToList()
+                            SubMessageBody = SV.Select(t =>SECSEx.ObjToMessage((object)t)).ToList()
                         }
                     }
                 };
@@ -110,7 +110,7 @@ namespace SCADA.SECS
                                     SECSEx.ObjToMessage(t.RPTID),
                                     new MessageBody()
                                     {
-                                        SubMessageBody = t.V.Select(p =>SECSEx.ObjToMessage(p)).ToList()
+                                        SubMessageBody = t.V.Select(p =>SECSEx.ObjToMessage((object)p)).ToList()
                                     }
                                 }
                             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace SCADA.SMT.NPM
@@ -18,12 +19,13 @@ namespace SCADA.SMT.NPM
             XElement cmd = new XElement(CommandName);
             foreach (var item in NPMCommand)
             {
-                cmd.Add(item.ToXElement());
+                cmd.Add(XElement.Parse(item.Serializer("Element")));
             }
             na.Add(cmd);
 
 
-            return null;
+            SendByte = System.Text.Encoding.UTF8.GetBytes(na.ToString()).ToList();
+            return SendByte;
         }
     }
 }

@@ -45,5 +45,10 @@ namespace SCADA.SMT.NXT
         public string FeederID { get; set; }
         public string ReelID { get; set; }
         public int Quantity { get; set; }
+
+        public override string ToString()
+        {
+            return $"{StageNo}\t{SlotNo}\t{PartNo}\t{FeederID}\t{ReelID}\t{Quantity}";
+        }
     }
 }

@@ -46,4 +46,24 @@ namespace SCADA.SMT.NXT
             return SendByte;
         }
     }
+
+    /// <summary>
+    /// 飞达使用情况
+    /// </summary>
+    internal class FeederUsageInfo
+    {
+        public string StageNo { get; set; }
+        public string SlotNo { get; set; }
+        public string FeederID { get; set; }
+        public int PickupCount { get; set; }
+        public int ErrorParts { get; set; }
+        public int RejectParts { get; set; }
+        public int DislodgedParts { get; set; }
+        public int NoPickup { get; set; }
+
+        public override string ToString()
+        {
+            return $"{StageNo}\t{SlotNo}\t{FeederID}\t{PickupCount}\t{ErrorParts}\t{RejectParts}\t{DislodgedParts}\t{NoPickup}";
+        }
+    }
 }

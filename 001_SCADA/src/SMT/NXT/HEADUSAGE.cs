@@ -7,7 +7,7 @@ namespace SCADA.SMT.NXT
 {
     internal class HEADUSAGE : HostInterfaceCommand
     {
-        public List<HEADUSAGE> HEADUSAGEs { get; set; } = new List<HEADUSAGE>();
+        public List<string> HEADUSAGEs { get; set; } = new List<string>();
         public HEADUSAGE() { }
         public HEADUSAGE(string str)
         {

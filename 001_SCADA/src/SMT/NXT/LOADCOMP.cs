@@ -12,7 +12,7 @@ namespace SCADA.SMT.NXT
         {
         }
 
-        public List<LOADCOMP> LOADCOMPs { get; set; } = new List<LOADCOMP>();
+        public List<CHANGECOMPONENT> LOADCOMPs { get; set; } = new List<CHANGECOMPONENT>();
 
         /// <summary>
         /// 时间

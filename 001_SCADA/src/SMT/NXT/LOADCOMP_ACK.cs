@@ -11,7 +11,7 @@ namespace SCADA.SMT.NXT
         {
         }
 
-        public List<LOADCOMPONENT_ACK> LOADCOMPONENT_ACKs { get; set; } = new List<LOADCOMPONENT_ACK>();
+        public List<UNLOADCOMPONENT_ACK> LOADCOMPONENT_ACKs { get; set; } = new List<UNLOADCOMPONENT_ACK>();
 
         /// <summary>
         /// 机器名

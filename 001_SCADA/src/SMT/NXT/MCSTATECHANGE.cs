@@ -1,4 +1,3 @@
-using SCADA.CNC.FANUC;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +20,7 @@ namespace SCADA.SMT.NXT
                 ScadaExtersion.PrintTraceError("命令内容与命令名称匹配错误,命令名称是" + CommandName);
                 return;
             }
+            this.SeqID = int.Parse(data[1]);
             this.Time = NXTHelper.DateTimePares(data[2]);
             this.LineName = data[3];
             this.MachineName = data[4];

@@ -1,4 +1,3 @@
-using SCADA.CNC.FANUC;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,8 +42,9 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             var values = new StringBuilder();
-            values.Append(string.Format("{0}\t{1}\t{2}\t{3}", CommandName,
+            values.Append(string.Format("{0}\t{1}\t{2}\t{3}\t{4}", CommandName,
                 this.SeqID,
+                this.Result.BoolToResult(),
                 this.MachineName,
                 this.ModuleNo));
             string strData = values.ToString();

@@ -1,4 +1,3 @@
-using SCADA.CNC.FANUC;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +40,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             var values = new StringBuilder();
-            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}", CommandName,
+            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t", CommandName,
                 this.SeqID,
                 this.Time,
                 this.LineName,

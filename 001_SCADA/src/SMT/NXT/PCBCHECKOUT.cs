@@ -1,4 +1,3 @@
-using SCADA.CNC.FANUC;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,7 +63,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             var values = new StringBuilder();
-            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}", CommandName,
+            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}", CommandName,
                 this.SeqID,
                 this.Time,
                 this.LineName,
@@ -72,7 +71,8 @@ namespace SCADA.SMT.NXT
                 this.LaneNo,
                 this.ProgramName,
                 this.PanelID,
-                this.CriticalMslRemainingTime));
+                this.CriticalMslRemainingTime,
+                this.PanelStatus));
             string strData = values.ToString();
             this.SendByte = NXTHelper.CommandWarp(strData);
             return this.SendByte;
@@ -171,7 +171,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             var values = new StringBuilder();
-            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}", CommandName,
+            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}", CommandName,
                 this.SeqID,
                 this.Time,
                 this.LineName,
@@ -179,7 +179,8 @@ namespace SCADA.SMT.NXT
                 this.LaneNo,
                 this.ProgramName,
                 this.PanelID,
-                this.CriticalMslRemainingTime));
+                this.CriticalMslRemainingTime,
+                this.PanelStatus));
             string strData = values.ToString();
             this.SendByte = NXTHelper.CommandWarp(strData);
             return this.SendByte;
@@ -274,7 +275,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             var values = new StringBuilder();
-            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}", CommandName,
+            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}", CommandName,
                 this.SeqID,
                 this.Time,
                 this.LineName,
@@ -282,7 +283,8 @@ namespace SCADA.SMT.NXT
                 this.LaneNo,
                 this.ProgramName,
                 this.PanelID,
-                this.CriticalMslRemainingTime));
+                this.CriticalMslRemainingTime,
+                this.PanelStatus));
             string strData = values.ToString();
             this.SendByte = NXTHelper.CommandWarp(strData);
             return this.SendByte;

@@ -1,4 +1,3 @@
-using SCADA.CNC.FANUC;
 using System;
 
 namespace SCADA.SMT.NXT

@@ -1,4 +1,3 @@
-using SCADA.CNC.FANUC;
 using System;
 using System.Collections.Generic;
 using System.Linq;

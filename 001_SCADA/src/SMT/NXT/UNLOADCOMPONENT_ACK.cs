@@ -18,7 +18,7 @@ namespace SCADA.SMT.NXT
 
         public override string ToString()
         {
-            return $"{StageNo}\t{SlotNO}\t{Result.ResultToBool()}\t{FeederID}\t{ReelID}\t{RemainingTime}";
+            return $"{StageNo}\t{SlotNO}\t{Result}\t{PartNo}\t{FeederID}\t{ReelID}\t{RemainingTime}";
 
         }
     }
