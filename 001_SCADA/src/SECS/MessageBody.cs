@@ -127,7 +127,7 @@ namespace SCADA.SECS
                     }
                     else if (body.FormatCode == SECSFormatCode.SByte)
                     {
-                        body.Message = subBytes.First();
+                        body.Message = (sbyte)subBytes.First();
                     }
                     else if (body.FormatCode == SECSFormatCode.Double)
                     {

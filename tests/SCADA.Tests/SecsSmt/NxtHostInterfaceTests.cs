@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using SCADA.Comm;
+using SCADA.SMT.NXT;
+using Xunit;
+
+namespace SCADA.Tests.SecsSmt
+{
+    public class NxtHostInterfaceTests
+    {
+        const string T = "20240102030405";
+
+        /// <summary>
+        /// The machine is a loopback TcpServer: it sends each message to the connected host device,
+        /// waits for one ACK frame, and returns the ACKs and the commands the device parsed.
+        /// </summary>
+        static (List<string> acks, List<HostInterfaceCommand> cmds) Exchange(List<NXTEvent> events, params string[] messages)
+        {
+            int port = TestNet.FreePort();
+            var acks = new BlockingCollection<string>();
+            var cmds = new List<HostInterfaceCommand>();
+            var connected = new ManualResetEventSlim();
+            using (var machine = new TcpServer(port, new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 3 } }))
+            {
+                machine.NewSessionAccepted += (s, e) => connected.Set();
+                machine.DataReceived += (s, e) => acks.Add(Encoding.ASCII.GetString(e.ReceivedData.ToArray()));
+                using (var host = new NXTHostInteface(new TcpComm("127.0.0.1", port), 0) { Events = events })
+                {
+                    host.CommandReceived += (s, c) => { lock (cmds) cmds.Add(c); };
+                    host.OnBeforeScan(null);
+                    Assert.True(connected.Wait(3000));
+                    var got = new List<string>();
+                    foreach (var m in messages)
+                    {
+                        machine.Broadcast(Encoding.ASCII.GetBytes("\u0002" + m + "\u0003"));
+                        if (acks.TryTake(out var a, 3000)) got.Add(a);
+                    }
+                    lock (cmds) return (got, cmds.ToList());
+                }
+            }
+        }
+
+        [Fact]
+        public void HostParsesMachineMessagesAndAnswersEachWithItsAck()
+        {
+            var (acks, cmds) = Exchange(new List<NXTEvent>(),
+                $"PCBCHECKOUT\t11\t{T}\tL1\tM1\t1\tPG1\tP001\t30\tOK",
+                $"MCALARMON\t12\t{T}\tL1\tM1\t3\t0000ABCD\t00000001",
+                $"MCSTATECHANGE\t13\t{T}\tL1\tM1\t3\tIDLE\tRUN",
+                $"FEEDERUSAGE\t14\t{T}\tL1\tM1\t3\t1\r1\t2\tF01\t10\t0\t0\t0\t0");
+            Assert.Equal(new[]
+            {
+                "\u0002PCBCHECKOUT_ACK\t11\tOK\tM1\t1\tPG1\tP001\u0003",
+                "\u0002MCALARMON_ACK\t12\tOK\tM1\t3\u0003",
+                "\u0002MCSTATECHANGE_ACK\t13\tOK\tM1\t3\u0003",
+                "\u0002FEEDERUSAGE_ACK\t14\tOK\tM1\t3\u0003",
+            }, acks);
+            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE" }, cmds.Select(c => c.CommandName));
+            var checkout = (PCBCHECKOUT)cmds[0];
+            Assert.Equal(("P001", new DateTime(2024, 1, 2, 3, 4, 5), 30, "OK"), (checkout.PanelID, checkout.Time, checkout.CriticalMslRemainingTime, checkout.PanelStatus));
+        }
+
+        [Fact]
+        public void EventSetToNoAckIsParsedButNotAnswered()
+        {
+            var (acks, cmds) = Exchange(new List<NXTEvent> { new NXTEvent { EventName = "MCALARMON", NeedAck = false } },
+                $"MCALARMON\t21\t{T}\tL1\tM1\t3\t0000ABCD\t00000001\u0003\u0002KEEPALIVE\t22");
+            Assert.Equal(new[] { "\u0002KEEPALIVE_ACK\t22\u0003" }, acks);
+            Assert.Equal(new[] { 21, 22 }, cmds.Select(c => c.SeqID));
+        }
+    }
+}
