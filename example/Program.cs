@@ -19,9 +19,9 @@ static class Program
         if (args.Length >= 2 && args[0] == "slave")
         {
             var server = new TcpServer(int.Parse(args[1]));
-            var slave = new ModbusSlaveTcp(new TcpServerComm("0.0.0.0", 0) { TcpServer = server });
+            var slave = new ModbusSlaveTcp(new TcpServerComm("127.0.0.1", 0) { TcpServer = server });
             slave.BeginListen(args.Length > 2 ? args[2] : "HR0-HR99,C0-C99");
-            Console.WriteLine($"Modbus TCP slave on port {args[1]}");
+            Console.WriteLine($"Modbus TCP slave on port {args[1]}, for masters on 127.0.0.1");
             Thread.Sleep(args.Length > 3 ? int.Parse(args[3]) * 1000 : Timeout.Infinite);
             return 0;
         }
@@ -42,7 +42,7 @@ static class Program
                 Console.WriteLine($"{args[3]} = {(int?)device.ReadReg(args[3])}");
                 break;
             case "listen":
-                device.RegValueChanged += (s, e) => Console.WriteLine($"{((RegInfo)s).RegName} = {e.NewValue}");
+                device.RegValueChanged += (s, e) => { if (device.ListenReg.ContainsKey(((RegInfo)s).RegName)) Console.WriteLine($"{((RegInfo)s).RegName} = {e.NewValue}"); };
                 device.BeginListen(args[3], 200);
                 Thread.Sleep(args.Length > 4 ? int.Parse(args[4]) * 1000 : Timeout.Infinite);
                 break;
