@@ -1,8 +1,6 @@
-using Newtonsoft.Json;
 using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive;
-using SCADA.Manager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -36,8 +34,6 @@ namespace SCADA.CNC.Fanuc
             });
             if (comm is BaseSocketComm socket)
             {
-                socket.Dispose();
-                System.Threading.Thread.Sleep(1000);
                 ipaddr = socket.IPAddress;
                 port = (ushort)socket.Port;
             }
@@ -114,9 +110,9 @@ namespace SCADA.CNC.Fanuc
                     ListenReg[Alarm].LastUpdateTime = nowTime;
                     ListenReg[Emergency].Value = modal.emergency;
                     ListenReg[Emergency].LastUpdateTime = nowTime;
-                    ListenReg[Status].StringValue = ((FanucStatus)modal.mstb).ToString();
+                    ListenReg[Status].StringValue = ((FanucStatus)modal.run).ToString();
                     ListenReg[Status].LastUpdateTime = nowTime;
-                    ListenReg[Series].StringValue = new string(osysinfo.mt_type);
+                    ListenReg[Series].StringValue = new string(osysinfo.cnc_type);
                     ListenReg[Series].LastUpdateTime = nowTime;
                     if (modal.alarm != 0)
                     {
@@ -130,11 +126,12 @@ namespace SCADA.CNC.Fanuc
                                 previousAlarmCodes.Add(item.Key, item.Value);
                             }
                         }
-                        foreach (var item in previousAlarmCodes)
+                        foreach (var item in previousAlarmCodes.ToList())
                         {
                             if (!currentAarms.ContainsKey(item.Key))
                             {
                                 OnAlarmReset(new Alarm { AlarmCode = item.Key, Desc = item.Value });
+                                previousAlarmCodes.Remove(item.Key);
                             }
                         }
                         AlarmInfo = previousAlarmCodes;

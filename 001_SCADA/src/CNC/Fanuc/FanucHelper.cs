@@ -1,4 +1,3 @@
-using SCADA.Drive;
 using System.Collections.Generic;
 
 namespace SCADA.CNC.Fanuc

@@ -1,4 +1,3 @@
-using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive;
 using System;
@@ -20,6 +19,7 @@ namespace SCADA.CNC.Syntec
         /// <param name="addr">通讯地址</param>
         public Syntec(IComm comm, SyntecVersion version, int addr) : base(comm)
         {
+            ListenReg.Add(MainProgram, new RegInfo { RegName = MainProgram, Comment = new RegAnnotation { ViewType = RegViewType.String, Unit = "", Annotation = "主程序名称" } });
             if (comm is BaseSocketComm sock)
             {
                 var type = System.Reflection.Assembly.LoadFrom($"SyntecLib_{version}" + "\\Syntec.RemoteCNC.dll").GetType("Syntec.Remote.SyntecRemoteCNC");
@@ -77,6 +77,8 @@ namespace SCADA.CNC.Syntec
 
                         for (int i = 0; i < axisName.Length; i++)
                         {
+                            if (!ListenReg.ContainsKey($"AxisName[{i}]"))
+                                AddVarToListenReg($"AxisName[{i}]", new RegInfo { RegName = $"AxisName[{i}]", Comment = new RegAnnotation { ViewType = RegViewType.String, Unit = "", Annotation = "轴名称" } });
                             ListenReg[$"AxisName[{i}]"].StringValue = axisName[i];
                             ListenReg[$"AxisName[{i}]"].LastUpdateTime = now;
                         }
@@ -117,7 +119,7 @@ namespace SCADA.CNC.Syntec
                         ListenReg[Alarm].StringValue = alarm;
                         ListenReg[Alarm].LastUpdateTime = now;
                         //Emergency（emergency status）
-                        ListenReg[Emergency].Value = emergency == "EMG" ? 0 : 1;
+                        ListenReg[Emergency].Value = emergency == "EMG" ? 1 : 0;
                         ListenReg[Emergency].LastUpdateTime = now;
                     }
                     else
