@@ -350,7 +350,7 @@ namespace SCADA.CNC.Fanuc
                 System.Diagnostics.Trace.WriteLine($"上传程序时链接错误,错误码是{ret}");
                 return null;
             }
-            string ncfile_name = "O0001";
+            string ncfile_name = programName;
             List<byte> ByteValue = new List<byte>();
             byte[] buf = new byte[256 * 5];
             int romance;

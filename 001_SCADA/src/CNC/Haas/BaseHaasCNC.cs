@@ -71,7 +71,7 @@ namespace SCADA.CNC.Haas
                 msg = SendCmd("Q500");
                 if (msg.MessageStr.StartsWith(">PROGRAM"))
                 {
-                    ListenReg[BaseCNCDevice.Status].StringValue = Regex.Split(msg.MessageStr, ",")[2];
+                    ListenReg[BaseCNCDevice.Status].StringValue = Regex.Split(msg.MessageStr, ",")[2].Trim();
                 }
                 else if (msg.MessageStr.StartsWith(">STATUS"))
                 {
