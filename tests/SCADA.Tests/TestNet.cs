@@ -27,6 +27,16 @@ namespace SCADA.Tests
         }
 
         /// <summary>
+        /// A TcpComm to a loopback port, once it is connected; replies may take 3 s on a loaded box.
+        /// </summary>
+        public static SCADA.Comm.TcpComm Comm(int port)
+        {
+            var comm = new SCADA.Comm.TcpComm("127.0.0.1", port) { RespondTimeOut = 3000 };
+            WaitConnected(comm);
+            return comm;
+        }
+
+        /// <summary>
         /// Waits until every link reports Connected.
         /// </summary>
         public static bool WaitConnected(params SCADA.Comm.IComm[] comms)

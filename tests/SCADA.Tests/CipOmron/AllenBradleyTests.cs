@@ -14,7 +14,7 @@ namespace SCADA.Tests.CipOmron
         public void Logix5000ReadsScalarArrayElementsAndSeveralTagsInOneRequest()
         {
             using (var plc = new EtherNetIpDevice())
-            using (var logix = new Logix5000(Loopback.Comm(plc.Port), 0))
+            using (var logix = new Logix5000(TestNet.Comm(plc.Port), 0))
             {
                 plc.SetTag("Speed", 0xC4, BitConverter.GetBytes(1234));
                 plc.SetTag("Tag", 0xC3, Shorts(0, 10, 20, 30, 40, 50, 60));
@@ -34,7 +34,7 @@ namespace SCADA.Tests.CipOmron
         public void Logix5000UnknownTagGivesEmptyResult()
         {
             using (var plc = new EtherNetIpDevice())
-            using (var logix = new Logix5000(Loopback.Comm(plc.Port), 0))
+            using (var logix = new Logix5000(TestNet.Comm(plc.Port), 0))
             {
                 Assert.Empty(logix.ReadNReg("Missing"));
             }
@@ -44,7 +44,7 @@ namespace SCADA.Tests.CipOmron
         public void MicroLogixWritesAndReadsIntegerFloatBitAndTimerFiles()
         {
             using (var plc = new EtherNetIpDevice())
-            using (var ml = new MicroLogix(Loopback.Comm(plc.Port), 0))
+            using (var ml = new MicroLogix(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(ml.WriteReg("N7:0", 1234));
                 Assert.Equal(1234, (int?)ml.ReadReg("N7:0"));

@@ -13,7 +13,7 @@ namespace SCADA.Tests.CipOmron
         public void CipNxReadsTag()
         {
             using (var plc = new EtherNetIpDevice())
-            using (var nx = new CIP_NX(Loopback.Comm(plc.Port), 0))
+            using (var nx = new CIP_NX(TestNet.Comm(plc.Port), 0))
             {
                 plc.SetTag("Counter", 0xC4, System.BitConverter.GetBytes(-7));
                 Assert.Equal(-7, (int?)nx.ReadReg("Counter"));
@@ -24,7 +24,7 @@ namespace SCADA.Tests.CipOmron
         public void HostLinkCModelWritesAndReadsDmWordsAndReadsCioBit()
         {
             using (var plc = new HostLinkCDevice())
-            using (var hl = new HostLinkCModel(Loopback.Comm(plc.Port), 1))
+            using (var hl = new HostLinkCModel(TestNet.Comm(plc.Port), 1))
             {
                 Assert.True(hl.WriteReg("DM100", 0x1234, 0xBEEF));
                 var words = hl.ReadNReg("DM100", 2);
@@ -43,7 +43,7 @@ namespace SCADA.Tests.CipOmron
         public void FhCameraStartRaisesTestCompletedWithItems()
         {
             using (var cam = new FhCamera { Result = "normal,1.5,-2.25,0.025" })
-            using (var comm = Loopback.Comm(cam.Port))
+            using (var comm = TestNet.Comm(cam.Port))
             using (var fh = new FxxxSmartCamera(comm, 0))
             {
                 var done = new ManualResetEventSlim();

@@ -11,7 +11,7 @@ namespace SCADA.Tests.Mitsubishi
         public void PlainFormReadsAndWritesWordsBitsTimersCountersAndForces()
         {
             using (var plc = new FxStandIn())
-            using (var fx = Plc.On(plc.Port, c => new FX1N(c, 0)))
+            using (var fx = new FX1N(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(fx.WriteReg("D10", 1234));
                 Assert.Equal(1234, (int?)fx.ReadReg("D10"));
@@ -32,7 +32,7 @@ namespace SCADA.Tests.Mitsubishi
         public void EFormReadsAndWritesWordsForcedBitsBitOfWordAndR()
         {
             using (var plc = new FxStandIn())
-            using (var fx = Plc.On(plc.Port, c => new FX3U(c, "0")))
+            using (var fx = new FX3U(TestNet.Comm(plc.Port), "0"))
             {
                 Assert.True(fx.WriteReg("D100", 4660));
                 Assert.Equal(4660, (int?)fx.ReadReg("D100"));
@@ -50,8 +50,8 @@ namespace SCADA.Tests.Mitsubishi
         public void EnetModelsSendTheSameFramesOverTcp()
         {
             using (var plc = new FxStandIn())
-            using (var fx3 = Plc.On(plc.Port, c => new FX3UENET(c, 0)))
-            using (var fx1 = Plc.On(plc.Port, c => new FX1NENET(c, 0)))
+            using (var fx3 = new FX3UENET(TestNet.Comm(plc.Port), 0))
+            using (var fx1 = new FX1NENET(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(fx3.WriteReg("D7", 321));
                 Assert.Equal(321, (int?)fx3.ReadReg("D7"));
@@ -64,8 +64,8 @@ namespace SCADA.Tests.Mitsubishi
         public void Fx0NAndFx1SUseThePlainForm()
         {
             using (var plc = new FxStandIn())
-            using (var fx0 = Plc.On(plc.Port, c => new FX0N(c, 0)))
-            using (var fx1 = Plc.On(plc.Port, c => new FX1S(c, 0)))
+            using (var fx0 = new FX0N(TestNet.Comm(plc.Port), 0))
+            using (var fx1 = new FX1S(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(fx0.WriteReg("D1", 5));
                 Assert.Equal(5, (int?)fx1.ReadReg("D1"));

@@ -13,7 +13,7 @@ namespace SCADA.Tests.Mitsubishi
         public void MC1EBinaryReadsAndWritesWordsAndBits()
         {
             using (var plc = new MC1EStandIn())
-            using (var mc = Plc.On(plc.Port, c => new MC1E(c, 0)))
+            using (var mc = new MC1E(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(mc.WriteReg("D10", 1234));
                 Assert.Equal(1234, (int?)mc.ReadReg("D10"));
@@ -28,7 +28,7 @@ namespace SCADA.Tests.Mitsubishi
         public void MC1EAsciiReadsAndWritesWords()
         {
             using (var plc = new MC1EStandIn())
-            using (var mc = Plc.On(plc.Port, c => new MC1EASCII(c, 0)))
+            using (var mc = new MC1EASCII(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(mc.WriteReg("D10", 1234, 5678));
                 Assert.Equal(5678, (int?)mc.ReadReg("D11"));
@@ -39,7 +39,7 @@ namespace SCADA.Tests.Mitsubishi
         public void MC1EEndCodeAndSilenceAreFailures()
         {
             using (var plc = new MC1EStandIn())
-            using (var mc = Plc.On(plc.Port, c => new MC1E(c, 0)))
+            using (var mc = new MC1E(TestNet.Comm(plc.Port), 0))
             using (var mute = new MC1E(new TcpComm("127.0.0.1", TestNet.FreePort()) { RespondTimeOut = 200 }, 0))
             {
                 var res = mc.WriteReg("D2000", 1);
@@ -57,7 +57,7 @@ namespace SCADA.Tests.Mitsubishi
         public void FormatsOneAndFourReadAndWriteWordsBitsAndCounters(Type driver, bool format4, bool sum)
         {
             using (var plc = new McFormatStandIn(format4, sum))
-            using (var mc = Plc.On(plc.Port, c => (BaseProtocol)Activator.CreateInstance(driver, c, 0)))
+            using (var mc = (BaseProtocol)Activator.CreateInstance(driver, TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(mc.WriteReg("D10", 1234));
                 Assert.Equal(1234, (int?)mc.ReadReg("D10"));

@@ -18,7 +18,7 @@ namespace SCADA.Tests.Mitsubishi
         public void ReadsAndWritesWordsBitsBitOfWordInt32AndString(Type driver)
         {
             using (var plc = new SlmpStandIn())
-            using (var slmp = Plc.On(plc.Port, c => (BaseProtocol)Activator.CreateInstance(driver, c, 0)))
+            using (var slmp = (BaseProtocol)Activator.CreateInstance(driver, TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(slmp.WriteReg("D10", 1234));
                 Assert.Equal(1234, (int?)slmp.ReadReg("D10"));
@@ -38,7 +38,7 @@ namespace SCADA.Tests.Mitsubishi
         public void QJ71E71ReadsAndWritesWordsOverMelsoft()
         {
             using (var plc = new MelsoftStandIn())
-            using (var q = Plc.On(plc.Port, c => new QJ71E71(c, 0)))
+            using (var q = new QJ71E71(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(q.WriteReg("D10", 1234, 5678));
                 Assert.Equal(5678, (int?)q.ReadReg("D11"));
