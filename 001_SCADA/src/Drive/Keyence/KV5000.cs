@@ -255,7 +255,7 @@ namespace SCADA.Drive.Keyence
                         var realAddrMax = GetMixHexAddress(regRange.Max);
                         var rangeLen = GetMixHexAddress(regRange.Max) - realAddrMin + 1;
                         var alignAddr = TagExtersion.AddressAlignment(realAddrMin, AddressAlignmentType.HEX);
-                        for (int i = realAddrMin; i < Math.Min(realAddrMax, realAddrMin + rangeLen); i++)
+                        for (int i = realAddrMin; i <= Math.Min(realAddrMax, realAddrMin + rangeLen); i++)
                         {
                             var regName = cmd.RegArea.AreaName + GetMixHexAddressStr(i);
                             values.Add(regName, new RegInfo(this, regName, cmd.RegArea, i) { Value = resMsg.Data[i - alignAddr] });
