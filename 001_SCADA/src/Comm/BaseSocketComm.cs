@@ -155,7 +155,6 @@ namespace SCADA.Comm
             }
 
             Port = port;
-            LocalPort = port;
             ProtocolType = protocolType;
 
             CommInfo = $"{protocolType}:{IPAddress}:{port}({RespondTimeOut},{MinInterval})";
@@ -440,7 +439,7 @@ namespace SCADA.Comm
                         int result = 0;
                         if (Socket.ProtocolType == ProtocolType.Udp)
                         {
-                            result = Socket.SendTo(bytes.ToArray<byte>(),new IPEndPoint(System.Net.IPAddress.Broadcast,LocalPort));
+                            result = Socket.SendTo(bytes.ToArray<byte>(),new IPEndPoint(System.Net.IPAddress.Parse(IPAddress), Port));
                         }
                         else
                         {

@@ -187,6 +187,7 @@ namespace SCADA.Comm
         }
         protected override Socket GetNewSocket()
         {
+            RemotePoint = new IPEndPoint(System.Net.IPAddress.Parse(IPAddress), Port);
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)
             {
                 ReceiveTimeout = RespondTimeOut

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
+    [Collection("MoreDrivers")]
     public class KeyenceTests
     {
         [Fact]

@@ -445,7 +445,7 @@ namespace SCADA.Drive.Yaskawa
             {
                 var dataBytes
                     = Comm.ReadBytes(cmd.Encoding(),
-                    new ResponseInfo(ResponseType.Length)
+                    new ResponseInfo(ResponseType.LengthAndUnknownLength)
                     {
                         Length = 4,
                         ComputeLengthFromData =
