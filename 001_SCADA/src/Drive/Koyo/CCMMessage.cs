@@ -17,7 +17,7 @@ namespace SCADA.Drive.Koyo
                 {
                     if (ResponseMsg[1] == (byte)ASCII.STX)
                     {
-                        this.DataBody = ResponseMsg.SubBody(ASCII.STX, ASCII.ETX);
+                        this.DataBody = ResponseMsg.SubBody(2, ResponseMsg.Count - 2);//二进制数据中可能含有ETX,按位置截取
                         this.Data = MsgExtersion.Decoding(this.DataBody, this.Protocol, this.RegArea);
                     }
                     return;

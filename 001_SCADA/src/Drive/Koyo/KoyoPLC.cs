@@ -67,8 +67,8 @@ namespace SCADA.Drive.Koyo
             bool isOK = false;
             lock (Comm)
             {
-                Comm.ReadBytes(new List<byte> { 0x04 }, new CommEndFlag { FixedLength = 0 });//0x04 重设同步
-                var reBytes = Comm.ReadBytes(new List<byte> { 0x4E/*同步命令N*/,(byte)(DeviceAddress+0x20)/*站号[站号为2Byte，将站号后端加上20Hex]*/, 0x05 }, new CommEndFlag() { FixedEndByte = 0x06 });
+                Comm.ReadBytes(new List<byte> { 0x04 }, new ResponseInfo(ResponseType.Length) { Length = 0 });//0x04 重设同步
+                var reBytes = Comm.ReadBytes(new List<byte> { 0x4E/*同步命令N*/,(byte)(DeviceAddress+0x20)/*站号[站号为2Byte，将站号后端加上20Hex]*/, 0x05 }, new ResponseInfo(ResponseType.Length) { Length = 3 });
                 if (reBytes.Count == 3 && reBytes[2] == 0x06)//收到0x06设备确认
                 {
                     isOK = true;
@@ -77,7 +77,7 @@ namespace SCADA.Drive.Koyo
                     ScadaExtersion.PrintDebugLine(GetType().Name + " 在握手时收到的数据长度小于4");
             }
 
-            ConnectState = isOK ? ConnectStates.Succeed : ConnectStates.Failed;
+            ConnectState = isOK ? ConnectStates.Connected : ConnectStates.UnConnect;
 
             return isOK;
 
@@ -116,10 +116,11 @@ namespace SCADA.Drive.Koyo
                     }
                     var temp = SendCmd(paCmd);
                     var ds = new Dictionary<string, RegInfo>();
-                    for (int i = 0; i < Math.Min(temp.Data.Count, targetReg.RangeLength); i++)
+                    int skip = regArea.AddressWidth == AddressWidth.AddressLayoutBit ? targetReg.Min % 8 : 0;//位数据从8的整数倍开始返回
+                    for (int i = 0; i < Math.Min(temp.Data.Count - skip, targetReg.RangeLength); i++)
                     {
                         var regName = regArea.AreaName + (targetReg.Min + i).IntToOct();
-                        ds.Add(regName, new RegInfo(this, regName, targetReg.Min + i) { Value = temp.Data[i] });
+                        ds.Add(regName, new RegInfo(this, regName, targetReg.Min + i) { Value = temp.Data[i + skip] });
                     }
                     return ds;
                 }
@@ -175,10 +176,10 @@ namespace SCADA.Drive.Koyo
                         switch (cmd.DataDirect)
                         {
                             case DataDirect.Read:
-                                _message.MessageBody = Comm.ReadBytes(cmd.Encoding(), new CommEndFlag { FixedEndChar = ASCII.ETX, EndBytesLength = 1 });
+                                _message.MessageBody = Comm.ReadBytes(cmd.Encoding(), new ResponseInfo(ResponseType.Length) { Length = cmd.DataLength * (int)cmd.RegArea.AddressWidth / 8 * (int)CodeType + 4 });//ACK STX 数据 ETX LRC
                                 break;
                             case DataDirect.Write:
-                                _message.MessageBody = Comm.ReadBytes(cmd.Encoding(), new CommEndFlag { FixedLength = 2 });
+                                _message.MessageBody = Comm.ReadBytes(cmd.Encoding(), new ResponseInfo(ResponseType.Length) { Length = 2 });
                                 break;
                             default: break;
                         }
@@ -202,7 +203,7 @@ namespace SCADA.Drive.Koyo
                             case DataDirect.Write:
                             default: length = 2; break;
                         }
-                        Comm.ReadBytes(cmd.Encoding(), new CommEndFlag { FixedLength = length });
+                        Comm.ReadBytes(cmd.Encoding(), new ResponseInfo(ResponseType.Length) { Length = length });
                     }
                 }
             
