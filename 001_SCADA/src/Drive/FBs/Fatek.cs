@@ -112,7 +112,7 @@ namespace SCADA.Drive.FBs
                 FatekMessage responseMsg = new FatekMessage(this, cmd.RegArea);
                 try
                 {
-                    List<byte> rtnmsg = Comm.ReadBytes(cmd.Encoding(), new ResponseInfo() { EndFlags = new byte[] { 0x03 } });
+                    List<byte> rtnmsg = Comm.ReadBytes(cmd.Encoding(), new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 0x03 } });
 
                     if (rtnmsg.Count > 0)
                         responseMsg.MessageBody = rtnmsg;

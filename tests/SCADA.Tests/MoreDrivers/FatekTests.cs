@@ -1,0 +1,28 @@
+using SCADA.Drive.FBs;
+using StandIns;
+using Xunit;
+
+namespace SCADA.Tests.MoreDrivers
+{
+    [Collection("MoreDrivers")]
+    public class FatekTests
+    {
+        [Fact]
+        public void FBsWritesAndReadsBackRegistersAndBits()
+        {
+            using (var plc = new FatekFbs())
+            using (var fbs = new Fatek(Wait.Tcp(plc.Port), 1))
+            {
+                Assert.True(fbs.WriteReg("R100", 0xBEEF, 7));
+                var r = fbs.ReadNReg("R100", 2);
+                Assert.Equal(0xBEEF, r["R100"].Value);
+                Assert.Equal(7, r["R101"].Value);
+
+                Assert.True(fbs.SetBit("M21"));
+                Assert.Equal(1, (int?)fbs.ReadReg("M21"));
+                Assert.True(fbs.ResetBit("M21"));
+                Assert.Equal(0, (int?)fbs.ReadReg("M21"));
+            }
+        }
+    }
+}
