@@ -1,0 +1,30 @@
+using SCADA.Drive.IDEC;
+using StandIns;
+using Xunit;
+
+namespace SCADA.Tests.MoreDrivers
+{
+    [Collection("MoreDrivers")]
+    public class IdecTests
+    {
+        [Fact]
+        public void MicroSmartWritesOverTcpAndReadsBackOverTheSerialDriver()
+        {
+            using (var plc = new MicroSmart())
+            using (var tcp = new MSCPTCP(Wait.Tcp(plc.Port), 1))
+            using (var serial = new MSCP(Wait.Tcp(plc.Port), 1))
+            {
+                Assert.True(tcp.WriteReg("D10", 1234, 0xABCD));
+                Assert.True(tcp.SetBit("M12"));
+
+                var d = serial.ReadNReg("D10", 2);
+                Assert.Equal(1234, d["D10"].Value);
+                Assert.Equal(0xABCD, d["D11"].Value);
+                Assert.Equal(1, (int?)serial.ReadReg("M12"));
+                Assert.Equal(0, (int?)serial.ReadReg("M11"));
+                Assert.True(serial.ResetBit("M12"));
+                Assert.Equal(0, (int?)tcp.ReadReg("M12"));
+            }
+        }
+    }
+}
