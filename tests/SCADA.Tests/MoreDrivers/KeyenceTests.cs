@@ -19,7 +19,7 @@ namespace SCADA.Tests.MoreDrivers
                 Assert.Equal(567, dm["DM101"].Value);
 
                 Assert.True(kv.SetBit("MR105"));
-                var mr = kv.ReadNReg("MR100~105");
+                var mr = kv.ReadNReg("MR100", 6);
                 Assert.Equal(6, mr.Count);
                 Assert.Equal(1, mr["MR105"].Value);
                 Assert.Equal(0, mr["MR104"].Value);

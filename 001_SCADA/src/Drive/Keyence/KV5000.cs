@@ -291,7 +291,7 @@ namespace SCADA.Drive.Keyence
                 if (regArea.AddressType == AddressType.MixHex)
                 {
                     int startAddr = TagExtersion.RangeParse(regName, AddressType.DEC).Min;
-                    string endAddrStr = GetMixHexAddressStr(GetMixHexAddress(startAddr) + length);
+                    string endAddrStr = GetMixHexAddressStr(GetMixHexAddress(startAddr) + length - 1);
                     regNameRange = $"{regArea.AreaName}{startAddr.ToString("D3")}~{endAddrStr}";
                     RegLenRegRangeName.TryAdd(key, regNameRange);
                     return this.ReadNReg(regNameRange);
