@@ -302,8 +302,8 @@ namespace SCADA.Comm
                                         IPAddress = RemotePoint.Address.ToString();
                                         Port = RemotePoint.Port;
                                     }
-                                    ConnectState = ConnectStates.Connected;
                                     Socket = socket;
+                                    ConnectState = ConnectStates.Connected;
 
                                     IsTryConnecting = false;
                                 }

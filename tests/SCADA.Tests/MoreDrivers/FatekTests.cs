@@ -4,14 +4,13 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
-    [Collection("MoreDrivers")]
     public class FatekTests
     {
         [Fact]
         public void FBsWritesAndReadsBackRegistersAndBits()
         {
             using (var plc = new FatekFbs())
-            using (var fbs = new Fatek(Wait.Tcp(plc.Port), 1))
+            using (var fbs = new Fatek(TestNet.Comm(plc.Port), 1))
             {
                 Assert.True(fbs.WriteReg("R100", 0xBEEF, 7));
                 var r = fbs.ReadNReg("R100", 2);

@@ -4,15 +4,14 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
-    [Collection("MoreDrivers")]
     public class IdecTests
     {
         [Fact]
         public void MicroSmartWritesOverTcpAndReadsBackOverTheSerialDriver()
         {
             using (var plc = new MicroSmart())
-            using (var tcp = new MSCPTCP(Wait.Tcp(plc.Port), 1))
-            using (var serial = new MSCP(Wait.Tcp(plc.Port), 1))
+            using (var tcp = new MSCPTCP(TestNet.Comm(plc.Port), 1))
+            using (var serial = new MSCP(TestNet.Comm(plc.Port), 1))
             {
                 Assert.True(tcp.WriteReg("D10", 1234, 0xABCD));
                 Assert.True(tcp.SetBit("M12"));

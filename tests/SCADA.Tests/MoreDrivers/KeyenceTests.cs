@@ -4,14 +4,13 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
-    [Collection("MoreDrivers")]
     public class KeyenceTests
     {
         [Fact]
         public void HostLinkWritesAndReadsBackWordsBitsAndCounters()
         {
             using (var plc = new KVHostLink())
-            using (var kv = new KV5000(Wait.Tcp(plc.Port), 0))
+            using (var kv = new KV5000(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(kv.WriteReg("DM100", 1234, 567));
                 var dm = kv.ReadNReg("DM100", 2);

@@ -4,14 +4,13 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
-    [Collection("MoreDrivers")]
     public class KoyoTests
     {
         [Fact]
         public void CCMReadsWordsInputsOutputsAndCounters()
         {
             using (var plc = new DirectNet())
-            using (var koyo = new CCMPLC(Wait.Tcp(plc.Port), 1))
+            using (var koyo = new CCMPLC(TestNet.Comm(plc.Port), 1))
             {
                 // R10 (octal) is V-memory word 8 from 0x0401 on; I/Q/C are bytes of 8 points.
                 plc.Area('1')[(0x400 + 8) * 2] = 0x03;

@@ -5,13 +5,13 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
-    [Collection("MoreDrivers")]
     public class MpeTests
     {
         static UdpComm Udp(int port)
         {
             var comm = new UdpComm("127.0.0.1", port) { RespondTimeOut = 3000 };
-            return Wait.Until(comm, () => comm.ConnectState == ConnectStates.Connected);
+            TestNet.WaitConnected(comm);
+            return comm;
         }
 
         [Fact]

@@ -4,14 +4,13 @@ using Xunit;
 
 namespace SCADA.Tests.MoreDrivers
 {
-    [Collection("MoreDrivers")]
     public class YaskawaTests
     {
         [Fact]
         public void ExtendedMemobusWritesAndReadsBackRegistersAndBits()
         {
             using (var plc = new ExtendedMemobus())
-            using (var mp = new MemobusExtension(Wait.Tcp(plc.Port), 1))
+            using (var mp = new MemobusExtension(TestNet.Comm(plc.Port), 1))
             {
                 Assert.True(mp.WriteReg("MW00010", 4660, 22136));
                 var mw = mp.ReadNReg("MW00010", 2);
