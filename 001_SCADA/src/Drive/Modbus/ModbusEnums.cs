@@ -13,7 +13,14 @@ namespace SCADA.Drive.Modbus
         WriteSingleRegister = 0x06,
         WriteMultipleCoil = 0x0F,
         WriteMultipleRegister = 0x10,
-        Ws2812Control = 0x41
+        Ws2812Control = 0x41,
+        /// <summary>
+        /// 汇川 AC800 自定义功能码(Modbus 用户自定义区 100~110):读写 SM/SD
+        /// </summary>
+        InovanceSMReadMul = 0x64,
+        InovanceSMWriteMul = 0x65,
+        InovanceSDReadMul = 0x66,
+        InovanceSDWriteMul = 0x67
     }
 
     /// <summary>

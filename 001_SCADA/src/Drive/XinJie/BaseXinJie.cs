@@ -1,4 +1,3 @@
-using SCADA.Annotation;
 using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive.Modbus;
