@@ -151,9 +151,9 @@ namespace SCADA.Drive.Modbus
                 }
                 else
                 {
-                    var ex = MessageStr.Substring(4, 1).HexToInt();
-                    if (ex == 1) ErrorMsg = GetType().Name+" 非法数据地址";
-                    if (ex == 2) ErrorMsg = GetType().Name+" 非法功能码";
+                    var ex = MessageStr.Substring(5, 2).HexToInt();
+                    if (ex == 1) ErrorMsg = GetType().Name+" 非法功能码";
+                    if (ex == 2) ErrorMsg = GetType().Name+" 非法数据地址";
                     if (ex == 3) ErrorMsg = GetType().Name+" 非法数据";
                     if (ex == 4)
                     {
