@@ -23,6 +23,16 @@ namespace SCADA.Drive.Inovance
 
 
         /// <summary>
+        /// PLC 区域名对应地址表的键(按 H2U/H3U/H5U Modbus 地址表:X F800,Y FC00,M 0,S E000,T F000,C F400,D 0,R 3000,SD 2400,B 3000)
+        /// </summary>
+        internal static Dictionary<string, FxAddressType> AreaKeys = new Dictionary<string, FxAddressType>
+        {
+            { "X", FxAddressType.GY }, { "Y", FxAddressType.GM }, { "M", FxAddressType.RD }, { "S", FxAddressType.GX },
+            { "T", FxAddressType.GT }, { "C", FxAddressType.RT }, { "D", FxAddressType.RC }, { "TC", FxAddressType.GC },
+            { "CC", FxAddressType.RTV }, { "R", FxAddressType.R }, { "SD", FxAddressType.SD }, { "B", FxAddressType.B }
+        };
+
+        /// <summary>
         /// 汇川PLC地址偏移量对应表
         /// </summary>
         internal static Dictionary<InovanceType, Dictionary<FxAddressType, Dictionary<RegRange, int>>> InovanceAddressShift = new Dictionary<InovanceType, Dictionary<FxAddressType, Dictionary<RegRange, int>>> {
@@ -86,6 +96,9 @@ namespace SCADA.Drive.Inovance
                 }},
                 { FxAddressType.R,new Dictionary<RegRange,int>{
                      {new RegRange(0,32767),0x3000},
+                }},
+                { FxAddressType.SD,new Dictionary<RegRange,int>{
+                     {new RegRange(0,1023),0x2400},
                 }}
             }},
             { InovanceType.H5U,new Dictionary<FxAddressType,Dictionary<RegRange,int>>{   //H5U参考汇川 5u连接手册.pdf
@@ -117,6 +130,9 @@ namespace SCADA.Drive.Inovance
                      {new RegRange(0,7999),0},
                 }},
                 { FxAddressType.R,new Dictionary<RegRange,int>{
+                     {new RegRange(0,32767),0x3000},
+                }},
+                { FxAddressType.B,new Dictionary<RegRange,int>{
                      {new RegRange(0,32767),0x3000},
                 }}
             }}
@@ -173,6 +189,18 @@ namespace SCADA.Drive.Inovance
                 { FxAddressType.RC,new RegArea{
                      AreaName="HR",AreaDescription="03 Read Holding Register(4x)",
                       AddressWidth = AddressWidth.AddressLayoutInt16,RegDataType = RegDataType.Word,
+                     OnceReadCnt = 120,
+                     TowByteSeq = TowByteSeq.AB,FourByteSeq = FourByteSeq.CDAB,OCTByteSeq = OCTByteSeq.ABCDEFGH,
+                     RegRanges= new List<RegRange>{ new RegRange(0,65535) }
+                }},
+                { FxAddressType.B,new RegArea{
+                    AreaName="C",AreaDescription="01 Read Coils (0x)",
+                    AddressWidth = AddressWidth.AddressLayoutBit,RegDataType = RegDataType.Bit,
+                    OnceReadCnt = 1600, RegRanges= new List<RegRange>{ new RegRange(0,65535) }
+                }},
+                { FxAddressType.SD,new RegArea{
+                     AreaName="HR",AreaDescription="03 Read Holding Register(4x)",
+                     AddressWidth = AddressWidth.AddressLayoutInt16,RegDataType = RegDataType.Word,
                      OnceReadCnt = 120,
                      TowByteSeq = TowByteSeq.AB,FourByteSeq = FourByteSeq.CDAB,OCTByteSeq = OCTByteSeq.ABCDEFGH,
                      RegRanges= new List<RegRange>{ new RegRange(0,65535) }

@@ -16,7 +16,7 @@ namespace SCADA.Drive.Inovance
             {
                 return this.SendByte;
             }
-            FxAddressType fxAddressType = (FxAddressType)Enum.Parse(typeof(FxAddressType), RegArea.AreaName);
+            FxAddressType fxAddressType = HuModbusAddress.AreaKeys[RegArea.AreaName];
             var fxarea = HuModbusAddress.FxModbusAreaMap[fxAddressType];
             ModbusRtuCmd modbus = new ModbusRtuCmd
             {

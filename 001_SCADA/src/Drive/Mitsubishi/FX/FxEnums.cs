@@ -28,7 +28,7 @@ namespace SCADA.Drive.Mitsubishi.FX
 
     /// <summary>
     /// FX 软元件类型，名称由区域名解析(Enum.Parse)，所以各值互不相同。
-    /// GX..RC 为汇川(Inovance)的软元件。
+    /// GX..RC、SD、B 为汇川(Inovance)的软元件。
     /// </summary>
     public enum FxAddressType
     {
@@ -53,6 +53,8 @@ namespace SCADA.Drive.Mitsubishi.FX
         RD,
         RT,
         RTV,
-        RC
+        RC,
+        SD,
+        B
     }
 }
