@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace SCADA.Drive.WEINVIEW
 {
-    [SCADA.Attr.Company("台达(Delta)")]
+    [SCADA.Attr.Company("威纶通(Weintek)")]
     [DisplayName("威纶通触摸屏")]
     [Description("此协议 支持 威纶通 触摸屏通信,默认端口8000,地址2")]
     [DefaultCommWay(typeof(TcpComm), Port = 8000)]

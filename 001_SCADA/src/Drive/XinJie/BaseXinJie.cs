@@ -267,8 +267,8 @@ namespace SCADA.Drive.XinJie
                         },
                 },
                                     new RegArea{
-                    AreaName =$"{XinJieAddressType.TD}",
-                    RegSample="TD0",
+                    AreaName =$"{XinJieAddressType.CD}",
+                    RegSample="CD0",
                     AreaDescription="计数值数据 (TD)",
                     AddressWidth =AddressWidth.AddressLayoutInt16,
                     AddressType = AddressType.DEC,

@@ -45,9 +45,9 @@ namespace SCADA.Drive.XinJie
                 //SM: 连续范围 ：0～4095
                 [XinJieAddressType.SM] = new Dictionary<RegRange, int> { { new RegRange(0, 4095), 0x9000 + 0x0000 } },
                 //T:连续范围 ：0～4095
-                [XinJieAddressType.T] = new Dictionary<RegRange, int> { { new RegRange(0, 4095), 0x9000 + 0x0000 } },
+                [XinJieAddressType.T] = new Dictionary<RegRange, int> { { new RegRange(0, 4095), 0xA000 + 0x0000 } }, //0xA000 ~ 0xAFFF
                 //C: 连续范围 ：0～4095
-                [XinJieAddressType.C] = new Dictionary<RegRange, int> { { new RegRange(0, 4095), 0xA000 + 0x0000 } }, //0xA000 ~ 0xAFFF
+                [XinJieAddressType.C] = new Dictionary<RegRange, int> { { new RegRange(0, 4095), 0xB000 + 0x0000 } }, //0xB000 ~ 0xBFFF
 
                 //ET: 连续范围 ：0～39
                 [XinJieAddressType.ET] = new Dictionary<RegRange, int> { { new RegRange(0, 39), 0xC000 + 0x0000 } },

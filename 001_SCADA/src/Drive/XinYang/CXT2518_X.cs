@@ -131,7 +131,7 @@ namespace SCADA.Drive.XinYang
             var crc =ScadaExtersion.CheckCRC(msg);
             msg.AddRange(BitConverter.GetBytes(crc).Take(2));
 
-            var rec = this.Comm.ReadBytes(msg, new ResponseInfo() { Length = (7 * ChannelCount + 5) });
+            var rec = this.Comm.ReadBytes(msg, new ResponseInfo(ResponseType.Length) { Length = (7 * ChannelCount + 5) });
             if (rec != null)
             {
                 var msgs = rec.Skip(3).Take(7 * ChannelCount);

@@ -22,7 +22,7 @@ namespace SCADA.Drive.Yaskawa
                                      RegRanges=new List<RegRange>(){ new RegRange(0,65535)}}},
             {"IW",new RegArea(){AreaName="IR",AreaDescription= "04 Read Discrete Register(3x)",
                                      AddressWidth=AddressWidth.AddressLayoutInt16,
-                                     RegDataType=RegDataType.Word,FourByteSeq = FourByteSeq.ABCD,
+                                     RegDataType=RegDataType.Word,TowByteSeq =TowByteSeq.AB,FourByteSeq = FourByteSeq.ABCD,
                                      OCTByteSeq = OCTByteSeq.ABCDEFGH,
                                      RegRanges=new List<RegRange>(){ new RegRange(0,65535)}}},
             {"IL",new RegArea(){AreaName="IR",AreaDescription= "04 Read Discrete Register(3x)",
