@@ -4,6 +4,7 @@ using Xunit;
 
 namespace SCADA.Tests.ModbusDrivers
 {
+    [Collection("ModbusDrivers")]
     public class ModbusAsciiTests
     {
         [Fact]

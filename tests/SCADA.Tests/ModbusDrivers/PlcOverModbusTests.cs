@@ -13,6 +13,7 @@ namespace SCADA.Tests.ModbusDrivers
     /// PLC drivers that map their own area names onto Modbus addresses: the project's Modbus slave
     /// (RTU/TCP) or the Modbus ASCII stand-in is the PLC, and each value lands at the table's address.
     /// </summary>
+    [Collection("ModbusDrivers")]
     public class PlcOverModbusTests
     {
         // XinJie XD: M 0, Y 0x6000, T 0xA000, D 0, TD 0x8000, CD 0x9000.
