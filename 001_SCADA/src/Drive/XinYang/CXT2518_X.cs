@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using SCADA.Annotation;
 using SCADA.Attr;
 using SCADA.Comm;
 
@@ -132,7 +131,7 @@ namespace SCADA.Drive.XinYang
             var crc =ScadaExtersion.CheckCRC(msg);
             msg.AddRange(BitConverter.GetBytes(crc).Take(2));
 
-            var rec = this.Comm.ReadBytes(msg, new ResponseInfo() { Length = (7 * ChannelCount + 5) });
+            var rec = this.Comm.ReadBytes(msg, new ResponseInfo(ResponseType.Length) { Length = (7 * ChannelCount + 5) });
             if (rec != null)
             {
                 var msgs = rec.Skip(3).Take(7 * ChannelCount);
