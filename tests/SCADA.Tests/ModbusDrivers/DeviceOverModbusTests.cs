@@ -7,7 +7,6 @@ using Xunit;
 
 namespace SCADA.Tests.ModbusDrivers
 {
-    [Collection("ModbusDrivers")]
     public class DeviceOverModbusTests
     {
         [Fact]
@@ -66,7 +65,7 @@ namespace SCADA.Tests.ModbusDrivers
                 for (int i = 0; i < 14; i++)
                     peer.Slave.ListenReg["HR" + (i + 1)].Value = bytes[i * 2] << 8 | bytes[i * 2 + 1];
                 meter.BeginListen("Resistance1", 100);
-                Peer.Until(() => meter.ListenReg["Result4"].Value == 1);
+                TestNet.WaitUntil(() => meter.ListenReg["Result4"].Value == 1);
                 Assert.Equal(1.5, meter.ListenReg["Resistance1"].Double, 3);
                 Assert.Equal(3000, meter.ListenReg["Resistance2"].Double, 3);
                 Assert.Equal(0, meter.ListenReg["Result3"].Value);

@@ -6,7 +6,6 @@ using Xunit;
 
 namespace SCADA.Tests.ModbusDrivers
 {
-    [Collection("ModbusDrivers")]
     public class InovanceTests
     {
         // Modbus addresses of the H2U/H3U/H5U tables: X F800, Y FC00, M 0, T F000, C F400, D 0.

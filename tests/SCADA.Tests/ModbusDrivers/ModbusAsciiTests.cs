@@ -4,14 +4,13 @@ using Xunit;
 
 namespace SCADA.Tests.ModbusDrivers
 {
-    [Collection("ModbusDrivers")]
     public class ModbusAsciiTests
     {
         [Fact]
         public void AsciiMasterWritesAndReadsRegistersAndCoils()
         {
             using (var device = new ModbusAsciiStandIn(2))
-            using (var master = new ModbusASCII(Peer.Link(device.Port), 2))
+            using (var master = new ModbusASCII(TestNet.Comm(device.Port), 2))
             {
                 Assert.True(master.WriteReg("HR5", 1234, 4321));
                 Assert.Equal(4321, (int?)master.ReadReg("HR6"));
@@ -27,7 +26,7 @@ namespace SCADA.Tests.ModbusDrivers
         public void AsciiExceptionReplyGivesItsCodeText()
         {
             using (var device = new ModbusAsciiStandIn())
-            using (var master = new ModbusASCII(Peer.Link(device.Port), 1))
+            using (var master = new ModbusASCII(TestNet.Comm(device.Port), 1))
             {
                 var r = master.WriteReg("HR65000", 1);
                 Assert.False(r.ReturnValue);

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using SCADA.Comm;
 using SCADA.Drive.Modbus;
 
@@ -26,19 +24,11 @@ namespace SCADA.Tests.ModbusDrivers
         }
 
         /// <summary>A client comm to this peer, connected (the slave side too).</summary>
-        public TcpComm Connect() => Link(Port, () => slaveComm.ConnectState == ConnectStates.Connected);
-
-        public static TcpComm Link(int port, Func<bool> ready = null)
+        public TcpComm Connect()
         {
-            var comm = new TcpComm("127.0.0.1", port);
-            Until(() => comm.ConnectState == ConnectStates.Connected && (ready?.Invoke() ?? true));
+            var comm = TestNet.Comm(Port);
+            TestNet.WaitConnected(slaveComm);
             return comm;
-        }
-
-        public static void Until(Func<bool> done)
-        {
-            var sw = Stopwatch.StartNew();
-            while (!done() && sw.ElapsedMilliseconds < 5000) Thread.Sleep(10);
         }
 
         public void Dispose()

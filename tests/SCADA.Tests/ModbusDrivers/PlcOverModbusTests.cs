@@ -13,7 +13,6 @@ namespace SCADA.Tests.ModbusDrivers
     /// PLC drivers that map their own area names onto Modbus addresses: the project's Modbus slave
     /// (RTU/TCP) or the Modbus ASCII stand-in is the PLC, and each value lands at the table's address.
     /// </summary>
-    [Collection("ModbusDrivers")]
     public class PlcOverModbusTests
     {
         // XinJie XD: M 0, Y 0x6000, T 0xA000, D 0, TD 0x8000, CD 0x9000.
@@ -64,7 +63,7 @@ namespace SCADA.Tests.ModbusDrivers
         public void AsciiPlcsReadAndWriteThroughAsciiStandIn()
         {
             using (var device = new ModbusAsciiStandIn())
-            using (var dvp = new DVP(Peer.Link(device.Port), 1))
+            using (var dvp = new DVP(TestNet.Comm(device.Port), 1))
             {
                 Assert.True(dvp.WriteReg("D5", 321));
                 Assert.Equal(321, device.Holding[4101]);
@@ -75,7 +74,7 @@ namespace SCADA.Tests.ModbusDrivers
                 Assert.Equal(321, (int?)dvp.ReadReg("D5"));
             }
             using (var device = new ModbusAsciiStandIn())
-            using (var xj = new XinJieASCII(Peer.Link(device.Port), 1))
+            using (var xj = new XinJieASCII(TestNet.Comm(device.Port), 1))
             {
                 Assert.True(xj.WriteReg("D7", 77));
                 Assert.Equal(77, device.Holding[7]);
@@ -100,7 +99,7 @@ namespace SCADA.Tests.ModbusDrivers
                 Assert.Equal(99, (int?)rtu.ReadReg("IW00005"));
             }
             using (var device = new ModbusAsciiStandIn())
-            using (var ascii = new MemBusASCII(Peer.Link(device.Port), 1))
+            using (var ascii = new MemBusASCII(TestNet.Comm(device.Port), 1))
             {
                 Assert.True(ascii.WriteReg("MW00003", 654));
                 Assert.Equal(654, device.Holding[3]);
