@@ -70,10 +70,10 @@ namespace SCADA.Drive.Siemens
     public enum NCKModule : byte
     {
         M = 0x1A,
-        SSP = 0x33,
-        SMA = 0x3F,
-        DIAGN = 0x49,
-        SEGA = 0x74,
-        SPARPP = 0x7F
+        DIAGN = 0x3B,
+        SEGA = 0x70,
+        SSP = 0x72,
+        SMA = 0x74,
+        SPARPP = 0x7A
     }
 }
