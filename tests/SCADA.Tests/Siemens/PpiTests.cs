@@ -10,7 +10,7 @@ namespace SCADA.Tests.Siemens
         /// <summary>A loopback link to a stand-in, once it is up.</summary>
         internal static TcpComm Link(int port)
         {
-            var comm = new TcpComm("127.0.0.1", port);
+            ScratchTrace.On(); var comm = new TcpComm("127.0.0.1", port) { RespondTimeOut = 3000 };
             Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected));
             return comm;
         }

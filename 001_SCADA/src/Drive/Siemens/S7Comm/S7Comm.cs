@@ -319,7 +319,8 @@ namespace SCADA.Drive.Siemens.S7Comm
             List<byte> parameterByte = Parameter.Encoding();
             Header.ParameterLength = parameterByte.Count;
             List<byte> dataByte = new List<byte>();
-            DataItems.ForEach(t => dataByte.AddRange(t.Encoding()));
+            //奇数长度的数据项后面(最后一项除外)补一个填充字节
+            DataItems.ForEach(t => { if (dataByte.Count % 2 == 1) dataByte.Add(0); dataByte.AddRange(t.Encoding()); });
             Header.DataLength = dataByte.Count;
             pduBytes.AddRange(Header.Encoding());
             pduBytes.AddRange(parameterByte);

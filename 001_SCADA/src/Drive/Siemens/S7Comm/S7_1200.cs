@@ -82,7 +82,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                     var cmd = GetBufferCmd(key);
                     if (cmd == null)
                     {
-                        var area = GetRegArea(Regex.Match(regNameRange, @"STRING|DB[XBWD]").Value);
+                        var area = GetRegArea(Regex.Match(regNameRange, @"STRING|DTL|DB[XBWD]").Value);
                         var addrRegName = Regex.Replace(regNameRange, @"DB\d{1,}\.", "");
                         var dbNo = int.Parse(Regex.Match(regNameRange, @"(?<=DB)\d{1,}").Value);
                         RegRange regRange;
@@ -116,6 +116,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                             {
                                 var offInt = int.Parse(Regex.Match(regNameRange, @"(?<=DTL)\d{1,}").Value);
                                 int compLength = 12;
+                                length = compLength;
                                 regRange = new RegRange(offInt, offInt + compLength);
                             }
                             else
@@ -182,10 +183,10 @@ namespace SCADA.Drive.Siemens.S7Comm
                             }
                             else if (cmd.RegArea.AreaName == "DTL")
                             {
-                                byte[] strData = data.Skip(2).Take(data[1]).ToArray();
+                                //DTL: 年(2) 月 日 星期 时 分 秒 纳秒(4)
                                 var rName = $"DB{dbNo}.{cmd.RegArea.AreaName}{cmd.Address}";
                                 var RegInfo = new RegInfo(this, rName, cmd.RegArea, cmd.RegRange.Min) { Value = 0, Short = 0, Int32 = 0, Int64 = 0 };
-                                var value = RegInfo.GetEncoding().GetString(strData);
+                                var value = new DateTime((data[0] << 8) + data[1], data[2], data[3], data[5], data[6], data[7]).AddTicks(((data[8] << 24) + (data[9] << 16) + (data[10] << 8) + data[11]) / 100).ToString("yyyy-MM-dd HH:mm:ss.fff");
                                 RegInfo.ASCII = value;
                                 RegInfo.StringValue = value;
                                 RegInfo.Comment.StringLength = cmd.DataLength;
