@@ -2,12 +2,9 @@ using SCADA;
 using SCADA.Attr;
 using SCADA.Drive.Siemens.S7Comm;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Net.Sockets;
+using System.Linq;
 using System.Text;
-using System.Timers;
-using static SCADA.Drive.Siemens.S7Comm.S7_300;
 using SCADA.Comm;
 
 namespace SCADA.Drive.Siemens
@@ -100,7 +97,7 @@ namespace SCADA.Drive.Siemens
         }
         public override Dictionary<string, RegInfo> ReadNReg(string regName, int length = 1)
         {
-            if (ConnectState)
+            if (ConnectState == ConnectStates.Connected)
             {
                 return base.ReadNReg(regName, length);
             }
@@ -112,25 +109,36 @@ namespace SCADA.Drive.Siemens
         }
         public override Dictionary<string, RegInfo> ReadNReg(string regNameRange)
         {
-            if (SetupComm())
+            if (SetupComm() && TagDic.TryGetValue(regNameRange, out NCKItem item))
             {
                 List<byte> Response = Comm.ReadBytes(new CNC840DslCmd
                 {
-                    Area=NckArea.N,
-                    Unit=1,
-                    NCKColumnNumber=18040,
-                    NCKLineNumber=1,
-                    NCKModule=NCKModule.M,
-                    NCKLineCount=1
+                    Area=item.Area,
+                    Unit=item.Unit,
+                    NCKColumnNumber=item.NCKColumnNumber,
+                    NCKLineNumber=item.NCKLineNumber,
+                    NCKModule=item.NCKModule,
+                    NCKLineCount=item.NCKLineCount
 
                 }.Encoding(), new ResponseInfo(ResponseType.LengthAndUnknownLength)
                 {
                     Length = 4,
                     ComputeLengthFromData = (data) => (data[2] << 8) + data[3] - 4
                 });
-                if (Response?.Count > 0)
+                //第21字节是返回码(0xFF成功),23-24是数据字节数,数据从第25字节开始(NCK数据为小端)
+                if (Response?.Count > 25 && Response[21] == 0xFF)
                 {
-                    return new Dictionary<string, RegInfo>();
+                    byte[] data = Response.Skip(25).Take((Response[23] << 8) + Response[24]).ToArray();
+                    var reg = new RegInfo { RegName = regNameRange, Protocol = this };
+                    if (item.RegViewType == RegViewType.Double)
+                    {
+                        reg.Double = BitConverter.ToDouble(data, 0);
+                    }
+                    else
+                    {
+                        reg.StringValue = Encoding.ASCII.GetString(data).TrimEnd('\0');
+                    }
+                    return new Dictionary<string, RegInfo> { { regNameRange, reg } };
                 }
             }
             return new Dictionary<string, RegInfo>();
