@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using SCADA.Drive.Siemens;
+using SCADA.Drive.Siemens.CNC840DA.Da;
 using StandIns;
 using Xunit;
 
@@ -21,6 +22,13 @@ namespace SCADA.Tests.Siemens
                 Assert.Equal(12.5, cnc.ReadNReg("机械坐标轴1")["机械坐标轴1"].Double);
                 Assert.Empty(cnc.ReadNReg("剩余坐标轴2"));
             }
+        }
+
+        [Fact]
+        public void Cnc840DaLicenceCheckRefusesWithoutProductIdAndKey()
+        {
+            // No Windows ProductId in the registry here (and no CNCnetPDM.ini key): refused.
+            Assert.False(new License().Check());
         }
     }
 }

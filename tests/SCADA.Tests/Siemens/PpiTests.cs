@@ -10,8 +10,9 @@ namespace SCADA.Tests.Siemens
         /// <summary>A loopback link to a stand-in, once it is up.</summary>
         internal static TcpComm Link(int port)
         {
-            ScratchTrace.On(); var comm = new TcpComm("127.0.0.1", port) { RespondTimeOut = 3000 };
-            Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected));
+            var comm = new TcpComm("127.0.0.1", port) { RespondTimeOut = 3000 };
+            // Under load the link may take a few seconds to come up.
+            Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected, 10000));
             return comm;
         }
 

@@ -10,7 +10,7 @@ using System;
 using System.Collections;
 
 using SCADA.Drive.Siemens.CNC840DA.OpcRcw;
-using SCADA.Drive.Siemens.CNC840DA.OpcRcw.Comn;
+using OPC.Data.Interface;
 using SCADA.Drive.Siemens.CNC840DA.OpcRcw.Ae;
 
 namespace SCADA.Drive.Siemens.CNC840DA.Ae

@@ -2,7 +2,6 @@
  * Exposes the raw Win32 predefined handle values of two registry roots for the registry lookups.
  */
 using System;
-using Microsoft.Win32;
 
 namespace SCADA.Drive.Siemens.CNC840DA.Da
 {
