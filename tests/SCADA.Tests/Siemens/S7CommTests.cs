@@ -63,9 +63,10 @@ namespace SCADA.Tests.Siemens
             using (var dev = new S7CommDevice())
             using (var plc = new S7_1200(PpiTests.Link(dev.Port), 1))
             {
-                Assert.True(plc.WriteMulReg(new Dictionary<string, object[]> { { "DB2.DBB1", new object[] { (byte)7 } }, { "DB2.DBW4", new object[] { (short)1000 } } }));
+                Assert.True(plc.WriteMulReg(new Dictionary<string, object[]> { { "DB2.DBB1", new object[] { (byte)7 } }, { "DB2.DBW4", new object[] { (short)1000 } }, { "DB2.STRING10[20]", new object[] { "ab" } } }));
                 Assert.Equal(7, (int?)plc.ReadReg("DB2.DBB1"));
                 Assert.Equal(1000, (int?)plc.ReadReg("DB2.DBW4"));
+                Assert.Equal("ab", plc.ReadNReg("DB2.STRING10[20]")["DB2.STRING10[20]"].StringValue);
             }
         }
     }

@@ -646,6 +646,8 @@ namespace SCADA.Drive.Siemens.S7Comm
                                 int writeMaxLength = int.Parse(addrAndLength[1]);
                                 var writeString = item.Value.Take(writeMaxLength).TakeWhile(t => t != 0).ToList();
                                 writeString.Insert(0, writeString.Count);
+                                item.Value.Clear();
+                                item.Value.AddRange(writeString);
                             }
                             else
                             {
