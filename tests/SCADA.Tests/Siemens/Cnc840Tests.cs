@@ -7,6 +7,7 @@ using Xunit;
 
 namespace SCADA.Tests.Siemens
 {
+    [Collection("Siemens")]
     public class Cnc840Tests
     {
         [Fact]

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace SCADA.Tests.Siemens
 {
+    [Collection("Siemens")]
     public class PpiTests
     {
         /// <summary>A loopback link to a stand-in, once it is up.</summary>

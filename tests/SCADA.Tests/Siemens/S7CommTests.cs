@@ -5,6 +5,7 @@ using Xunit;
 
 namespace SCADA.Tests.Siemens
 {
+    [Collection("Siemens")]
     public class S7CommTests
     {
         [Fact]
