@@ -7,14 +7,13 @@ using Xunit;
 
 namespace SCADA.Tests.Siemens
 {
-    [Collection("Siemens")]
     public class Cnc840Tests
     {
         [Fact]
         public void Cnc840DslReadsNckVariablesOverSyntax0x82()
         {
             using (var dev = new S7CommDevice())
-            using (var cnc = new CNC840Dsl(PpiTests.Link(dev.Port), 1))
+            using (var cnc = new CNC840Dsl(TestNet.Comm(dev.Port), 1))
             {
                 // The NCK's own data: machine data 18040 (version) and the SMA position of axis 1.
                 dev.Memory.Nck["0.1.18040.1.1A"] = Encoding.ASCII.GetBytes("840D sl V4.7\0\0");

@@ -5,23 +5,13 @@ using Xunit;
 
 namespace SCADA.Tests.Siemens
 {
-    [Collection("Siemens")]
     public class PpiTests
     {
-        /// <summary>A loopback link to a stand-in, once it is up.</summary>
-        internal static TcpComm Link(int port)
-        {
-            var comm = new TcpComm("127.0.0.1", port) { RespondTimeOut = 3000 };
-            // Under load the link may take a few seconds to come up.
-            Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected, 10000));
-            return comm;
-        }
-
         [Fact]
         public void S7_200OverPpiWritesAndReadsEachArea()
         {
             using (var dev = new PpiDevice())
-            using (var plc = new S7_200(Link(dev.Port), 2))
+            using (var plc = new S7_200(TestNet.Comm(dev.Port), 2))
             {
                 Assert.True(plc.WriteReg("VW10", 1234));
                 Assert.Equal(1234, (int?)plc.ReadReg("VW10"));

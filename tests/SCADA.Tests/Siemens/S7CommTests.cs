@@ -5,14 +5,13 @@ using Xunit;
 
 namespace SCADA.Tests.Siemens
 {
-    [Collection("Siemens")]
     public class S7CommTests
     {
         [Fact]
         public void S7_200SmartWritesAndReadsVMIQ()
         {
             using (var dev = new S7CommDevice())
-            using (var plc = new S7_200Smart(PpiTests.Link(dev.Port), 1))
+            using (var plc = new S7_200Smart(TestNet.Comm(dev.Port), 1))
             {
                 Assert.True(plc.WriteReg("VW10", 4321));
                 Assert.Equal(4321, (int?)plc.ReadReg("VW10"));
@@ -29,7 +28,7 @@ namespace SCADA.Tests.Siemens
         public void S7_300WritesAndReadsDbAndM()
         {
             using (var dev = new S7CommDevice())
-            using (var plc = new S7_300(PpiTests.Link(dev.Port), 2))
+            using (var plc = new S7_300(TestNet.Comm(dev.Port), 2))
             {
                 Assert.True(plc.WriteReg("DB5.DBW2", 300));
                 Assert.Equal(300, (int?)plc.ReadReg("DB5.DBW2"));
@@ -42,7 +41,7 @@ namespace SCADA.Tests.Siemens
         public void S7_1200ReadsAndWritesDbTypesAfterPduNegotiation()
         {
             using (var dev = new S7CommDevice())
-            using (var plc = new S7_1200(PpiTests.Link(dev.Port), 1))
+            using (var plc = new S7_1200(TestNet.Comm(dev.Port), 1))
             {
                 Assert.True(plc.SetBit("DB1.DBX0.1"));
                 Assert.Equal(1, (int?)plc.ReadReg("DB1.DBX0.1"));
@@ -62,7 +61,7 @@ namespace SCADA.Tests.Siemens
         public void S7_1200WriteMulRegSendsSeveralItemsInOneRequest()
         {
             using (var dev = new S7CommDevice())
-            using (var plc = new S7_1200(PpiTests.Link(dev.Port), 1))
+            using (var plc = new S7_1200(TestNet.Comm(dev.Port), 1))
             {
                 Assert.True(plc.WriteMulReg(new Dictionary<string, object[]> { { "DB2.DBB1", new object[] { (byte)7 } }, { "DB2.DBW4", new object[] { (short)1000 } }, { "DB2.STRING10[20]", new object[] { "ab" } } }));
                 Assert.Equal(7, (int?)plc.ReadReg("DB2.DBB1"));
