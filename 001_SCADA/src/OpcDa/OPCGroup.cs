@@ -227,8 +227,10 @@ namespace SCADA.OpcDa
 
         public OPCItemResult[] AddItems(IList<OPCItem> items, bool canRetry = true)
         {
-            IntPtr pItemDef = IntPtr.Size == 8 ? ConvertOpcItemsToIntPtr(items) : ArrayToIntptr(items.ToArray());
+            List<IntPtr> itemStrings = null;
+            IntPtr pItemDef = IntPtr.Size == 8 ? ConvertOpcItemsToIntPtr(items, out itemStrings) : ArrayToIntptr(items.ToArray());
             int count = _itemMgt.AddItems(items.Count, pItemDef, out IntPtr pResults, out IntPtr pErrors);
+            itemStrings?.ForEach(Marshal.FreeCoTaskMem);
             if (HRESULTS.Failed(count))
             {
                 Marshal.ThrowExceptionForHR(count);
@@ -277,15 +279,15 @@ namespace SCADA.OpcDa
             return ptr;
         }
 
-        private IntPtr ConvertOpcItemsToIntPtr(IList<OPCItem> items)
+        private IntPtr ConvertOpcItemsToIntPtr(IList<OPCItem> items, out List<IntPtr> autoIntPtr)
         {
             var sizeOfString = Marshal.SizeOf(typeof(IntPtr));
             var itemCount = items.Count;
             int dataIndex = 0;
             IntPtr dataPtr = IntPtr.Zero;
             dataPtr = Marshal.AllocCoTaskMem(((sizeOfString + sizeOfString) + 4 + 4 + 4 + (sizeOfString == 8 ? 4 : 0) + sizeOfString + 4 + (sizeOfString == 8 ? 4 : 0)) * itemCount);
-            //申请自动释放的内存
-            List<IntPtr> autoIntPtr = new List<IntPtr>(itemCount * 2);
+            //申请的字符串内存，由调用者在 AddItems 之后释放
+            autoIntPtr = new List<IntPtr>(itemCount * 2);
             foreach (var item in items)
             {
                 var ptr0 = Marshal.StringToCoTaskMemUni(item.szAccessPath);
@@ -319,13 +321,6 @@ namespace SCADA.OpcDa
                     dataIndex += 4;
                 }
             }
-            //释放
-            if (autoIntPtr != null)
-            {
-                foreach (var c in autoIntPtr)
-                    Marshal.FreeCoTaskMem(c);
-            }
-            autoIntPtr = null;
             return dataPtr;
         }
 

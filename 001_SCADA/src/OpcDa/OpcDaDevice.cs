@@ -5,7 +5,6 @@ using OPC.Data.Struct;
 using SCADA;
 using SCADA.Comm;
 using SCADA.Drive;
-using SCADA.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -225,6 +224,7 @@ namespace SCADA.OpcDa
         public override void BeginListen(List<string> regNames, int pollRate = 500)
         {
             base.BeginListen(regNames, pollRate);
+            AddOpcGroup(regNames, pollRate);
         }
 
 

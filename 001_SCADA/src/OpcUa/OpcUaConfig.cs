@@ -63,7 +63,7 @@ namespace SCADA.OpcUa
         /// <summary>
         /// 路径
         /// </summary>
-        public string LogPath { get; set; } = "D:\\";
+        public string LogPath { get; set; } = System.IO.Path.GetTempPath();
 
         public override string ToString()
         {

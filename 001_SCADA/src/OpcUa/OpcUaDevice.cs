@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Opc.Ua;
 using Opc.Ua.Client;
-using Opc.Ua.Configuration;
 using SCADA;
 using SCADA.Comm;
 using SCADA.Drive;
@@ -13,6 +12,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using Session = Opc.Ua.Client.Session;
 
 namespace SCADA.OpcUa
 {
@@ -20,7 +20,7 @@ namespace SCADA.OpcUa
     /// OpcUa
     /// </summary>
     [Attr.Company("OPC")]
-    [Attr.DefaultCommWay(typeof(OpcUaComm), Port = 8193)]
+    [Attr.DefaultCommWay(typeof(OpcUaComm), Port = 4840)]
     [DisplayName("OpcUA设备")]
     [Description("此协议支持OpcUA")]
     public class OpcUaDevice : VirtualDevice
