@@ -56,8 +56,7 @@ namespace SCADA.OpcDa
         #endregion
         protected override bool OnScan()
         {
-            CheckOpcServerLoop(null);
-            return base.OnScan();
+            return CheckOpcServerLoop(null);
         }
         public override void BeginListen(string regNames, int pollTime = 500)
         {
