@@ -1,11 +1,8 @@
 using SCADA.Attr;
-using SCADA.Common;
 using SCADA.Comm;
-using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing.Design;
 using System.Text.RegularExpressions;
 
 namespace SCADA.Drive.Atlas

@@ -98,7 +98,7 @@ namespace SCADA.Drive.DL
                     ComputeLengthFromData = (_data) => _data[13] + 2,
                 });
                 if (t == null) return null;
-                var ret = t.Skip(14).Take(detectionItem.ByteCount).ToList();
+                var ret = t.Skip(18).Take(detectionItem.ByteCount).ToList();
 
                 string decimalStr = "";
                 for (int i = 0; i < ret.Count; i++)
@@ -129,7 +129,7 @@ namespace SCADA.Drive.DL
             buffer.Add(0x11);
             buffer.Add(0x04);
             List<byte> fc = new List<byte>();
-            foreach (var item in functioncode)
+            foreach (var item in Enumerable.Reverse(functioncode))
                 fc.Add((byte)(item + 0x33));
             buffer.AddRange(fc);
 
@@ -141,14 +141,14 @@ namespace SCADA.Drive.DL
 
         public override bool OnBeforeScan(List<string> regNames)
         {
-            base.OnBeforeScan(regNames);
+            base.OnBeforeScan(new List<string>());
             foreach (var reg in regNames)
             {
                 if (this.FuntionCode.ContainsKey(reg))
                 {
-                    var reginfo = new RegInfo(this, reg, new SCADA.RegArea(), index: 0)
+                    var reginfo = new RegInfo(this, reg, new SCADA.RegArea(), address: 0)
                     {
-                        Comment = new SCADA.RegAnnotation() { Annotation = reg, ViewType = SCADA.RegViewType.Double }
+                        Comment = new SCADA.Drive.RegAnnotation() { Annotation = reg, ViewType = SCADA.Drive.RegViewType.Double }
                     };
                     ListenReg.Add(reg, reginfo);
                 }
@@ -161,9 +161,9 @@ namespace SCADA.Drive.DL
             if (this.FuntionCode.ContainsKey(regNameRange))
             {
                 var regs = new Dictionary<string, RegInfo>();
-                var reginfo = new RegInfo(this, regNameRange, new SCADA.RegArea(), index: 0)
+                var reginfo = new RegInfo(this, regNameRange, new SCADA.RegArea(), address: 0)
                 {
-                    Comment = new SCADA.RegAnnotation() { Annotation = regNameRange }
+                    Comment = new SCADA.Drive.RegAnnotation() { Annotation = regNameRange }
                 };
                 regs.Add(regNameRange, reginfo);
                 return regs;

@@ -225,7 +225,7 @@ namespace SCADA.Drive.Remote
             }
         }
 
-        public RpcRemoteDevice(IComm commWay, int deviceAdderss)
+        public RpcRemoteDevice(IComm commWay, int deviceAdderss) : this(commWay, deviceAdderss.ToString())
         {
         }
 
@@ -342,7 +342,7 @@ namespace SCADA.Drive.Remote
 
         public override Dictionary<string, RegInfo> ReadNReg(string regName, int length = 1)
         {
-            var d = this.RpcComm.RpcCall<Dictionary<string, RegInfoDto>>("ReadNReg", new object[] { regName, length }, 3000).ToDictionary(t => t.Key, t => t.Value.ToRegInfo());
+            var d = this.RpcComm.RpcCall<Dictionary<string, RegInfoDto>>("ReadNReg", new object[] { DevcieAddress, regName, length }, 3000).ToDictionary(t => t.Key, t => t.Value.ToRegInfo());
             foreach (var item in d)
             {
                 item.Value.Protocol = this;

@@ -1,10 +1,8 @@
 using SCADA.Comm;
-using SCADA.Sampling.SanWeiJia.Enum;
 using SCADA.Sampling.SanWeiJia.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 
 namespace SCADA.Drive.SanWeiJia
 {
@@ -121,7 +119,7 @@ namespace SCADA.Drive.SanWeiJia
         public override Dictionary<string, RegInfo> ReadNReg(string regNameRange)
         {
             var areaName = TagExtersion.AreaParse(regNameRange);
-            var range = TagExtersion.RangeParse(regNameRange, AddressType.DEC);
+            var range = regNameRange.IndexOfAny("0123456789".ToCharArray()) < 0 ? new RegRange(0, 0) : TagExtersion.RangeParse(regNameRange, AddressType.DEC);
             var result = new Dictionary<string, RegInfo>();
             var cmdModel = new CNCCmd();
             if (areaName == "X" || areaName == "Y" || areaName == "PARAM")//根据地址获取
@@ -210,9 +208,10 @@ namespace SCADA.Drive.SanWeiJia
         {
             lock (this.Comm)
             {
-                ResponseInfo commcmd = new ResponseInfo(ResponseType.EndFlag)
+                ResponseInfo commcmd = new ResponseInfo(ResponseType.FlagAndUnknownFlag)
                 {
-                    EndFlags = new byte[] { 0x25, 0x25 }
+                    EndFlags = new byte[] { 0x25, 0x25 },
+                    ComputeFlagsFromData = _ => new byte[] { 0x25, 0x25 }
                 };
                 var buffer = this.Comm.ReadBytes(cmd.Encoding(), commcmd);
                 if (buffer == null)

@@ -1,8 +1,6 @@
-using SCADA.Annotation;
 using SCADA.Attr;
 using SCADA.Comm;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO.Ports;
@@ -70,11 +68,11 @@ namespace SCADA.Drive.YaoHua
             if (typeFlage.ToUpper() == "WW")
             {
                 //净重
-                reg = ListenReg["GrossWeight"];
+                reg = ListenReg["NetWeight"];
             }
             else
             {
-                reg = ListenReg["NetWeight"];
+                reg = ListenReg["GrossWeight"];
             }
             reg.Float = float.Parse(msg.Substring(2, msg.Length - 4));
             reg.Comment.Unit =unit;

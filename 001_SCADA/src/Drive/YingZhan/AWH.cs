@@ -1,4 +1,3 @@
-using SCADA.Assist;
 using SCADA.Attr;
 using SCADA.Comm;
 using System;
@@ -13,7 +12,7 @@ namespace SCADA.Drive.YingZhan
     /// <summary>
     /// AWH 电子称
     /// </summary>
-    [DisplayName("上海英展(DZJK)")]
+    [DisplayName("上海英展(AWH)")]
     [Description("此协议支持上海英展AWH系列电子称,默认参数1200,N,8,1")]
 
     [DefaultCommWay(typeof(SerialComm), BaudRate = 1200, DataBits = 8, Parity = Parity.None, StopBits = StopBits.One)]
