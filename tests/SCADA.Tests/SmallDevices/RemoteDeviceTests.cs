@@ -19,9 +19,9 @@ namespace SCADA.Tests.SmallDevices
                 Assert.True(TestNet.WaitConnected(comm));
                 remote.BeginListen("DM10,DM11", 100);
                 // 轮询带回节点上的新值,设备状态来自 GetDeviceInfo
-                Assert.True(TestNet.WaitUntil(() => remote.ListenReg["DM10"].Value == 42, 5000));
+                Assert.True(TestNet.WaitUntil(() => remote.ListenReg["DM10"].Value == 42
+                    && remote.ListenReg["DM11"].State == SCADA.Drive.RegState.Bad, 5000));
                 Assert.Equal(ConnectStates.Connected, remote.ConnectState);
-                Assert.Equal(SCADA.Drive.RegState.Bad, remote.ListenReg["DM11"].State);
 
                 Assert.True(remote.WriteReg("DM11", 7));
                 Assert.Equal(7, node["DM11"]);
@@ -32,8 +32,9 @@ namespace SCADA.Tests.SmallDevices
 
                 // 节点上的设备断开: 镜像也断开,寄存器变坏
                 node.DeviceConnected = false;
-                Assert.True(TestNet.WaitUntil(() => remote.ConnectState == ConnectStates.UnConnect));
+                Assert.True(TestNet.WaitUntil(() => remote.ListenReg["DM11"].State == SCADA.Drive.RegState.Bad));
                 Assert.Equal(SCADA.Drive.RegState.Bad, remote.ListenReg["DM10"].State);
+                Assert.Equal(ConnectStates.UnConnect, remote.ConnectState);
             }
         }
 

@@ -58,9 +58,10 @@ namespace SCADA.Tests.SmallDevices
                 Assert.True(dz.WriteReg("Lock3", 1));
                 Assert.Equal((1 << 9) | (1 << 2), board.Locks);
                 dz.BeginListen(new List<string>(), 100);
-                Assert.True(TestNet.WaitUntil(() => dz.ListenReg["Lock3"].Value == 1 && dz.ListenReg["Lock10"].Value == 1, 5000));
+                // 锁 17-24 的状态字节最后解出
+                Assert.True(TestNet.WaitUntil(() => dz.ListenReg["Lock24"].Value == 0 && dz.ListenReg["Lock3"].Value == 1, 5000));
+                Assert.Equal(1, dz.ListenReg["Lock10"].Value);
                 Assert.Equal(0, dz.ListenReg["Lock1"].Value);
-                Assert.Equal(0, dz.ListenReg["Lock24"].Value);
             }
         }
 
@@ -136,9 +137,9 @@ namespace SCADA.Tests.SmallDevices
                 Assert.Equal("kg", xk.ListenReg["NetWeight"].Comment.Unit);
 
                 yingZhan.Broadcast(Encoding.ASCII.GetBytes("ST,GS,+  1.2kg\r\n"));
-                Assert.True(TestNet.WaitUntil(() => awh.ListenReg["Data"].Float == 1.2f));
+                Assert.True(TestNet.WaitUntil(() => awh.ListenReg["Unit"].StringValue == "kg"));
                 Assert.Equal("GS", awh.ListenReg["Model"].StringValue);
-                Assert.Equal("kg", awh.ListenReg["Unit"].StringValue);
+                Assert.Equal(1.2f, awh.ListenReg["Data"].Float);
             }
         }
     }
