@@ -171,7 +171,7 @@ namespace SCADA.Instrument
 
         public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)
         {
-            return null;
+            return false;
         }
 
         #endregion method

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using SCADA;
 using SCADA.Drive;
 using SCADA.Comm;
-using SCADA.EV;
-using SCADA.API;
 using SCADA.Attr;
 using SCADA.Robot;
 namespace SCADA.Robot

@@ -3,13 +3,10 @@ using SCADA;
 using SCADA.Comm;
 using System.ComponentModel;
 using SCADA.Drive;
-using SCADA.EV;
-using SCADA.API;
 using SCADA.Attr;
 using System.Linq;
 using System.Text;
 using System.Collections.Generic;
-using SCADA.Cache;
 
 namespace SCADA.Robot
 {

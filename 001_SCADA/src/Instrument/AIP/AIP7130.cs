@@ -26,7 +26,7 @@ namespace SCADA.Instrument.AIP
         {
             try
             {
-                HipotParameter Para = new HipotParameter(this);
+                HipotParameter Para = new HipotParameter(this) { HipotAC = new HipotAC(this), HipotDC = new HipotDC(this), HipotIR = new HipotIR(this) };
 
                 SCPICmd FuncCmd = new SCPICmd("FUNC");
 
@@ -39,7 +39,7 @@ namespace SCADA.Instrument.AIP
                 #region 交流耐压测试参数
                 SCPICmd VoltageCmd = new SCPICmd("VOLT") { ParentCmd = AcCmd };
                 SCPICmd UpperCommand = new SCPICmd("UPPC") { ParentCmd = AcCmd };
-                SCPICmd TestTimeCommand = new SCPICmd("UPPC") { ParentCmd = AcCmd };
+                SCPICmd TestTimeCommand = new SCPICmd("TTIM") { ParentCmd = AcCmd };
                 SCPICmd LowCommand = new SCPICmd("LOWC") { ParentCmd = AcCmd };
                 SCPICmd RaiseTimeCommand = new SCPICmd("RTIM") { ParentCmd = AcCmd };
                 SCPICmd FallTimeCommand = new SCPICmd("FTIM") { ParentCmd = AcCmd };

@@ -10,7 +10,7 @@ namespace SCADA.Instrument.ChangChuang
     {
         public CC7110(IComm comm, int address) : base(comm, address)
         {
-            comm.EFs = new System.Collections.Generic.List<CommEndFlag> { new CommEndFlag { FixedLength = 19 } };
+            comm.ResponseInfos = new System.Collections.Generic.List<ResponseInfo> { new ResponseInfo(ResponseType.Length) { Length = 19 } };
         }
 
         protected override void Comm_DataReceived(object sender, DataReceivedEventArg e)
@@ -34,14 +34,14 @@ namespace SCADA.Instrument.ChangChuang
                                 break;
                             //P
                             case 0x50:  //DC OK
-                                resultResponse.HipotType = HipotTypes.AC;
+                                resultResponse.HipotType = HipotTypes.DC;
                                 resultResponse.LeakageCurrent = testV;
                                 resultResponse.Resutl = MeasureResult.OK;
                                 ScadaExtersion.PrintDebugLine("直流耐压测试合格");
                                 break;
                             //Q
                             case 0x51: //IR OK
-                                resultResponse.HipotType = HipotTypes.AC;
+                                resultResponse.HipotType = HipotTypes.IR;
                                 resultResponse.InsulationResistance = testV;
                                 resultResponse.Resutl = MeasureResult.OK;
                                 ScadaExtersion.PrintDebugLine("绝缘电阻测试合格");

@@ -11,7 +11,7 @@ namespace SCADA.Instrument.OMKQN
     {
         public YG110A(IComm comm, int address) : base(comm, address)
         {
-            comm.EFs = new System.Collections.Generic.List<CommEndFlag> { new CommEndFlag { FixedLength = 8 } };
+            comm.ResponseInfos = new System.Collections.Generic.List<ResponseInfo> { new ResponseInfo(ResponseType.Length) { Length = 8 } };
         }
 
         protected override void Comm_DataReceived(object sender, DataReceivedEventArg e)
@@ -25,11 +25,11 @@ namespace SCADA.Instrument.OMKQN
                     {
                         var hole = Encoding.ASCII.GetString(e.ReceivedData.Skip(2).ToArray());
                         resultResponse.Resutl = hole == "-OPEN-" ? MeasureResult.NG : MeasureResult.OK;
-                        resultResponse.CoilNumber = int.Parse(hole);
+                        resultResponse.CoilNumber = hole == "-OPEN-" ? 0 : int.Parse(hole);
                     }
                     else
                     {
-                        resultResponse.ErrorMsg = $"结尾代码不正确,正确的结尾是 0x55,0xaa 收到的结尾是 {e.ReceivedData[0xFD]:X2},{e.ReceivedData[0xFE]:X2}";
+                        resultResponse.ErrorMsg = $"开头代码不正确,正确的开头是 0x54 收到的开头是 {e.ReceivedData[0]:X2}";
                     }
 
                 }

@@ -17,7 +17,7 @@ namespace SCADA.Instrument.OMKQN
     {
         public YG211S(IComm comm, int address) : base(comm, address)
         {
-            comm.EFs = new System.Collections.Generic.List<CommEndFlag> { new CommEndFlag { FixedLength = 262 } };
+            comm.ResponseInfos = new System.Collections.Generic.List<ResponseInfo> { new ResponseInfo(ResponseType.Length) { Length = 262 } };
             Comm.ConnectStateChanged += Comm_ConnectStateChanged;
         }
 

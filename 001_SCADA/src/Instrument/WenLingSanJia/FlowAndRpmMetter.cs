@@ -68,7 +68,7 @@ namespace SCADA.Instrument.WenLingSanJia
                         return true;
                     }
                     ScadaExtersion.PrintDebugLine($"{GetType()} 和校验错误");
-                    FailCnt = 0;
+                    FailCnt++;
                 }
                 else
                 {

@@ -99,6 +99,11 @@ namespace SCADA.Instrument.ZheZhou
             }
         }
 
+        public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)
+        {
+            return true;
+        }
+
         private void Comm_ConnectStateChanged(object sender, ConnectStateChangedEventArgs e)
         {
             ConnectState = e.ConnectState;

@@ -6,7 +6,6 @@ using SCADA;
 using SCADA.Comm;
 using SCADA.Drive;
 using SCADA.RFID;
-using SCADA.API;
 using System.Text.RegularExpressions;
 
 namespace SCADA.RFID.PEPPERL_FUCHS
