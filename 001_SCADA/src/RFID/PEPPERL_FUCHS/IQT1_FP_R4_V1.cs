@@ -98,6 +98,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
             {
                 CommandType = CommandType.SW,
                 ContainAddress = ContainAddress,
+                ContainParameter = true,
                 Address = regRange.Min,
                 DataLength = @params.Length,
                 DataDirect = DataDirect.Write,
