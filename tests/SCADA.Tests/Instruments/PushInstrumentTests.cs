@@ -43,6 +43,7 @@ namespace SCADA.Tests.Instruments
                 Assert.Equal(new[] { MeasureResult.OK, MeasureResult.OK, MeasureResult.OK, MeasureResult.NG }, results.Select(r => r.Resutl).ToArray());
                 Assert.Equal(2.5, results[1].LeakageCurrent);
                 Assert.Equal(100, results[2].InsulationResistance);
+                Assert.Equal(0.2, results[3].InsulationResistance);
             }
         }
 

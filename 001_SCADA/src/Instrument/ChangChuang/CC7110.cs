@@ -103,7 +103,7 @@ namespace SCADA.Instrument.ChangChuang
                             //h
                             case 0x68:  //IR
                                 resultResponse.HipotType = HipotTypes.IR;
-                                resultResponse.LeakageCurrent = testV;
+                                resultResponse.InsulationResistance = testV;
                                 resultResponse.Resutl = MeasureResult.NG;
                                 ScadaExtersion.PrintDebugLine("绝缘电阻测试超上限");
                                 break;
