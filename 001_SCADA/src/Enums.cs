@@ -133,7 +133,9 @@ namespace SCADA.Drive
         ULong,
         Float,
         Double,
-        String
+        String,
+        /// <summary>寄存器按二进制位显示</summary>
+        Binary
     }
 
     public enum StringEncoding

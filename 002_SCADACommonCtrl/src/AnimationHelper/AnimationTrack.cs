@@ -141,7 +141,7 @@ namespace SCADA.CommonCtrl.AnimationHelper
             }
         }
 
-        private void _TriggerReg_CustomerEventTrigger(object sender, Drive.CustomerEventTriggerEventArgs e)
+        private void _TriggerReg_CustomerEventTrigger(object sender, Drive.RegCustomerEventTriggerEventArgs e)
         {
             if (EnableTigger)
             {
@@ -149,7 +149,7 @@ namespace SCADA.CommonCtrl.AnimationHelper
             }
         }
 
-        private void _StopReg_CustomerEventTrigger(object sender, Drive.CustomerEventTriggerEventArgs e)
+        private void _StopReg_CustomerEventTrigger(object sender, Drive.RegCustomerEventTriggerEventArgs e)
         {
             if (EnableTigger)
             {

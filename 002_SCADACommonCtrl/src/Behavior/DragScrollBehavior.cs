@@ -43,7 +43,7 @@ namespace SCADA.CommonCtrl.Behavior
                 var itc = (sender as ItemsControl);
                 if (itc != null)
                 {
-                    scrollViewer = itc.GetChildObject<ScrollViewer>();
+                    scrollViewer = itc.GetChildObject<ScrollViewer>(null);
                 }
                 else
                 {

@@ -389,16 +389,14 @@ namespace SCADA.CommonCtrl.SCADAUI
                     _byteSequenceDic = new Dictionary<RegViewType, Dictionary<string, int>>();
                     _byteSequenceDic.Add(RegViewType.Default, new Dictionary<string, int>() { { "Default", 0 } });
                     _byteSequenceDic.Add(RegViewType.Binary, new Dictionary<string, int>() { { "Default", 0 } });
-                    _byteSequenceDic.Add(RegViewType.UInt16, new Dictionary<string, int>() { { "Default", 0 }, { "AB", 1 }, { "BA", 2 } });
-                    _byteSequenceDic.Add(RegViewType.Int16, new Dictionary<string, int>() { { "Default", 0 }, { "AB", 1 }, { "BA", 2 } });
-                    _byteSequenceDic.Add(RegViewType.DInt32, new Dictionary<string, int>() { { "Default", 0 }, { "AB CD", 1 }, { "CD AB", 2 } });
+                    _byteSequenceDic.Add(RegViewType.UShort, new Dictionary<string, int>() { { "Default", 0 }, { "AB", 1 }, { "BA", 2 } });
+                    _byteSequenceDic.Add(RegViewType.Short, new Dictionary<string, int>() { { "Default", 0 }, { "AB", 1 }, { "BA", 2 } });
                     _byteSequenceDic.Add(RegViewType.UInt32, new Dictionary<string, int>() { { "Default", 0 }, { "AB CD", 1 }, { "CD AB", 2 } });
                     _byteSequenceDic.Add(RegViewType.Int32, new Dictionary<string, int>() { { "Default", 0 }, { "AB CD", 1 }, { "CD AB", 2 } });
                     _byteSequenceDic.Add(RegViewType.Float, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 1 } });
-                    _byteSequenceDic.Add(RegViewType.Int64, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 2 } });
+                    _byteSequenceDic.Add(RegViewType.Long, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 2 } });
                     _byteSequenceDic.Add(RegViewType.Double, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 2 } });
                     _byteSequenceDic.Add(RegViewType.String, new Dictionary<string, int>() { { "Default", 0 }, { "BA", 1 },{ "AB", 2}});
-                    _byteSequenceDic.Add(RegViewType.LargeString, new Dictionary<string, int>() { { "Default", 0 }, { "BA", 1 }, { "AB", 2 } });
                 }
                 return _byteSequenceDic;
             } 
@@ -411,7 +409,7 @@ namespace SCADA.CommonCtrl.SCADAUI
             return new RegAnnotationEidtViewModel()
             {
                 Annotation = regAnnotation.Annotation,
-                Expression = regAnnotation.Expression,
+                Expression = regAnnotation.Formula,
                 Offset = regAnnotation.Offset,
                 Scale = regAnnotation.Scale,
                 OutputLog = regAnnotation.OutputLog,
@@ -429,7 +427,7 @@ namespace SCADA.CommonCtrl.SCADAUI
         public void CopyToModel(RegAnnotation regAnnotation)
         {
             regAnnotation.Annotation = Annotation;
-            regAnnotation.Expression = Expression;
+            regAnnotation.Formula = Expression;
             regAnnotation.Offset = Offset;
             regAnnotation.Scale = Scale;
             regAnnotation.OutputLog = OutputLog;

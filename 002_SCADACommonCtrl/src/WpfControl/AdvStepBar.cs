@@ -93,7 +93,7 @@ namespace SCADA.CommonCtrl.WpfControl
 
         protected override DependencyObject GetContainerForItemOverride()
         {
-            return new StepBarItem();
+            return new AdvStepBarItem();
         }
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
@@ -111,7 +111,7 @@ namespace SCADA.CommonCtrl.WpfControl
 
             for (int i = 0; i < this.Items.Count; i++)
             {
-                var stepBarItem = this.ItemContainerGenerator.ContainerFromIndex(i) as StepBarItem;
+                var stepBarItem = this.ItemContainerGenerator.ContainerFromIndex(i) as AdvStepBarItem;
                 if (stepBarItem != null)
                 {
                     stepBarItem.Number = Convert.ToString(i + 1);

@@ -12,7 +12,6 @@ namespace SCADA.CommonCtrl.WpfControl
 {
     using SCADA.CommonLib;
     using SCADA.CommonLib.Helper;
-    using SCADA.CommonLib.Helper.Forms;
     using SCADA.CommonCtrl.WpfHelper;
     using System;
     using System.Threading.Tasks;

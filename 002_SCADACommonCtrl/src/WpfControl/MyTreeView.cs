@@ -17,7 +17,6 @@ using System.Windows.Shapes;
 using System.Windows.Input;
 using SCADA.CommonCtrl.Converter;
 using System.Collections.Generic;
-using SCADA.CommonCtrl.Window;
 
 namespace SCADA.CommonCtrl.WpfControl
 {

@@ -9,7 +9,6 @@ using SCADA.CommonLib;
 using SCADA.CommonLib.Data.DAL;
 using SCADA.CommonLib.Data.DIL;
 using SCADA.CommonLib.Data.QueryEntity;
-using SCADA.CommonLib.Extend;
 using SCADA.CommonLib.Helper;
 using System;
 using System.Collections;
@@ -503,7 +502,7 @@ namespace SCADA.CommonCtrl.WpfControl
                         propCollections.Add(props.ToArray());
                     }
                     SourceTable.Update(filters, propCollections);
-                    WpfHelper.ToastHelper.Success();
+                    WpfHelper.ToastHelper.Success("更新成功");
                 }
             }
             else
@@ -573,7 +572,7 @@ namespace SCADA.CommonCtrl.WpfControl
                         propCollections.Add(props.ToArray());
                     }
                     SourceTable.Update(filters, propCollections);
-                    WpfHelper.ToastHelper.Success();
+                    WpfHelper.ToastHelper.Success("更新成功");
                 }
                 else
                 {
