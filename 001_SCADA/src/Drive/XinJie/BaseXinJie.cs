@@ -1,4 +1,3 @@
-using SCADA.Annotation;
 using SCADA.Attr;
 using SCADA.Comm;
 using SCADA.Drive.Modbus;
@@ -268,8 +267,8 @@ namespace SCADA.Drive.XinJie
                         },
                 },
                                     new RegArea{
-                    AreaName =$"{XinJieAddressType.TD}",
-                    RegSample="TD0",
+                    AreaName =$"{XinJieAddressType.CD}",
+                    RegSample="CD0",
                     AreaDescription="计数值数据 (TD)",
                     AddressWidth =AddressWidth.AddressLayoutInt16,
                     AddressType = AddressType.DEC,

@@ -6,7 +6,6 @@ using SCADA;
 using SCADA.Comm;
 using SCADA.Drive;
 using SCADA.RFID;
-using SCADA.API;
 using System.Text.RegularExpressions;
 
 namespace SCADA.RFID.PEPPERL_FUCHS
@@ -99,6 +98,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
             {
                 CommandType = CommandType.SW,
                 ContainAddress = ContainAddress,
+                ContainParameter = true,
                 Address = regRange.Min,
                 DataLength = @params.Length,
                 DataDirect = DataDirect.Write,
