@@ -22,7 +22,7 @@ namespace SCADA.CNC.Syntec
             ListenReg.Add(MainProgram, new RegInfo { RegName = MainProgram, Comment = new RegAnnotation { ViewType = RegViewType.String, Unit = "", Annotation = "主程序名称" } });
             if (comm is BaseSocketComm sock)
             {
-                var type = System.Reflection.Assembly.LoadFrom($"SyntecLib_{version}" + "\\Syntec.RemoteCNC.dll").GetType("Syntec.Remote.SyntecRemoteCNC");
+                var type = System.Reflection.Assembly.LoadFrom($"SyntecLib_{version}" + "/Syntec.RemoteCNC.dll").GetType("Syntec.Remote.SyntecRemoteCNC");
 
                 cnc = Activator.CreateInstance(type, sock.IPAddress);
             }
