@@ -31,6 +31,7 @@ public class JsonEditor : TextEditor
 
     protected override void OnTextChanged(EventArgs e)
     {
+        base.OnTextChanged(e);
         this.foldingStrategy?.UpdateFoldings(this.foldingManager, this.Document);
     }
 }

@@ -139,7 +139,7 @@ namespace SCADA.CommonCtrl.SCADAUI
                             autoViewPropertys.Add(autoViewProperty_Min);
                         }
                     }
-                    string TabText = LanguageHelper.GetStringByKey("Btn_Edit") + " " + reg.RegName + " " + (reg.Comment.Annotation ?? "(" + reg.Comment.Annotation + ")") + " ";
+                    string TabText = LanguageHelper.GetStringByKey("Btn_Edit") + " " + reg.RegName + " " + (reg.Comment.Annotation == null ? "" : "(" + reg.Comment.Annotation + ")") + " ";
                     if (MaxValue != null)
                     {
                         TabText += $", 最大:{MaxValue}";

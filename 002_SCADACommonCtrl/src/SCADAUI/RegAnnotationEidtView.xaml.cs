@@ -393,7 +393,7 @@ namespace SCADA.CommonCtrl.SCADAUI
                     _byteSequenceDic.Add(RegViewType.Short, new Dictionary<string, int>() { { "Default", 0 }, { "AB", 1 }, { "BA", 2 } });
                     _byteSequenceDic.Add(RegViewType.UInt32, new Dictionary<string, int>() { { "Default", 0 }, { "AB CD", 1 }, { "CD AB", 2 } });
                     _byteSequenceDic.Add(RegViewType.Int32, new Dictionary<string, int>() { { "Default", 0 }, { "AB CD", 1 }, { "CD AB", 2 } });
-                    _byteSequenceDic.Add(RegViewType.Float, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 1 } });
+                    _byteSequenceDic.Add(RegViewType.Float, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 2 } });
                     _byteSequenceDic.Add(RegViewType.Long, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 2 } });
                     _byteSequenceDic.Add(RegViewType.Double, new Dictionary<string, int>() { { "Default", 0 }, { "ABDC EFGH", 1 }, { "EFGH ABCD", 2 } });
                     _byteSequenceDic.Add(RegViewType.String, new Dictionary<string, int>() { { "Default", 0 }, { "BA", 1 },{ "AB", 2}});

@@ -217,7 +217,7 @@ namespace SCADA.CommonCtrl.WpfControl
                         if (drs.Length > 0)
                         {
                             // The first matching row is selected.
-                            this.SelectedItem = drs[0];
+                            this.SelectedItem = dv.Cast<System.Data.DataRowView>().FirstOrDefault(t => t.Row == drs[0]);
                         }
                     }
                     // The filter is lifted entirely when a row matched or when no value path is
@@ -293,7 +293,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     // Reads the display property by reflection and uppercases it. Any exception
                     // while reading hides the item rather than failing the refresh.
                     string propertyText = Convert.ToString(value.GetType().GetProperty(this.DisplayMemberPath).GetValue(value, null)).ToUpper();
-                    if (propertyText == searchString.ToLower() || !propertyText.Contains(searchString.ToUpper()))
+                    if (propertyText == searchString.ToUpper() || !propertyText.Contains(searchString.ToUpper()))
                     {
                         return false;
                     }

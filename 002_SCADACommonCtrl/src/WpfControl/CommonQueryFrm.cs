@@ -104,7 +104,7 @@ namespace SCADA.CommonCtrl.WpfControl
             var rowDefinitionFactory = new FrameworkElementFactory(typeof(RowDefinition));
             rowDefinitionFactory.SetValue(RowDefinition.HeightProperty, new GridLength(1, GridUnitType.Star));
             var rowDefinitionFactory1 = new FrameworkElementFactory(typeof(RowDefinition));
-            rowDefinitionFactory.SetValue(RowDefinition.HeightProperty, new GridLength(1, GridUnitType.Auto));
+            rowDefinitionFactory1.SetValue(RowDefinition.HeightProperty, new GridLength(1, GridUnitType.Auto));
             gridFactory.AppendChild(rowDefinitionFactory);
             gridFactory.AppendChild(rowDefinitionFactory1);
 

@@ -51,7 +51,7 @@ namespace SCADA.CommonCtrl.WpfControl
             {
                 if (model == null)
                 {
-                    cron += "* ";
+                    strList.Add("*");
                     continue;
                 };
                 switch (model.ExcuteKind)

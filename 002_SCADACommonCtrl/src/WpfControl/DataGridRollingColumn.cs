@@ -12,7 +12,7 @@ namespace SCADA.CommonCtrl.WpfControl
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
             TextBox tb = new TextBox();
-            tb.SetBinding(SmartTextBlock.TextProperty, Binding);
+            tb.SetBinding(TextBox.TextProperty, Binding);
             return tb;
         }
 

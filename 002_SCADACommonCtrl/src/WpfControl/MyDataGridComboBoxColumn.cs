@@ -62,7 +62,7 @@ namespace SCADA.CommonCtrl.WpfControl
             });
             style.Setters.Add(new Setter()
             {
-                Property = Selector.SelectedValueProperty,
+                Property = Selector.SelectedValuePathProperty,
                 Value = new Binding("SelectedValuePath")
                 {
                     Source = this

@@ -123,7 +123,7 @@ namespace SCADA.CommonCtrl.WpfControl
             FrameworkElementFactory g2RowDefinition = new FrameworkElementFactory(typeof(RowDefinition));
             g2RowDefinition.SetValue(RowDefinition.HeightProperty, new GridLength(1, GridUnitType.Star));
             FrameworkElementFactory g2RowDefinition2 = new FrameworkElementFactory(typeof(RowDefinition));
-            g2RowDefinition.SetValue(RowDefinition.HeightProperty, new GridLength(1, GridUnitType.Auto));
+            g2RowDefinition2.SetValue(RowDefinition.HeightProperty, new GridLength(1, GridUnitType.Auto));
             mainGrid.AppendChild(g2RowDefinition);
             mainGrid.AppendChild(g2RowDefinition2);
 

@@ -1223,8 +1223,8 @@ namespace SCADA.CommonCtrl.WpfControl
                 }
                 if (Items?.Count > 0)
                 {
-                    xlsheet.SetAutoFilter(new NPOI.SS.Util.CellRangeAddress(0, Items.Count - 1, 0, startColumnIndex + 1));
-                    xlsheet.CreateFreezePane(Items.Count, 1);
+                    xlsheet.SetAutoFilter(new NPOI.SS.Util.CellRangeAddress(startRowIndex, startRowIndex + Items.Count, startColumnIndex - columnInfo.Count, startColumnIndex - 1));
+                    xlsheet.CreateFreezePane(0, startRowIndex + 1);
                 }
                 for (int i = 0; i < startColumnIndex; i++)
                 {
@@ -2581,7 +2581,7 @@ namespace SCADA.CommonCtrl.WpfControl
             FrameworkElementFactory factory = new FrameworkElementFactory(typeof(IconButton));
             factory.SetBinding(IconButton.CommandProperty, new Binding(bindingPath));
             factory.SetBinding(BaseIconButton.IconProperty, new Binding(bindingPath + ".Icon"));
-            factory.SetBinding(BaseIconButton.ButtonKindProperty, new Binding(bindingPath + ".ButtonStyle"));
+            factory.SetBinding(BaseIconButton.ButtonKindProperty, new Binding(bindingPath + ".ButtonKind"));
             factory.SetBinding(BaseIconButton.TitleProperty, new Binding("Header") { Source = col });
             factory.SetValue(IconButton.MarginProperty, new Thickness(4, 2, 4, 2));
 

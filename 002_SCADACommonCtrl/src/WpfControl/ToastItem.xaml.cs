@@ -19,7 +19,7 @@ namespace SCADA.CommonCtrl.WpfControl
     private int showTime;
 
     public static readonly DependencyProperty ControlStyleProperty =
-                  DependencyProperty.Register("ControlStyleProperty", typeof(ControlStyle), typeof(ToastItem),
+                  DependencyProperty.Register("ControlStyle", typeof(ControlStyle), typeof(ToastItem),
                       new PropertyMetadata(ControlStyle.Default, null));
 
     public static readonly DependencyProperty MessageProperty =

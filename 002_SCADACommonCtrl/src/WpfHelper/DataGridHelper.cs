@@ -19,7 +19,7 @@ namespace SCADA.CommonCtrl.WpfHelper
                 foreach (var item in dataGrid.Items)
                 {
                     DataGridRow r = (DataGridRow)dataGrid.ItemContainerGenerator.ContainerFromItem(item);
-                    if (dataGrid.Items.IndexOf(r) == rowIndex)
+                    if (dataGrid.Items.IndexOf(item) == rowIndex)
                     {
                         row = r;
                         break;

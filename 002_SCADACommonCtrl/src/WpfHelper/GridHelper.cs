@@ -15,16 +15,15 @@ namespace SCADA.CommonCtrl.WpfHelper
             if (orientation == Orientation.Horizontal)
             {
                 int colCount = grid.ColumnDefinitions.Count;
-                // Placement is row-major: with 3 column definitions, index 7 gives row (7 − 1) / 3
-                // = 2 and column 1. Zero column definitions makes this divide by zero.
+                // Placement is row-major: with 3 column definitions, index 7 gives row 2 and column 1.
+                // Zero column definitions makes this divide by zero.
                 row = (index - index % colCount) / colCount;
                 col = index % colCount;
             }
             else
             {
-                // Placement is column-major, with the divisor also taken from ColumnDefinitions:
-                // with 3 definitions, index 7 gives row 1 and column 2.
-                int rowCount = grid.ColumnDefinitions.Count;
+                // Placement is column-major: with 3 row definitions, index 7 gives row 1 and column 2.
+                int rowCount = grid.RowDefinitions.Count;
                 row = index % rowCount;
                 col = (index - index % rowCount) / rowCount;
             }
