@@ -2103,8 +2103,8 @@ namespace SCADA.CommonCtrl.WpfControl
                                      where p.Field<string>("TableName_Str") == dt.TableName
                                      select new { TableName = p.Field<string>("TableName_Str"), ColumnName = p.Field<string>("ColumnName_Str"), NormalDisplayName = p.Field<string>("NormalDisplayName_Str"), SpecialDisplayName = p.Field<string>("SpecialDisplayName_Str"), IsShow = p.Field<bool>("IsShow_Bit"), ShowQuence = p.Field<int?>("ShowQuence_Int"), IsReadOnly = p.Field<bool>("IsReadOnly_bit"), IsVisibility = p.Field<bool>("IsVisibility_Bit"), DataType = p.Field<string>("DataType_Str"), DisplayFormat = p.Field<string>("DisplayFormat_Str"), StyleKey = p.Field<string>("StyleKey_Str") })
                                     .OrderBy(p => p.ShowQuence);
-                    Assembly assm = Assembly.LoadFile(AppDomain.CurrentDomain.BaseDirectory + "SCADA.CommonLib.dll");
-                    var fs = assm.GetManifestResourceStream(assm.GetName().Name + ".Resources.language.xml");
+                    Assembly assm = typeof(SmartGrid).Assembly;
+                    var fs = assm.GetManifestResourceStream("SCADA.CommonLib.Resources.language.xml");
 
                     if (fs != null)
                     {

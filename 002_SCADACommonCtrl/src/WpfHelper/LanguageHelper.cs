@@ -16,9 +16,9 @@ namespace SCADA.CommonCtrl.WpfHelper
         /// </summary>
         public static ResourceDictionary CurrentLanguageDictionary { get; set; }
         /// <summary>
-        /// 默认语言字典 缺失项时调用
+        /// 默认语言字典 缺失项时调用 (this assembly's Themes/Resources.xaml unless set)
         /// </summary>
-        public static ResourceDictionary DefaultLanguageDictionary { get; set; }
+        public static ResourceDictionary DefaultLanguageDictionary { get; set; } = new ResourceDictionary { Source = new Uri("/SCADA.CommonCtrl;component/Themes/Resources.xaml", UriKind.Relative) };
 
         #region 获取相应自定义资源
         /// <summary>
