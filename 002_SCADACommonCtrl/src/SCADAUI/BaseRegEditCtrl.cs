@@ -291,6 +291,24 @@ namespace SCADA.CommonCtrl.SCADAUI
         private MenuItem MI_DiffTen;
         private MenuItem MI_SetBit;
 
+        public BaseRegEditView()
+        {
+            MI_SetUp = new MenuItem { Header = "设置" };
+            MI_SetUp.Click += MI_SetUp_Click;
+            MI_Clear = new MenuItem { Header = "清零" };
+            MI_Clear.Click += MI_Clear_Click;
+            MI_AddOne = new MenuItem { Header = "加1" };
+            MI_AddOne.Click += MI_AddOne_Click;
+            MI_AddTen = new MenuItem { Header = "加10" };
+            MI_AddTen.Click += MI_AddTen_Click;
+            MI_DiffOne = new MenuItem { Header = "减1" };
+            MI_DiffOne.Click += MI_DiffOne_Click;
+            MI_DiffTen = new MenuItem { Header = "减10" };
+            MI_DiffTen.Click += MI_DiffTen_Click;
+            MI_SetBit = new MenuItem { Header = "置位" };
+            MI_SetBit.Click += MI_SetBit_Click;
+            ContextMenu = new ContextMenu { Items = { MI_SetUp, MI_Clear, MI_AddOne, MI_AddTen, MI_DiffOne, MI_DiffTen, MI_SetBit } };
+        }
 
 
 

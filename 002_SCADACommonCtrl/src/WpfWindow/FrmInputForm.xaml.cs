@@ -28,6 +28,8 @@ namespace SCADA.CommonCtrl.WpfWindow
         public FrmInputForm(AutoView view):this()
         {
             view.Margin = new Thickness(10);
+            Ctrl_View.Content = view;
+            Title = view.Title;
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Speech.Synthesis;
 using System.Timers;
 using System.Runtime.InteropServices;
@@ -107,7 +108,7 @@ namespace SCADA.CommonCtrl.WpfWindow
 
         #region 私有辅助方法
         private static readonly DependencyProperty ShowMessageProperty =
-            DependencyProperty.Register("MessageString", typeof(string), typeof(FrmShowMessage), new PropertyMetadata(""));
+            DependencyProperty.Register("MessageString", typeof(string), typeof(FrmShowMessage), new PropertyMetadata("", (d, e) => ((FrmShowMessage)d).Txt_Message.Text = (string)e.NewValue));
         /// <summary>
         /// 显示并显示的消息
         /// </summary>
@@ -118,7 +119,8 @@ namespace SCADA.CommonCtrl.WpfWindow
         }
 
         private static readonly DependencyProperty LevelProperty =
-            DependencyProperty.Register("Level", typeof(MessageLevel), typeof(FrmShowMessage), new PropertyMetadata(MessageLevel.Info));
+            DependencyProperty.Register("Level", typeof(MessageLevel), typeof(FrmShowMessage), new PropertyMetadata(MessageLevel.Info,
+                (d, e) => ((FrmShowMessage)d).Bd_Message.Background = (MessageLevel)e.NewValue == MessageLevel.Error ? Brushes.Red : (MessageLevel)e.NewValue == MessageLevel.Warning ? Brushes.Orange : Brushes.DodgerBlue));
         private MessageLevel Level
         {
             get { return (MessageLevel)GetValue(LevelProperty); }
