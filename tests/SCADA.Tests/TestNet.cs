@@ -47,7 +47,7 @@ namespace SCADA.Tests
         /// <summary>
         /// Waits up to <paramref name="ms"/> for the condition; returns whether it held.
         /// </summary>
-        public static bool WaitUntil(Func<bool> condition, int ms = 10000)
+        public static bool WaitUntil(Func<bool> condition, int ms = 3000)
         {
             var sw = Stopwatch.StartNew();
             while (!condition())

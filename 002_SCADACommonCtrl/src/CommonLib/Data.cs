@@ -159,9 +159,10 @@ namespace SCADA.CommonLib.Data.DIL
             });
         }
 
-        /// <summary>Inserts the model into its table ([Table] name, else the type name), leaving out <paramref name="ignoreColumn"/>.</summary>
+        /// <summary>Inserts the model into its table ([Table] name, else the type name), leaving out <paramref name="ignoreColumn"/>.
+        /// A List of models binds here too (T = List&lt;T2&gt; beats IEnumerable&lt;T2&gt;), so a collection inserts each item.</summary>
         public ExecuteResult Insert<T>(T model, string ignoreColumn = null)
-            => InTransaction((conn, tran) => InsertOne(model, ignoreColumn, conn, tran));
+            => InTransaction((conn, tran) => { foreach (var m in model as IEnumerable ?? new object[] { model }) InsertOne(m, ignoreColumn, conn, tran); });
 
         public ExecuteResult Insert<T>(IEnumerable<T> models, string ignoreColumn = null)
             => InTransaction((conn, tran) => { foreach (var m in models) InsertOne(m, ignoreColumn, conn, tran); });

@@ -77,7 +77,7 @@ namespace SCADA.Tests.CoreJobs
                 {
                     var from = new IPEndPoint(IPAddress.Any, 0);
                     var got = peer.Receive(ref from);
-                    peer.Send(got.Reverse().ToArray(), got.Length, from);
+                    peer.Send(Enumerable.Reverse(got).ToArray(), got.Length, from);
                 }) { IsBackground = true }.Start();
                 // local port 0: the comm connects to its peer from an ephemeral loopback port
                 using (var comm = new UdpComm("127.0.0.1", port, new[] { new ResponseInfo(ResponseType.Length) { Length = 3 } }))
