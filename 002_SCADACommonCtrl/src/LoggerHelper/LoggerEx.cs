@@ -332,7 +332,7 @@ public static class LoggerEx
     {
         if (richTextBox != null)
         {
-            LoadRichTextBoxAppender(richTextBox, Level.Info);
+            LoadRichTextBoxAppender(richTextBox, Level.Info, logName);
         }
 
         return Logger.CreateLogger(logName);

@@ -24,6 +24,9 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
         public List<GCodeCommand> Parse(string gCodeText)
         {
             List<GCodeCommand> commands = new List<GCodeCommand>();
+            // 每次解析整段程序：模态与上次坐标从 G90、原点重新开始
+            _currentModalGCode = "G90";
+            _lastAxisValues.Clear();
             string[] lines = gCodeText.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             int lineNum = 0;
             GCodeCommand lastGCommand = null;
@@ -86,8 +89,8 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
                 string axis = m.Groups[1].Value;
                 double val = double.Parse(m.Groups[2].Value);
                 
-                // 增量模式
-                if (_currentModalGCode == "G91" && _lastAxisValues.ContainsKey(axis))
+                // 增量模式（I、J 本就是相对起点的圆心偏移，不累加）
+                if (_currentModalGCode == "G91" && axis != "I" && axis != "J" && _lastAxisValues.ContainsKey(axis))
                 {
                     val = _lastAxisValues[axis] + val;
                 }

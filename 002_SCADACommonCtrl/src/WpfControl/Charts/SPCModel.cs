@@ -130,7 +130,7 @@ public static class SPCModel
                 {
                     7, new SPCItem
                     {
-                        A2 = 0.149,
+                        A2 = 0.419,
                         D2 = 2.704,
                         D3 = 0.076,
                         D4 = 1.924,
