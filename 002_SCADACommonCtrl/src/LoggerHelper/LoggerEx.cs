@@ -53,7 +53,7 @@ public static class LoggerEx
     {
         if (dataGrid != null)
         {
-            LoadDataGridAppender(dataGrid, Level.Info);
+            LoadDataGridAppender(dataGrid, Level.Info, logName);
         }
 
         return Logger.CreateLogger(logName);
@@ -68,8 +68,7 @@ public static class LoggerEx
     private static void LoadDataGridAppender(DataGrid dataGrid, Level level, string? logName = null)
     {
         DataGridAppender gridAppender = new DataGridAppender(dataGrid);
-        gridAppender.ActivateOptions();
-        BasicConfigurator.Configure(gridAppender);
+        LogFilterConfig(level, logName, gridAppender);
     }
 
     public static void PutToRichTextBox(RichTextBox richTextBox, string? logName = null)
