@@ -1223,8 +1223,8 @@ namespace SCADA.CommonCtrl.WpfControl
                 }
                 if (Items?.Count > 0)
                 {
-                    xlsheet.SetAutoFilter(new NPOI.SS.Util.CellRangeAddress(0, Items.Count - 1, 0, startColumnIndex + 1));
-                    xlsheet.CreateFreezePane(Items.Count, 1);
+                    xlsheet.SetAutoFilter(new NPOI.SS.Util.CellRangeAddress(startRowIndex, startRowIndex + Items.Count, startColumnIndex - columnInfo.Count, startColumnIndex - 1));
+                    xlsheet.CreateFreezePane(0, startRowIndex + 1);
                 }
                 for (int i = 0; i < startColumnIndex; i++)
                 {
@@ -2103,8 +2103,8 @@ namespace SCADA.CommonCtrl.WpfControl
                                      where p.Field<string>("TableName_Str") == dt.TableName
                                      select new { TableName = p.Field<string>("TableName_Str"), ColumnName = p.Field<string>("ColumnName_Str"), NormalDisplayName = p.Field<string>("NormalDisplayName_Str"), SpecialDisplayName = p.Field<string>("SpecialDisplayName_Str"), IsShow = p.Field<bool>("IsShow_Bit"), ShowQuence = p.Field<int?>("ShowQuence_Int"), IsReadOnly = p.Field<bool>("IsReadOnly_bit"), IsVisibility = p.Field<bool>("IsVisibility_Bit"), DataType = p.Field<string>("DataType_Str"), DisplayFormat = p.Field<string>("DisplayFormat_Str"), StyleKey = p.Field<string>("StyleKey_Str") })
                                     .OrderBy(p => p.ShowQuence);
-                    Assembly assm = Assembly.LoadFile(AppDomain.CurrentDomain.BaseDirectory + "SCADA.CommonLib.dll");
-                    var fs = assm.GetManifestResourceStream(assm.GetName().Name + ".Resources.language.xml");
+                    Assembly assm = typeof(SmartGrid).Assembly;
+                    var fs = assm.GetManifestResourceStream("SCADA.CommonLib.Resources.language.xml");
 
                     if (fs != null)
                     {
@@ -2581,7 +2581,7 @@ namespace SCADA.CommonCtrl.WpfControl
             FrameworkElementFactory factory = new FrameworkElementFactory(typeof(IconButton));
             factory.SetBinding(IconButton.CommandProperty, new Binding(bindingPath));
             factory.SetBinding(BaseIconButton.IconProperty, new Binding(bindingPath + ".Icon"));
-            factory.SetBinding(BaseIconButton.ButtonKindProperty, new Binding(bindingPath + ".ButtonStyle"));
+            factory.SetBinding(BaseIconButton.ButtonKindProperty, new Binding(bindingPath + ".ButtonKind"));
             factory.SetBinding(BaseIconButton.TitleProperty, new Binding("Header") { Source = col });
             factory.SetValue(IconButton.MarginProperty, new Thickness(4, 2, 4, 2));
 
