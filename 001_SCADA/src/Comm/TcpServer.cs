@@ -359,6 +359,8 @@ namespace SCADA.Comm
         /// </summary>
         private void OnDataReceived(Session session)
         {
+            // The framing rules are shared by all sessions, so one session is framed at a time.
+            lock (ResponseInfos)
             if (ResponseInfos?.Count > 0)//如果需要响应格式
             {
                 foreach (var responseInfo in ResponseInfos)
