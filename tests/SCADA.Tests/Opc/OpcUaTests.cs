@@ -27,7 +27,9 @@ namespace SCADA.Tests.Opc
                     server.SetValue("ns=2;s=T3", 7);
                     server.SetValue("ns=2;s=T599", 2.5);
                     server.SetValue("ns=2;s=T520", "abc");
-                    Assert.True(TestNet.WaitUntil(() => device.ListenReg["ns=2;s=T520"].StringValue == "abc"));
+                    // registers are updated one after another within a scan
+                    TestNet.WaitUntil(() => device.ListenReg["ns=2;s=T520"].StringValue == "abc" && device.ListenReg["ns=2;s=T599"].Double == 2.5 && device.ListenReg["ns=2;s=T3"].Int32 == 7);
+                    Assert.Equal("abc", device.ListenReg["ns=2;s=T520"].StringValue);
                     Assert.Equal(7, device.ListenReg["ns=2;s=T3"].Int32);
                     Assert.Equal(2.5, device.ListenReg["ns=2;s=T599"].Double);
                     Assert.Equal(ConnectStates.Connected, device.ConnectState);
