@@ -35,23 +35,37 @@ static class Program
         var type = typeof(BaseDevice).Assembly.GetTypes().First(t => t.Name == args[0] && typeof(BaseDevice).IsAssignableFrom(t));
         var device = (BaseDevice)Activator.CreateInstance(type, comm, 1);
         for (int i = 0; i < 50 && comm.ConnectState != ConnectStates.Connected; i++) Thread.Sleep(100);
-        switch (args[2])
+        try
         {
-            case "write":
-                Console.WriteLine($"write {args[3]}={args[4]}: {(bool)device.WriteReg(args[3], int.Parse(args[4]))}");
-                Console.WriteLine($"{args[3]} = {(int?)device.ReadReg(args[3])}");
-                break;
-            case "listen":
-                device.RegValueChanged += (s, e) => { if (device.ListenReg.ContainsKey(((RegInfo)s).RegName)) Console.WriteLine($"{((RegInfo)s).RegName} = {e.NewValue}"); };
-                device.BeginListen(args[3], 200);
-                Thread.Sleep(args.Length > 4 ? int.Parse(args[4]) * 1000 : Timeout.Infinite);
-                break;
-            default:
-                foreach (var reg in args.Skip(3))
-                    Console.WriteLine($"{reg} = {(int?)device.ReadReg(reg)}");
-                break;
+            switch (args[2])
+            {
+                case "write":
+                    var written = device.WriteReg(args[3], int.Parse(args[4]));
+                    Console.WriteLine($"write {args[3]}={args[4]}: {(written.IsSucceed && written.ReturnValue ? "True" : $"failed: {written.ErrorMessage}")}");
+                    Print(args[3], device.ReadReg(args[3]));
+                    break;
+                case "listen":
+                    device.RegValueChanged += (s, e) => { if (device.ListenReg.ContainsKey(((RegInfo)s).RegName)) Console.WriteLine($"{((RegInfo)s).RegName} = {e.NewValue}"); };
+                    device.BeginListen(args[3], 200);
+                    Thread.Sleep(args.Length > 4 ? int.Parse(args[4]) * 1000 : Timeout.Infinite);
+                    break;
+                default:
+                    foreach (var reg in args.Skip(3))
+                        Print(reg, device.ReadReg(reg));
+                    break;
+            }
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine($"{args[0]}: {ex.Message}");
+            Environment.Exit(1);
         }
         Environment.Exit(0);
         return 0;
+    }
+
+    static void Print(string reg, ExecuteResult<int?> result)
+    {
+        Console.WriteLine(result.IsSucceed ? $"{reg} = {result.ReturnValue}" : $"{reg}: read failed: {result.ErrorMessage}");
     }
 }

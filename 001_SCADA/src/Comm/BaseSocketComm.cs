@@ -142,8 +142,9 @@ namespace SCADA.Comm
         #region ctor
 
 
-        protected BaseSocketComm(string ipAddr, int port, ProtocolType protocolType)
+        protected BaseSocketComm(string ipAddr, int port, ProtocolType protocolType, int localPort = 0)
         {
+            _LocalPort = localPort;
             try
             {
                 var addr = System.Net.IPAddress.Parse(ipAddr);

@@ -175,14 +175,11 @@ namespace SCADA.Comm
 
         public UdpComm(string ipAddress, int port, int localport, ResponseInfo responseInfos)
             : this(ipAddress, port, localport, new List<ResponseInfo> { responseInfos })
-        {
-            LocalPort = localport;
-        }
+        { }
 
         public UdpComm(string ipAddress, int port, int localport, IEnumerable<ResponseInfo> responseInfos)
-            : this(ipAddress, port)
+            : base(ipAddress, port, ProtocolType.Udp, localport)
         {
-            LocalPort = localport;
             ResponseInfos = responseInfos.Select(t => t).ToList();
         }
         protected override Socket GetNewSocket()

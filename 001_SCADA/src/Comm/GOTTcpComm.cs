@@ -47,7 +47,7 @@ namespace SCADA.Comm
         public override List<byte> ReadBytes(ResponseInfo responseInfo)
         {
             var temp = base.ReadBytes(new CommEndFlag { FixedEndChars = new List<ASCII>() { ASCII.DLE, ASCII.ETX }, EndBytesLength = 2 });
-            byte[] buff = new byte[1];
+            byte[] buff = null;
             if (temp != null && temp.Count > 68)
             {
                 buff = new byte[temp.Count - 68];
@@ -55,7 +55,7 @@ namespace SCADA.Comm
             }
             else
             { ScadaExtersion.PrintDebugLine("GOT TCP收到的数据为空"); }
-            return buff.ToList();
+            return buff?.ToList();
         }
 
         private List<byte> StringToBytes(string byteString)

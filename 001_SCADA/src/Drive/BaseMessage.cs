@@ -203,6 +203,9 @@ namespace SCADA.Drive
                             }
                             if (RegArea.OCTByteSeq == OCTByteSeq.ABCDEFGH)
                             {
+                                // Words high first, as the writes lay a 64-bit value out and as Int32 reads ABCD.
+                                if (wordOfByteLen == 2)
+                                    byte8 = Enumerable.Range(0, 4).Reverse().SelectMany(w => byte8.Skip(w * 2).Take(2)).ToList();
                                 tmpInt64.Add(BitConverter.ToInt64(byte8.ToArray(), 0));
                             }
                             else

@@ -292,15 +292,8 @@ namespace SCADA.Drive
                                                     value.Reverse();
                                                 }
 
-                                                if (reg.RegArea.TowByteSeq == TowByteSeq.AB)
-                                                {
-                                                    value.Reverse();
-                                                    bytes.AddRange(value);
-                                                }
-                                                else
-                                                {
-                                                    bytes.AddRange(value);
-                                                }
+                                                // Low byte first, as ReadString reads and WriteObject writes.
+                                                bytes.AddRange(value);
                                             }
                                             if (reg.GetEncoding() == Encoding.Unicode)
                                             {
@@ -804,21 +797,17 @@ namespace SCADA.Drive
                 }
                 var regInfo = regInfos.First();
                 int width = (int)regInfo.Value.RegArea.RegDataType / 8;
-                List<string> allstrs = new List<string>();
-                int index = 0;
-                while (index < str.Length)
+                // The whole string is encoded once, then packed a register's width at a time, low
+                // byte first, as ReadString unpacks it.
+                byte[] bytes = (encoding ?? regInfo.Value.GetEncoding()).GetBytes(str);
+                List<int> values = new List<int>();
+                for (int index = 0; index < bytes.Length; index += width)
                 {
-                    if (str.Length - index > width)
-                    {
-                        allstrs.Add(str.Substring(index, width));
-                    }
-                    else
-                    {
-                        allstrs.Add(str.Substring(index));
-                    }
-                    index += width;
+                    byte[] word = new byte[4];
+                    Array.Copy(bytes, index, word, 0, Math.Min(width, bytes.Length - index));
+                    values.Add(BitConverter.ToInt32(word, 0));
                 }
-                return WriteReg(regName, allstrs.Select(t => t.CharToInt()).ToArray());
+                return WriteReg(regName, values.ToArray());
             }
             else
             {
@@ -848,19 +837,7 @@ namespace SCADA.Drive
             if (anno.ViewType == RegViewType.Default)
             {
                 double tmpw = Double.Parse(writeStr);
-                double fw;
-                if (anno.Scale < 1)
-                {
-                    fw = (tmpw - anno.Offset.Value) * (1 / (anno.Scale.Value));
-                }
-                else if (anno.Scale > 1)
-                {
-                    fw = (tmpw - anno.Offset.Value) * (anno.Scale.Value);
-                }
-                else
-                {
-                    fw = tmpw;
-                }
+                double fw = (tmpw - anno.Offset.Value) / anno.Scale.Value;
                 int w = (int)Math.Round(fw);
                 if (reg.RegArea.RegDataType == RegDataType.Bit)
                 {
@@ -1028,22 +1005,8 @@ namespace SCADA.Drive
                     for (int i = 0; i < bytes.Length; i += step)
                     {
                         byte[] tmp = new byte[4];
-                        if (step == 2)
-                        {
-                            if (firstReg.RegArea.TowByteSeq == TowByteSeq.BA)
-                            {
-                                Array.Copy(bytes, i, tmp, 0, Math.Min(step, bytes.Length - i));
-                            }
-                            else
-                            {
-                                var halfByts = bytes.Skip(i).Take(step).Reverse().ToArray();
-                                Array.Copy(halfByts, 0, tmp, 0, halfByts.Length);
-                            }
-                        }
-                        else
-                        {
-                            Array.Copy(bytes, i, tmp, 0, Math.Min(step, bytes.Length - i));
-                        }
+                        // Low byte first, as ReadString unpacks it.
+                        Array.Copy(bytes, i, tmp, 0, Math.Min(step, bytes.Length - i));
                         tmpInts.Add(BitConverter.ToInt32(tmp, 0));
                     }
                     bufferList.AddRange(tmpInts);

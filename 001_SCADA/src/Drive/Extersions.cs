@@ -304,7 +304,7 @@ namespace SCADA.Drive
         ///  12 34   54 12  21 34   43 12
         /// 12345678 78563412  34125678 56781234
         /// 数据类型为INT16的需要进行交换
-        /// ABCDEFGH =》GHEFCDAB
+        /// AB =》BA
         /// 12 34 12    12 34 12    21 34 12     43 12
         /// 
         /// </summary>
@@ -312,34 +312,34 @@ namespace SCADA.Drive
         /// <returns></returns>
         public static byte[] TowByteSwap(this byte[] src, int width)
         {
-            return BytesSwap(src, width);
+            return BytesSwap(src, src.Length / 2);
         }
         /// <summary>
         /// 4字节交换 FourByteSeq
         /// 12 34 56 78  78 56 34 12   21 34 56 78  34 12 56 78
         /// 数据类型为INT32的需要进行交换
-        /// ABCDEFGH =》EFGHCDAB
+        /// ABCD =》CDAB
         /// </summary>
         /// <param name="src"></param>
         /// <returns></returns>
         public static byte[] FourByteSwap(this byte[] src, int width)
         {
-            return BytesSwap(src, width);
+            return BytesSwap(src, src.Length / 2);
         }
         /// <summary>
         /// 八个字节交换
         ///  12 34 56 78 90 AB CD EF  12 34 56 78 90 AB CD EF  21 34 56 78 90 AB CD EF
         ///  数据类型为INT64 的需要进行交换
-        ///  ABCDEFGH=》HGFEDCBA
+        ///  ABCDEFGH=》EFGHABCD
         /// </summary>
         /// <param name="src"></param>
         /// <returns></returns>
         public static byte[] OCTByteSwap(this byte[] src, int width)
         {
-            return BytesSwap(src, width);
+            return BytesSwap(src, src.Length / 2);
         }
         /// <summary>
-        /// 字节交换
+        /// 字节交换 (the swaps above pass half the value's length, so its two halves change places)
         /// </summary>
         /// <param name="src"></param>
         /// <param name="width"></param>

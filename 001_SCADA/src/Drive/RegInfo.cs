@@ -374,10 +374,9 @@ namespace SCADA.Drive
                     var bytes = BitConverter.GetBytes(value);
                     if (Comment?.ViewType == RegViewType.Short || Comment?.ViewType == RegViewType.UShort)
                     {
-                        // A swap here happens only when the annotation's ByteSequence is non-zero
-                        // and equal to the area's TowByteSeq; the write path in WriteReg(string)
-                        // swaps when they differ.
-                        if (Comment.ByteSequence != 0 && Comment.ByteSequence == (int?)RegArea?.TowByteSeq)
+                        // Swaps when ByteSequence is non-zero, differs from the area's TowByteSeq
+                        // and the protocol is Modbus, the same test WriteReg(string) uses.
+                        if (Comment.ByteSequence != 0 && Comment.ByteSequence != (int?)RegArea?.TowByteSeq && IsModbus)
                         {
                             // TowByteSwap receives the area's address width in bytes, AddressWidth
                             // divided by 8.
@@ -560,9 +559,9 @@ namespace SCADA.Drive
                         Comment?.ViewType == RegViewType.Double)
                     {
 
-                        // This test requires ByteSequence equal to the area's OCTByteSeq, while
-                        // the 64-bit writes in WriteReg(string) swap when they differ.
-                        if (Comment.ByteSequence != 0 && Comment.ByteSequence == (int?)RegArea?.OCTByteSeq && IsModbus)
+                        // Swaps when ByteSequence differs from the area's OCTByteSeq, the same
+                        // test the 64-bit writes in WriteReg(string) use.
+                        if (Comment.ByteSequence != 0 && Comment.ByteSequence != (int?)RegArea?.OCTByteSeq && IsModbus)
                         {
                             bytes = bytes.OCTByteSwap((int)RegArea.AddressWidth / 8);
                             newInt64 = BitConverter.ToInt64(bytes, 0);
@@ -932,26 +931,10 @@ namespace SCADA.Drive
                 // double.Parse uses the current culture and throws FormatException on text that is
                 // not a number; the empty case was already rejected above.
                 var inputData = double.Parse(writeStr);
-                double outputData;
                 //如果有缩放和偏移 则把工程值换算成整形寄存器值
-                if (Comment.Scale < 1)
-                {
-                    // A scale below 1 divides: Scale 0.1, Offset 0, input 12.5 gives 12.5 × 10 =
-                    // 125.
-                    outputData = (inputData - (double)Comment.Offset) * ((double)1 / (double)Comment.Scale);
-                }
-                else if (Comment.Scale > 1)
-                {
-                    // A scale above 1 multiplies: Scale 10, Offset 2, input 5 gives (5 − 2) × 10 =
-                    // 30.
-                    outputData = (inputData - (double)Comment.Offset) * (double)Comment.Scale;
-                }
-                else
-                {
-                    // With Scale exactly 1 the offset is not removed and the input is used as it
-                    // stands.
-                    outputData = inputData;
-                }
+                // This reverses ScaleValue (raw × Scale + Offset): Scale 10, Offset 2, input 52
+                // gives (52 − 2) / 10 = 5.
+                double outputData = (inputData - (double)Comment.Offset) / (double)Comment.Scale;
                 if (RegKind == RegKind.Memnory|| Protocol?.Simulated==true)
                 {
                     // Math.Round uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4 before

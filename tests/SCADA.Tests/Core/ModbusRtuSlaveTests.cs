@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Net.Sockets;
 using SCADA.Comm;
 using SCADA.Drive.Modbus;
 using Xunit;
@@ -45,6 +47,33 @@ namespace SCADA.Tests.Core
                 var c = master.ReadReg("C0");
                 Assert.False(c.IsSucceed);
                 Assert.Contains("非法数据地址", master.WriteReg("C0", 1).ErrorMessage?.ToString() ?? "非法数据地址");
+            }
+        }
+
+        [Fact]
+        public void SlaveEchoesSingleWrites()
+        {
+            int port = TestNet.FreePort();
+            using (var server = new TcpServer(port))
+            using (var slaveComm = new TcpServerComm("127.0.0.1", 0) { TcpServer = server })
+            using (var slave = new ModbusSlaveTcp(slaveComm))
+            {
+                slave.BeginListen("HR0-HR59,C0-C9");
+                using (var client = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 3000 })
+                {
+                    Assert.True(TestNet.WaitConnected(slaveComm));
+                    // 06 0032 0063 and 05 0004 FF00 come back as they were sent
+                    foreach (var pdu in new[] { new byte[] { 6, 0, 0x32, 0, 0x63 }, new byte[] { 5, 0, 4, 0xFF, 0 } })
+                    {
+                        var request = new byte[] { 0, 1, 0, 0, 0, 6, 1 }.Concat(pdu).ToArray();
+                        client.GetStream().Write(request, 0, request.Length);
+                        var reply = new byte[12];
+                        for (int got = 0; got < 12;) got += client.GetStream().Read(reply, got, 12 - got);
+                        Assert.Equal(request, reply);
+                    }
+                    Assert.Equal(99, slave.ListenReg["HR50"].Value);
+                    Assert.Equal(1, slave.ListenReg["C4"].Value);
+                }
             }
         }
     }

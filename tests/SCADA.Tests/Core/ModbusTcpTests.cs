@@ -1,4 +1,5 @@
 using SCADA.Comm;
+using SCADA.Drive;
 using SCADA.Drive.Modbus;
 using Xunit;
 
@@ -32,6 +33,11 @@ namespace SCADA.Tests.Core
                 // a string
                 Assert.True(master.WriteReg("HR10", "ABCD"));
                 Assert.Equal("ABCD", (string)master.ReadString("HR10", 4));
+                Assert.True(master.WriteObject("HR14", null, "abc"));
+                Assert.Equal("abc", (string)master.ReadString("HR14", 3));
+                master.SetRegAnnotation(new[] { new RegAnnotation { RegName = "HR16", Scale = 1, Offset = 0, ViewType = RegViewType.String, StringEncoding = StringEncoding.UTF8 } });
+                Assert.True(master.WriteReg("HR16", "温度"));
+                Assert.Equal("温度", (string)master.ReadString("HR16", 6, System.Text.Encoding.UTF8));
             }
         }
     }

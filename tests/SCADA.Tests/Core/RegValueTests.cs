@@ -1,3 +1,4 @@
+using System.Linq;
 using SCADA.Comm;
 using SCADA.Drive;
 using SCADA.Drive.Modbus;
@@ -23,8 +24,13 @@ namespace SCADA.Tests.Core
                     new RegAnnotation { RegName = "HR4", Scale = 0.1, Offset = 0 },
                     new RegAnnotation { RegName = "HR6", Scale = 1, Offset = 0, ViewType = RegViewType.Float },
                     new RegAnnotation { RegName = "HR8", Scale = 1, Offset = 0, ViewType = RegViewType.Int32, ByteSequence = (int)FourByteSeq.CDAB },
+                    new RegAnnotation { RegName = "HR5", Scale = 10, Offset = 0 },
+                    new RegAnnotation { RegName = "HR10", Scale = 1, Offset = 5 },
+                    new RegAnnotation { RegName = "HR11", Scale = 1, Offset = 0, ViewType = RegViewType.Short, ByteSequence = (int)TowByteSeq.BA },
+                    new RegAnnotation { RegName = "HR14", Scale = 1, Offset = 0, ViewType = RegViewType.Long, ByteSequence = (int)OCTByteSeq.ABCDEFGH },
+                    new RegAnnotation { RegName = "HR0", Scale = 1, Offset = 0, ViewType = RegViewType.Long, ByteSequence = (int)OCTByteSeq.EFGHABCD },
                 });
-                master.BeginListen("HR4,HR6,HR8", 50);
+                master.BeginListen("HR4,HR6,HR8,HR5,HR10,HR11,HR14,HR0", 50);
                 Assert.True(TestNet.WaitUntil(() => master.ConnectState == ConnectStates.Connected));
 
                 // scale: 12.5 is written as 125 and read back as 12.5
@@ -32,6 +38,21 @@ namespace SCADA.Tests.Core
                 Assert.Equal(125, slave.ListenReg["HR4"].Value);
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR4"].ScaleValue == 12.5));
                 Assert.Equal("12.5", master.ListenReg["HR4"].Reading);
+                // scale above 1 and offset with scale 1: raw = (value − Offset) / Scale
+                Assert.True(master.ListenReg["HR5"].WriteReg("50"));
+                Assert.Equal(5, slave.ListenReg["HR5"].Value);
+                Assert.True(master.ListenReg["HR10"].WriteReg("12"));
+                Assert.Equal(7, slave.ListenReg["HR10"].Value);
+                Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR10"].ScaleValue == 12));
+                // byte orders: BA swaps the bytes of a word, EFGHABCD the two halves of a long
+                Assert.True(master.ListenReg["HR11"].WriteReg("258"));
+                Assert.Equal(513, slave.ListenReg["HR11"].Value);
+                Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR11"].ScaleValue == 258));
+                Assert.True(master.ListenReg["HR14"].WriteReg("-2"));
+                Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR14"].ScaleValue == -2));
+                Assert.True(master.ListenReg["HR0"].WriteReg("1"));
+                Assert.Equal(new int?[] { 0, 1, 0, 0 }, new[] { 0, 1, 2, 3 }.Select(i => slave.ListenReg["HR" + i].Value));
+                Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR0"].ScaleValue == 1));
                 // views
                 Assert.True(master.ListenReg["HR6"].WriteReg("3.5"));
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR6"].ScaleValue == 3.5));

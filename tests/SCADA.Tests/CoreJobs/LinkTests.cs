@@ -89,6 +89,17 @@ namespace SCADA.Tests.CoreJobs
                     Assert.True(TestNet.WaitUntil(() => reply != null));
                     Assert.Equal(new byte[] { 3, 2, 1 }, reply);
                 }
+                // a fixed local port is bound before the link starts connecting
+                int localPort = TestNet.FreePort();
+                using (var comm = new UdpComm("127.0.0.1", port, localPort, new ResponseInfo(ResponseType.Length) { Length = 3 }))
+                {
+                    Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected));
+                    Assert.True(comm.SendBytes(new byte[] { 4, 5, 6 }));
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    peer.Client.ReceiveTimeout = 3000;
+                    peer.Receive(ref from);
+                    Assert.Equal(localPort, from.Port);
+                }
             }
         }
 
@@ -109,6 +120,9 @@ namespace SCADA.Tests.CoreJobs
                 Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected));
                 var reply = comm.ReadBytes(new List<byte> { 1, 2, 3 }, new ResponseInfo(ResponseType.Length) { Length = 3 });
                 Assert.Equal(new byte[] { 2, 4, 6 }, reply);
+                // nothing arrives: null, as the other links give
+                comm.RespondTimeOut = 300;
+                Assert.Null(comm.ReadBytes(new ResponseInfo(ResponseType.Length) { Length = 3 }));
             }
         }
 

@@ -22,7 +22,13 @@ namespace SCADA.Drive.Modbus
                 if (DataDirect == DataDirect.Write)
                 {
                     tmpSendByte.AddRange(BitConverter.GetBytes((ushort)Address).Reverse());
-                    tmpSendByte.AddRange(BitConverter.GetBytes((ushort)DataLength).Reverse());
+                    // A single write is answered with an echo of its value, a multiple write with its quantity.
+                    if (tmpSendByte[1] == (int)ModbusCmdCode.WriteSingleCoil)
+                        tmpSendByte.AddRange(new byte[] { (byte)(WriteParams[0] != 0 ? 0xff : 0), 0 });
+                    else if (tmpSendByte[1] == (int)ModbusCmdCode.WriteSingleRegister)
+                        tmpSendByte.AddRange(BitConverter.GetBytes((ushort)WriteParams[0]).Reverse());
+                    else
+                        tmpSendByte.AddRange(BitConverter.GetBytes((ushort)DataLength).Reverse());
                 }
                 else if (DataDirect == DataDirect.Read)
                 {

@@ -77,6 +77,7 @@ namespace SCADA.Drive.Modbus
                 RegArea = cmd.RegArea,
                 DataLength = cmd.DataLength,
                 ModbusCmdCode = cmd.ModbusCmdCode,
+                WriteParams = cmd.WriteParams,
             };
             if (regArea == null || regArea.Count <= 0)
                 data.ErrorCode = 0x02;//未查找到对应的地址
