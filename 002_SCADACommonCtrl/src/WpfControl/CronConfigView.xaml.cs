@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Documents;
 using SCADA.CommonLib;
 
@@ -116,6 +117,24 @@ namespace SCADA.CommonCtrl.WpfControl
         {
             this.CronStr = this.GetCronString();
             this.Txt_Cron.Text = this.CronStr;
+        }
+        /// <summary>
+        /// Fills a unit's panel with one check box per value, each bound to its place in
+        /// MulUnitSelector.IsSelected (weekdays captioned 1-7, as GetCronString writes them). The
+        /// tabs share one template, so the boxes are made again for each unit the panel shows.
+        /// </summary>
+        private void UnitValues_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var panel = (Panel)sender;
+            panel.Children.Clear();
+            if (!(e.NewValue is BaseTimeItemConfigModel model))
+                return;
+            for (int i = 0; i < model.MulUnitSelector.IsSelected.Count; i++)
+            {
+                var box = new CheckBox { Content = model is WeekModel ? i + 1 : i, Width = 44, Margin = new Thickness(2) };
+                box.SetBinding(CheckBox.IsCheckedProperty, new Binding($"MulUnitSelector.IsSelected[{i}]"));
+                panel.Children.Add(box);
+            }
         }
         public void SetCronStr(string cronString)
         {

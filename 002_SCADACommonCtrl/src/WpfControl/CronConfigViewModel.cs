@@ -28,7 +28,7 @@ namespace SCADA.CommonCtrl.WpfControl
         }
 
         public string Unit { get; }
-        internal TimeExcuteKind ExcuteKind { get => excuteKind; set { excuteKind = value; OnPropertyChanged(); } }
+        public TimeExcuteKind ExcuteKind { get => excuteKind; set { excuteKind = value; OnPropertyChanged(); } }
         public CronRangeModel CronRangeModel { get; }
         public MulUnitSelector MulUnitSelector { get; }
     }

@@ -1,5 +1,5 @@
 /*
- * An internal list of four ways a timed task can be scheduled, each with an EnumDisplay caption
+ * The four ways a timed task can be scheduled, each with an EnumDisplay caption
  * for display.
  */
 using SCADA.CommonLib;
@@ -9,7 +9,7 @@ namespace SCADA.CommonCtrl.WpfControl
 {
     #region 时间
 
-    internal enum TimeExcuteKind
+    public enum TimeExcuteKind
     {
         [EnumDisplay("每[单位]")]
         Every,
