@@ -32,6 +32,9 @@ namespace SCADA.CommonCtrl.WpfControl
         public static readonly DependencyProperty IsReadOnlyProperty =
             DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(BaseUctFrm), new PropertyMetadata(false));
 
+        /// <summary>The default template (Themes/Generic.xaml) holds the toolbar, the content, PART_DiaglogGrid and the overlay.</summary>
+        static BaseUctFrm() { DefaultStyleKeyProperty.OverrideMetadata(typeof(BaseUctFrm), new FrameworkPropertyMetadata(typeof(BaseUctFrm))); }
+
         public BaseUctFrm() { ToolBar = new StackPanel { Orientation = Orientation.Horizontal }; }
 
         public FrameworkElement ToolBar { get => (FrameworkElement)GetValue(ToolBarProperty); set => SetValue(ToolBarProperty, value); }
