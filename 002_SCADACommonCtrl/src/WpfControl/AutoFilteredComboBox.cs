@@ -293,7 +293,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     // Reads the display property by reflection and uppercases it. Any exception
                     // while reading hides the item rather than failing the refresh.
                     string propertyText = Convert.ToString(value.GetType().GetProperty(this.DisplayMemberPath).GetValue(value, null)).ToUpper();
-                    if (propertyText == searchString.ToUpper() || !propertyText.Contains(searchString.ToUpper()))
+                    if (!propertyText.Contains(searchString.ToUpper()))
                     {
                         return false;
                     }
