@@ -1,8 +1,10 @@
 // Stand-in for AvalonEdit (ICSharpCode.AvalonEdit): a text editor control over a TextDocument, with
 // the highlighting, folding and search entry points that 002_SCADACommonCtrl calls. It keeps the
-// text and the settings; it draws no highlighting, folds nothing and shows no search panel.
+// text and the settings, and shows and edits the text in a plain TextBox (Themes/Generic.xaml); it
+// draws no highlighting, folds nothing and shows no search panel.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,10 +15,12 @@ using ICSharpCode.AvalonEdit.Editing;
 using ICSharpCode.AvalonEdit.Highlighting;
 
 [assembly: XmlnsDefinition("http://icsharpcode.net/sharpdevelop/avalonedit", "ICSharpCode.AvalonEdit")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace ICSharpCode.AvalonEdit
 {
-    public class TextEditor : Control
+    /// <summary>Its template's TextBox binds to Text, which is announced on every change of the document.</summary>
+    public class TextEditor : Control, INotifyPropertyChanged
     {
         public static readonly DependencyProperty ShowLineNumbersProperty =
             DependencyProperty.Register("ShowLineNumbers", typeof(bool), typeof(TextEditor), new PropertyMetadata(false));
@@ -25,10 +29,12 @@ namespace ICSharpCode.AvalonEdit
         public static readonly DependencyProperty SyntaxHighlightingProperty =
             DependencyProperty.Register("SyntaxHighlighting", typeof(IHighlightingDefinition), typeof(TextEditor));
 
+        static TextEditor() { DefaultStyleKeyProperty.OverrideMetadata(typeof(TextEditor), new FrameworkPropertyMetadata(typeof(TextEditor))); }
+
         public TextEditor()
         {
             TextArea = new TextArea { Document = Document };
-            Document.TextChanged += (s, e) => OnTextChanged(e);
+            Document.TextChanged += (s, e) => { OnTextChanged(e); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Text))); };
         }
 
         public TextDocument Document { get; } = new TextDocument();
@@ -43,6 +49,7 @@ namespace ICSharpCode.AvalonEdit
         public int LineCount => Document.LineCount;
 
         public event EventHandler TextChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public void AppendText(string textData) => Document.Text += textData;
 

@@ -1,6 +1,8 @@
 // Stand-in for Extended.Wpf.Toolkit (Xceed.Wpf.Toolkit): DateTimePicker, CheckComboBox and Zoombox,
-// with the members 002_SCADACommonCtrl calls. They hold the value, the selection and the scale;
-// their templates (drop-downs, calendars, pan and zoom) are not rebuilt.
+// with the members 002_SCADACommonCtrl calls. They hold the value, the selection and the scale, and
+// their templates (Themes/Generic.xaml) are the smallest that show and edit them: a text box for
+// the value, a drop-down of check boxes, the content scaled in a scroll viewer. No calendar or
+// spinner, no panning by mouse.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -11,6 +13,7 @@ using Xceed.Wpf.Toolkit.Primitives;
 
 [assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit")]
 [assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit.Zoombox")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace Xceed.Wpf.Toolkit
 {
@@ -18,6 +21,8 @@ namespace Xceed.Wpf.Toolkit
 
     public class DateTimePicker : Control
     {
+        static DateTimePicker() { DefaultStyleKeyProperty.OverrideMetadata(typeof(DateTimePicker), new FrameworkPropertyMetadata(typeof(DateTimePicker))); }
+
         public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register("Value", typeof(DateTime?), typeof(DateTimePicker),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
@@ -31,19 +36,41 @@ namespace Xceed.Wpf.Toolkit
         public string FormatString { get => (string)GetValue(FormatStringProperty); set => SetValue(FormatStringProperty, value); }
     }
 
+    /// <summary>Each item stands in a CheckBox that is checked while the item is in SelectedItems.</summary>
     public class CheckComboBox : ItemsControl
     {
+        static CheckComboBox() { DefaultStyleKeyProperty.OverrideMetadata(typeof(CheckComboBox), new FrameworkPropertyMetadata(typeof(CheckComboBox))); }
+
         public CheckComboBox()
         {
             var items = new ObservableCollection<object>();
             items.CollectionChanged += (s, e) =>
             {
                 foreach (var o in (IEnumerable)e.NewItems ?? new object[0])
+                {
+                    if (ItemContainerGenerator.ContainerFromItem(o) is CheckBox box) box.IsChecked = true;
                     ItemSelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs(o, true));
+                }
                 foreach (var o in (IEnumerable)e.OldItems ?? new object[0])
+                {
+                    if (ItemContainerGenerator.ContainerFromItem(o) is CheckBox box) box.IsChecked = false;
                     ItemSelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs(o, false));
+                }
             };
             SelectedItems = items;
+        }
+
+        protected override DependencyObject GetContainerForItemOverride() => new CheckBox();
+
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is CheckBox;
+
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            var box = (CheckBox)element;
+            box.IsChecked = SelectedItems.Contains(item);
+            box.Checked += (s, e) => { if (!SelectedItems.Contains(item)) SelectedItems.Add(item); };
+            box.Unchecked += (s, e) => SelectedItems.Remove(item);
         }
 
         public IList SelectedItems { get; }
@@ -75,12 +102,21 @@ namespace Xceed.Wpf.Toolkit.Zoombox
 {
     public class Zoombox : ContentControl
     {
+        static Zoombox() { DefaultStyleKeyProperty.OverrideMetadata(typeof(Zoombox), new FrameworkPropertyMetadata(typeof(Zoombox))); }
+
         public static readonly DependencyProperty ScaleProperty =
             DependencyProperty.Register("Scale", typeof(double), typeof(Zoombox), new PropertyMetadata(1d));
 
         public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
 
-        /// <summary>The real control pans the content to the middle of its viewport; here there is no viewport.</summary>
-        public void CenterContent() { }
+        /// <summary>Scrolls the template's viewport (PART_Viewport) to the middle of the scaled content.</summary>
+        public void CenterContent()
+        {
+            if (Template?.FindName("PART_Viewport", this) is ScrollViewer viewport)
+            {
+                viewport.ScrollToHorizontalOffset(viewport.ScrollableWidth / 2);
+                viewport.ScrollToVerticalOffset(viewport.ScrollableHeight / 2);
+            }
+        }
     }
 }
