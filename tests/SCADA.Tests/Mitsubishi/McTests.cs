@@ -30,7 +30,8 @@ namespace SCADA.Tests.Mitsubishi
             using (var plc = new MC1EStandIn())
             using (var mc = new MC1EASCII(TestNet.Comm(plc.Port), 0))
             {
-                Assert.True(mc.WriteReg("D10", 1234, 5678));
+                Assert.True(mc.WriteReg("D10", -2, 5678));
+                Assert.Equal(-2, mc.ReadNReg("D10", 2)["D10"].Short);
                 Assert.Equal(5678, (int?)mc.ReadReg("D11"));
             }
         }
@@ -59,8 +60,9 @@ namespace SCADA.Tests.Mitsubishi
             using (var plc = new McFormatStandIn(format4, sum))
             using (var mc = (BaseProtocol)Activator.CreateInstance(driver, TestNet.Comm(plc.Port), 0))
             {
-                Assert.True(mc.WriteReg("D10", 1234));
-                Assert.Equal(1234, (int?)mc.ReadReg("D10"));
+                Assert.True(mc.WriteReg("D10", -2, 1234));
+                Assert.Equal(-2, mc.ReadNReg("D10", 2)["D10"].Short);
+                Assert.Equal(1234, (int?)mc.ReadReg("D11"));
                 Assert.True(mc.SetBit("M3"));
                 Assert.Equal(1, (int?)mc.ReadReg("M3"));
                 Assert.True(mc.WriteReg("CC5", 12));

@@ -20,8 +20,9 @@ namespace SCADA.Tests.Mitsubishi
             using (var plc = new SlmpStandIn())
             using (var slmp = (BaseProtocol)Activator.CreateInstance(driver, TestNet.Comm(plc.Port), 0))
             {
-                Assert.True(slmp.WriteReg("D10", 1234));
-                Assert.Equal(1234, (int?)slmp.ReadReg("D10"));
+                Assert.True(slmp.WriteReg("D10", -2, 1234));
+                Assert.Equal(-2, slmp.ReadNReg("D10", 2)["D10"].Short);
+                Assert.Equal(1234, (int?)slmp.ReadReg("D11"));
                 Assert.True(slmp.SetBit("M5"));
                 Assert.Equal(1, (int?)slmp.ReadReg("M5"));
                 Assert.True(slmp.SetBit("D0.5"));

@@ -15,6 +15,10 @@ namespace SCADA.Tests.ModbusDrivers
                 Assert.True(master.WriteReg("HR5", 1234, 4321));
                 Assert.Equal(4321, (int?)master.ReadReg("HR6"));
                 Assert.Equal(1234, device.Holding[5]);
+                Assert.True(master.WriteReg("HR7", -2, 5));               // a negative word stays four digits
+                Assert.Equal(65534, device.Holding[7]);
+                Assert.Equal(-2, master.ReadNReg("HR7", 2)["HR7"].Short);
+                Assert.Equal(5, (int?)master.ReadReg("HR8"));
                 Assert.True(master.WriteReg("C9", 1));
                 Assert.Equal(1, (int?)master.ReadReg("C9"));
                 device.InputRegs[3] = 77;

@@ -16,6 +16,9 @@ namespace SCADA.Tests.MoreDrivers
                 var r = fbs.ReadNReg("R100", 2);
                 Assert.Equal(0xBEEF, r["R100"].Value);
                 Assert.Equal(7, r["R101"].Value);
+                Assert.True(fbs.WriteReg("R11", -5, 7));
+                Assert.Equal(-5, fbs.ReadNReg("R11", 2)["R11"].Short);
+                Assert.Equal(7, (int?)fbs.ReadReg("R12"));
 
                 Assert.True(fbs.SetBit("M21"));
                 Assert.Equal(1, (int?)fbs.ReadReg("M21"));

@@ -15,6 +15,9 @@ namespace SCADA.Tests.MoreDrivers
             {
                 Assert.True(tcp.WriteReg("D10", 1234, 0xABCD));
                 Assert.True(tcp.SetBit("M12"));
+                Assert.True(serial.WriteReg("D20", -5, 7));
+                Assert.Equal(-5, tcp.ReadNReg("D20", 2)["D20"].Short);
+                Assert.Equal(7, (int?)tcp.ReadReg("D21"));
 
                 var d = serial.ReadNReg("D10", 2);
                 Assert.Equal(1234, d["D10"].Value);

@@ -51,7 +51,7 @@ namespace SCADA.Drive.FBs
                             sendStr += "0";
                     }
                     else
-                        sendStr += t.ToString("X4");
+                        sendStr += (t & 0xFFFF).ToString("X4");
                 });
             }
 

@@ -64,7 +64,7 @@ namespace SCADA.Drive.IDEC
                 if (DataDirect == DataDirect.Write)
                     WriteParams.ForEach(t =>
                     {
-                        sendStr += t.ToString("X4");
+                        sendStr += (t & 0xFFFF).ToString("X4");
                     });
             }
             else

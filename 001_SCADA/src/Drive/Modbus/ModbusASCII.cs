@@ -103,7 +103,7 @@ namespace SCADA.Drive.Modbus
                     sendStr += DataLength.ToString("X4");
                     //数据字节数  1字节
                     sendStr += (DataLength * 2).ToString("X2");
-                    WriteParams.ForEach(t => sendStr += t.ToString("X4"));
+                    WriteParams.ForEach(t => sendStr += (t & 0xFFFF).ToString("X4"));
                 }
             }
             else

@@ -67,7 +67,7 @@ namespace SCADA.Drive.Mitsubishi.MC
                 {
                     foreach (var item in this.WriteParams)
                     {
-                        cmdStr += (item).ToString("X4");
+                        cmdStr += (item & 0xFFFF).ToString("X4");
                     }
                 }
             }

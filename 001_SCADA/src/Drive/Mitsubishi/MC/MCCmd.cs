@@ -63,7 +63,7 @@ namespace SCADA.Drive.Mitsubishi.MC
                 {
                     foreach (var item in this.WriteParams)
                     {
-                        sendStr += (item).ToString("X4");
+                        sendStr += (item & 0xFFFF).ToString("X4");
                     }
                 }
                 else if (this.RegArea.RegDataType == RegDataType.Bit)

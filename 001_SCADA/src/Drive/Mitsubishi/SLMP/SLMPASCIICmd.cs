@@ -62,7 +62,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                                     break;
                                 case RegDataType.Word:
                                     foreach (var Value in WriteParams)
-                                        SendStr += Value.ToString("X4");
+                                        SendStr += (Value & 0xFFFF).ToString("X4");
                                     break;
                             }
                         }
