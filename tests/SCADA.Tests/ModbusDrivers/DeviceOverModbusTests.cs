@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SCADA.Drive.Inovance;
 using SCADA.Drive.WEINVIEW;
 using SCADA.Drive.XinYang;
+using StandIns;
 using Xunit;
 
 namespace SCADA.Tests.ModbusDrivers
@@ -36,6 +37,9 @@ namespace SCADA.Tests.ModbusDrivers
                 Assert.True(plc.WriteReg("MW4", 4321));
                 Assert.Equal(4321, peer.Slave.ListenReg["HR4"].Value);
                 Assert.Equal(4321, (int?)plc.ReadReg("MW4"));
+                Assert.True(plc.WriteReg("MW0.3", 1));                    // bit 3 of MW0 only
+                Assert.Equal(8, peer.Slave.ListenReg["HR0"].Value);
+                Assert.Equal(1, (int?)plc.ReadReg("MW0.3"));
                 Assert.True(plc.WriteReg("QX1.2", 1));                    // bit 1*8+2
                 Assert.Equal(1, peer.Slave.ListenReg["C10"].Value);
                 Assert.Equal(1, (int?)plc.ReadReg("QX1.2"));
@@ -44,6 +48,21 @@ namespace SCADA.Tests.ModbusDrivers
                 var sd = plc.WriteReg("SD3", 5);
                 Assert.False(sd.ReturnValue);
                 Assert.NotNull(sd.ErrorMessage);
+            }
+        }
+
+        [Fact]
+        public void Ac800ReadsAndWritesSdAndSmThroughItsOwnCodes()
+        {
+            using (var device = new Ac800StandIn())
+            using (var plc = new AC8000ModbusTcp(TestNet.Comm(device.Port), 1))
+            {
+                Assert.True(plc.WriteReg("SD4", 99));
+                Assert.Equal(99, device.SD[4]);
+                Assert.Equal(99, (int?)plc.ReadReg("SD4"));
+                Assert.True(plc.WriteReg("SM5", 1));
+                Assert.True(device.SM[5]);
+                Assert.Equal(1, (int?)plc.ReadReg("SM5"));
             }
         }
 

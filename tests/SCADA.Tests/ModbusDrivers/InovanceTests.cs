@@ -9,7 +9,7 @@ namespace SCADA.Tests.ModbusDrivers
     public class InovanceTests
     {
         // Modbus addresses of the H2U/H3U/H5U tables: X F800, Y FC00, M 0, T F000, C F400, D 0.
-        const string Listen = "C0-C40,C61440-C61450,C62464-C62474,C63488-C63520,C64512-C64540,C12288-C12300,HR0-HR20,HR9216-HR9230";
+        const string Listen = "C0-C40,C61440-C61450,C62464-C62474,C63488-C63520,C64512-C64540,C12288-C12300,C57344-C57350,HR0-HR20,HR9216-HR9230";
 
         [Theory]
         [InlineData(typeof(H2UModbusRtu), false)]
@@ -46,6 +46,9 @@ namespace SCADA.Tests.ModbusDrivers
             {
                 Assert.True(h3u.WriteReg("SD3", 55));
                 Assert.Equal(55, peer.Slave.ListenReg["HR9219"].Value);  // SD 0x2400
+                Assert.True(h3u.SetBit("S2"));
+                Assert.Equal(1, peer.Slave.ListenReg["C57346"].Value);   // S 0xE000
+                Assert.Equal(1, (int?)h3u.ReadReg("S2"));
             }
             using (var peer = new Peer(Listen))
             using (var h5u = new H5UModbusTcp(peer.Connect(), 1))

@@ -45,6 +45,18 @@ namespace SCADA.Tests.ModbusDrivers
         }
 
         [Fact]
+        public void AhSpecialRelaysAreCoilsFrom16384()
+        {
+            using (var peer = new Peer("C16384-C16390"))
+            using (var plc = new AH500(peer.Connect(), 1))
+            {
+                Assert.True(plc.SetBit("SM3"));
+                Assert.Equal(1, peer.Slave.ListenReg["C16387"].Value);
+                Assert.Equal(1, (int?)plc.ReadReg("SM3"));
+            }
+        }
+
+        [Fact]
         public void XinJieTimerAndCounterValuesHaveTheirOwnRegisters()
         {
             using (var peer = new Peer(Listen))

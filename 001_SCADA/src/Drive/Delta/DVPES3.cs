@@ -69,6 +69,13 @@ namespace SCADA.Drive.Delta
                 }
             },
             {
+                DVPAddressType.SM, new RegArea
+                {
+                    AreaName = "C",AreaDescription= "01 Read Coils (0x)",AddressWidth=AddressWidth.AddressLayoutBit,
+                    RegDataType = RegDataType.Bit, OnceReadCnt = 800,RegRanges= new List<RegRange> { new RegRange(0,65535) }
+                }
+            },
+            {
                 DVPAddressType.S, new RegArea
                 {
                     AreaName = "C",AreaDescription= "01 Read Coils (0x)",AddressWidth=AddressWidth.AddressLayoutBit,

@@ -247,6 +247,8 @@ namespace SCADA.Drive.Inovance
         {
             var regArea = GetRegArea(regName);
             BaseModbusCmd cmd = null;
+            if (regArea.AddressType == AddressType.MixHex && @params.Length == 1)
+                return WriteBit(regName, @params[0] == 1);
 
             if (regArea.AddressType == AddressType.MixOct)
             {

@@ -68,7 +68,7 @@ namespace SCADA.Drive.Inovance
             }},
             { InovanceType.H3U,new Dictionary<FxAddressType,Dictionary<RegRange,int>>{//H3U参考汇川 3u连接手册.pdf
                 { FxAddressType.GX,new Dictionary<RegRange,int>{
-                    {new RegRange(0,1023),0x2400}
+                    {new RegRange(0,1023),0xE000}
                 }},
                 { FxAddressType.GY,new Dictionary<RegRange,int>{
                     {new RegRange(0,1023),0xf800}

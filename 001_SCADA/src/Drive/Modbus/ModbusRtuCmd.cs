@@ -145,7 +145,8 @@ namespace SCADA.Drive.Modbus
                     tmpSendByte.Add((byte)bytesArray.Length);
                     tmpSendByte.AddRange(bytesArray);
                 }
-                else if (tmpSendByte[1] == (int)ModbusCmdCode.WriteSingleRegister || tmpSendByte[1] == (int)ModbusCmdCode.WriteMultipleRegister || tmpSendByte[1] == (int)ModbusCmdCode.Ws2812Control)
+                else if (tmpSendByte[1] == (int)ModbusCmdCode.WriteSingleRegister || tmpSendByte[1] == (int)ModbusCmdCode.WriteMultipleRegister || tmpSendByte[1] == (int)ModbusCmdCode.Ws2812Control
+                    || tmpSendByte[1] == (int)ModbusCmdCode.InovanceSMWriteMul || tmpSendByte[1] == (int)ModbusCmdCode.InovanceSDWriteMul)
                 {
                     if (tmpSendByte[1] != (int)ModbusCmdCode.WriteSingleRegister)
                     {

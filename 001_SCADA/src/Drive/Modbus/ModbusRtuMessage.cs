@@ -23,6 +23,8 @@ namespace SCADA.Drive.Modbus
                             case 0x02:
                             case 0x03:
                             case 0x04:
+                            case 0x64:
+                            case 0x66:
                                 //获得数据截取数组
                                 DataBody = MsgExtersion.SubBody(ResponseMsg, 3, ResponseMsg.Count - 2);
                                 if (RegArea.AddressType == AddressType.MixHex)
@@ -39,6 +41,8 @@ namespace SCADA.Drive.Modbus
                             case 0x10:
                             case 0x0F:
                             case 0x41:
+                            case 0x65:
+                            case 0x67:
                                 break;
                             default:
                                 switch (MessageBody[2])
