@@ -27,6 +27,10 @@ namespace SCADA.Tests.MoreDrivers
                 Assert.True(mp.WriteReg("MB000013", 1));
                 Assert.Equal(1, (int?)mp.ReadReg("MB000013"));
                 Assert.Equal(8, (int?)mp.ReadReg("MW00001"));
+                Assert.True(mp.WriteReg("ML00014", -70000));               // two words, low first
+                Assert.Equal(-70000, (int?)mp.ReadReg("ML00014"));
+                Assert.Equal(65534, (int?)mp.ReadReg("MW00015"));
+                Assert.Equal(61072, plc.Words[0x0D][14]);
             }
         }
 
@@ -36,8 +40,11 @@ namespace SCADA.Tests.MoreDrivers
             using (var plc = new MpeUdp())
             using (var mp = new MPE_MP3000(Udp(plc.Port), 0))
             {
-                Assert.Equal(0, (int?)mp.ReadReg("GW00007"));
+                Assert.True(mp.WriteReg("ML00014", -70000));               // a write first: it handshakes too
                 Assert.Equal(SCADA.Comm.ConnectStates.Connected, mp.ConnectState);
+                Assert.Equal(-70000, (int?)mp.ReadReg("ML00014"));
+                Assert.Equal(65534, plc.Words[0x0D][15]);
+                Assert.Equal(0, (int?)mp.ReadReg("GW00007"));
                 Assert.True(mp.WriteReg("GW00007", 77));
                 Assert.Equal(77, (int?)mp.ReadReg("GW00007"));
                 Assert.True(mp.WriteReg("GB000072", 1));

@@ -20,6 +20,9 @@ namespace SCADA.Tests.MoreDrivers
                 Assert.True(mp.WriteReg("MB000205", 1));
                 Assert.Equal(1, (int?)mp.ReadReg("MB000205"));
                 Assert.Equal(32, (int?)mp.ReadReg("MW00020"));
+                Assert.True(mp.SetBit("MB000207"));
+                Assert.True(mp.ResetBit("MB000205"));
+                Assert.Equal(128, (int?)mp.ReadReg("MW00020"));
             }
         }
     }

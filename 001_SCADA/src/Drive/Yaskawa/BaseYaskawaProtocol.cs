@@ -206,5 +206,15 @@ namespace SCADA.Drive.Yaskawa
             cmd.WriteParams = @params.ToList();
             return SendWriteCmd(cmd);
         }
+
+        public override ExecuteResult<bool> SetBit(string regName)
+        {
+            return WriteReg(regName, 1);
+        }
+
+        public override ExecuteResult<bool> ResetBit(string regName)
+        {
+            return WriteReg(regName, 0);
+        }
     }
 }

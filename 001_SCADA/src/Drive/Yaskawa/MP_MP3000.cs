@@ -40,6 +40,7 @@ namespace SCADA.Drive.Yaskawa
         /// <returns></returns>
         protected override BaseCmd CreateCmd(string tagName, DataDirect dataDirect = DataDirect.Read, int dataLength = 1)
         {
+            Handshake();
             var regArea = GetRegArea(TagExtersion.AreaParse(tagName));
             var address = 0;
             if (regArea.AddressWidth == AddressWidth.AddressLayoutBit)
@@ -211,7 +212,7 @@ namespace SCADA.Drive.Yaskawa
                 cmdBytes.Add(0x00);
                 cmdBytes.Add(0x00);
                 cmdBytes.Add(0x00);
-                cmdBytes.AddRange(BitConverter.GetBytes(DataLength + (int)RegArea.AddressWidth / 8 - 2).Take(2));//寄存器长度
+                cmdBytes.AddRange(BitConverter.GetBytes(DataLength * (int)RegArea.AddressWidth / 16).Take(2));//寄存器长度
             }
 
             if (DataDirect == DataDirect.Write)
@@ -519,7 +520,7 @@ namespace SCADA.Drive.Yaskawa
                 cmdBytes.AddRange(BitConverter.GetBytes(Address));//寄存器首地址
                 cmdBytes.Add(0x00);
                 cmdBytes.Add(0x00);
-                cmdBytes.AddRange(BitConverter.GetBytes(DataLength).Take(2));//寄存器长度
+                cmdBytes.AddRange(BitConverter.GetBytes(DataLength * (int)RegArea.AddressWidth / 16).Take(2));//寄存器长度
             }
 
             if (DataDirect == DataDirect.Write)
@@ -547,7 +548,7 @@ namespace SCADA.Drive.Yaskawa
                 else
                 {
                     foreach (int param in WriteParams)
-                        cmdBytes.AddRange(BitConverter.GetBytes(param).Take(2));    //写
+                        cmdBytes.AddRange(BitConverter.GetBytes(param).Take((int)RegArea.AddressWidth / 8));    //写
                 }
             }
             var header = new MPEthernetHeader(this.DataDirect, RegArea)
