@@ -39,13 +39,16 @@ namespace SCADA.Tests.SmallDevices
         public void Dlt645MeterReadsNamedQuantities()
         {
             using (var meter = new Dlt645Meter())
-            using (var dl = new DLT645(Link(meter.Port), "000000000001"))
+            using (var dl = new DLT645(Link(meter.Port), 1))
             {
                 meter.Set(0x02010100, 2, 1, 220.5);
                 meter.Set(0x02020100, 3, 3, 1.234);
+                var changed = new List<string>();
+                dl.RegReadValueChanged += (s, e) => { lock (changed) changed.Add(((SCADA.Drive.RegInfo)s).RegName); };
                 dl.BeginListen("A相电压,A相电流", 100);
                 Assert.True(TestNet.WaitUntil(() => dl.ListenReg["A相电流"].Double == 1.234, 5000));
                 Assert.Equal(220.5, dl.ListenReg["A相电压"].Double);
+                lock (changed) Assert.Contains("A相电流", changed);
             }
         }
 
@@ -131,7 +134,7 @@ namespace SCADA.Tests.SmallDevices
             using (var xk = new XK3190(xkComm, 1))
             using (var awh = new AWH(awhComm, 1))
             {
-                yaoHua.Broadcast(Encoding.ASCII.GetBytes("WW0012.5kg\r\nWN0100.0kg\r\n"));
+                yaoHua.Broadcast(Encoding.ASCII.GetBytes("WWWW0012.5  kg\r\nWNWW 0100.0 kg\r\n"));
                 Assert.True(TestNet.WaitUntil(() => xk.ListenReg["GrossWeight"].Float == 100f));
                 Assert.Equal(12.5f, xk.ListenReg["NetWeight"].Float);
                 Assert.Equal("kg", xk.ListenReg["NetWeight"].Comment.Unit);

@@ -19,6 +19,7 @@ namespace SCADA.Drive.DL
         {
             this.Comm = comm;
             TargetDevice = "DLT645";
+            this.MeterAddress = address.ToString().PadLeft(12, '0');
         }
 
         public DLT645(IComm comm, string address) : this(comm, 0)
@@ -150,7 +151,7 @@ namespace SCADA.Drive.DL
                     {
                         Comment = new SCADA.Drive.RegAnnotation() { Annotation = reg, ViewType = SCADA.Drive.RegViewType.Double }
                     };
-                    ListenReg.Add(reg, reginfo);
+                    AddVarToListenReg(reg, reginfo);
                 }
             }
             return true;

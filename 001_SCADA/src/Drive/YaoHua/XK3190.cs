@@ -74,7 +74,7 @@ namespace SCADA.Drive.YaoHua
             {
                 reg = ListenReg["GrossWeight"];
             }
-            reg.Float = float.Parse(msg.Substring(2, msg.Length - 4));
+            reg.Float = float.Parse(msg.Substring(2, msg.Length - 4).Trim('W', ' '));
             reg.Comment.Unit =unit;
         }
 
