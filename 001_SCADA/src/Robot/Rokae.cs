@@ -40,6 +40,7 @@ namespace SCADA.Robot
             try
             {
                 List<byte> data = Comm.ReadBytes(Encoding.ASCII.GetBytes("jnt_trq\r").ToList(), new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 0x0D } });
+                bool torqueArrived = data != null;
                 if (data != null)
                 {
                     var arr = data.ListToString().Trim().Split(',');
@@ -71,7 +72,7 @@ namespace SCADA.Robot
                 {
                     ConnectState = ConnectStates.UnConnect;
                 }
-                return true;
+                return torqueArrived && data != null;
             }
             catch(Exception)
             {

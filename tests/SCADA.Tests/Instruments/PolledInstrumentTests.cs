@@ -63,6 +63,9 @@ namespace SCADA.Tests.Instruments
                 Assert.Equal(1.25, result.Current);
                 Assert.Equal(275.5, result.Power);
                 Assert.Equal(50, result.Frequency);
+
+                peer.Reply = q => null;
+                Assert.Null(meter.ReadResult());
             }
         }
 

@@ -87,14 +87,14 @@ namespace SCADA.Tests.Instruments
             using (var peer = new Peer())
             using (var meter = new GiJCY(peer.Comm, 0))
             {
-                // 220.50 V, 1.234 A, 1450 rpm, 275.60 W, ended by 0x12
+                // 220.50 V, 1.234 A, 18 rpm (a 0x12 data byte), 275.60 W, ended by 0x12: 14 bytes
                 peer.Reply = q => q.SequenceEqual(new byte[] { 0, 1 })
-                    ? new byte[] { 1, 0x56, 0x22, 0x04, 0xD2, 0, 0, 0x05, 0xAA, 0, 0, 0x6B, 0xA8, 0x12 } : null;
+                    ? new byte[] { 1, 0x56, 0x22, 0x04, 0xD2, 0, 0, 0, 0x12, 0, 0, 0x6B, 0xA8, 0x12 } : null;
                 meter.BeginListen(new List<string>(), 20);
-                Assert.True(TestNet.WaitUntil(() => meter.ListenReg["Rpm"].Value == 1450, 4000));
+                Assert.True(TestNet.WaitUntil(() => meter.ListenReg["Power"].Float == 275.6f, 4000));
                 Assert.Equal(220.5f, meter.ListenReg["Voltage"].Float);
                 Assert.Equal(1.234f, meter.ListenReg["Apms"].Float);
-                Assert.Equal(275.6f, meter.ListenReg["Power"].Float);
+                Assert.Equal(18, meter.ListenReg["Rpm"].Value);
             }
         }
 

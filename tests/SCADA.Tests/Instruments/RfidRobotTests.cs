@@ -26,7 +26,7 @@ namespace SCADA.Tests.Instruments
             if (q.Length < 4 || q[q.Length - 1] != 0x03 || q[q.Length - 2] != q.Take(q.Length - 2).Aggregate((byte)0, (s, b) => (byte)(s + b)))
                 return new byte[] { 0x34, 0x34, 0x03 };
             string cmd = Encoding.ASCII.GetString(q, 0, 2);
-            if (cmd == "VE") return Encoding.ASCII.GetBytes("0\r\nIQT1-FP-R4-V1\r\n150734\r\nSW20\r\n2021-03-01\x03");
+            if (cmd == "VE") return Answer(Encoding.ASCII.GetBytes("\r\nIQT1-FP-R4-V1\r\n150734\r\nSW20\r\n2021-03-01"));
             if (cmd == "SF") return Answer(tagId);
             int word = Convert.ToInt32(Encoding.ASCII.GetString(q, 2, 4), 16), count = Convert.ToInt32(Encoding.ASCII.GetString(q, 6, 2), 16);
             if (cmd == "SR") return Answer(memory.Skip(word * 4).Take(count * 4));
@@ -66,6 +66,23 @@ namespace SCADA.Tests.Instruments
                 Assert.True(TestNet.WaitUntil(() => robot.ListenReg["J6Angle"].Double == -60.5, 4000));
                 Assert.Equal(new[] { 0.1, 0.2, 0.3, 0.4, 0.5, -0.6 }, Enumerable.Range(1, 6).Select(i => robot.ListenReg[$"J{i}Torque"].Double));
                 Assert.Equal(10, robot.ListenReg["J1Angle"].Double);
+            }
+        }
+
+        [Fact]
+        public void SilentRokaeCompletesNoScanAndStaysUnconnected()
+        {
+            int asked = 0, scans = 0;
+            using (var peer = new Peer(100))
+            using (var robot = new Rokae(peer.Comm, 0))
+            {
+                peer.Text = q => { asked++; return null; };
+                robot.ScanCompleted += (s, e) => scans++;
+                robot.BeginListen(new List<string>(), 20);
+                // the fourth request comes after the first scan has ended
+                Assert.True(TestNet.WaitUntil(() => asked >= 4, 4000));
+                Assert.Equal(0, scans);
+                Assert.Equal(SCADA.Comm.ConnectStates.UnConnect, robot.ConnectState);
             }
         }
     }

@@ -27,6 +27,7 @@ namespace SCADA.Instrument.NaPui
             var resilt = new PoweMeterReuslt(this);
             para = new PM9805Request(DeviceAddress,PM9805FuntionTypes.Read);
             var response = Comm.ReadBytes(para.Encoding(), new ResponseInfo(ResponseType.Length) {Length = 24});
+            if (response == null) return null;
             if (response.Count == 24)
             {
                 resilt.Voltage = BitConverter.ToSingle(response.ToArray(), 3);

@@ -62,7 +62,7 @@ namespace SCADA.Instrument.ZheZhou
 
                 comm.ResponseInfos = new List<ResponseInfo>()
                 {
-                    new ResponseInfo(ResponseType.EndFlag) {EndFlags = new byte[] {0b00010010}}
+                    new ResponseInfo(ResponseType.Length) {Length = 14}
                 };
                 ConnectState = comm.ConnectState;
                 comm.ConnectStateChanged += Comm_ConnectStateChanged;

@@ -43,7 +43,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
             {
                 IQT1_X_R4_V1Cmd cmd = new IQT1_X_R4_V1Cmd() { CommandType = CommandType.VE, ContainAddress = ContainAddress };
                 var bytes = Comm.ReadBytes(cmd.Encoding(), new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 0x03 } });
-                bytes.RemoveAt(bytes.Count - 1);
+                bytes.RemoveRange(bytes.Count - 2, 2);
                 string[] datas = Regex.Split(bytes.ListToString(), "\r\n");
                 if (datas.Length == 5)
                 {
