@@ -13,7 +13,7 @@ namespace SCADA.Tests.Cnc
         /// settings and macro variables, framed as the driver reads it: prompt, CR LF STX, the
         /// text, ETB over Ethernet, CR LF prompt.
         /// </summary>
-        static TcpServer Machine(int port, bool tcp)
+        static TcpServer Machine(int port, bool tcp, string status)
         {
             var q = new Dictionary<string, string>
             {
@@ -23,7 +23,7 @@ namespace SCADA.Tests.Cnc
                 ["Q300"] = "P.O. TIME, 00012:30:05",
                 ["Q303"] = "LAST CYCLE, 000:01:30",
                 ["Q402"] = "M30 #1, 42",
-                ["Q500"] = "PROGRAM, O01234, IDLE, PARTS, 42",
+                ["Q500"] = status,
             };
             var macros = new Dictionary<string, double> { ["1098"] = 0, ["3026"] = 7, ["3027"] = 2500, ["3004"] = 0 };
             var server = new TcpServer(port, new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 0x0D } });
@@ -37,12 +37,12 @@ namespace SCADA.Tests.Cnc
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void HaasReadsTheMachineRegistersFromQueries(bool tcp)
+        [InlineData(false, "PROGRAM, O01234, IDLE, PARTS, 42", "IDLE")]
+        [InlineData(true, "STATUS, BUSY", "BUSY")]
+        public void HaasReadsTheMachineRegistersFromQueries(bool tcp, string q500, string status)
         {
             int port = TestNet.FreePort();
-            using (Machine(port, tcp))
+            using (Machine(port, tcp, q500))
             using (BaseHaasCNC haas = tcp ? (BaseHaasCNC)new HaasCNCTcp(new TcpComm("127.0.0.1", port), 0) : new HaasCNCSerial(new TcpComm("127.0.0.1", port), 0))
             {
                 Assert.True(TestNet.WaitConnected(haas.Comm));
@@ -55,7 +55,7 @@ namespace SCADA.Tests.Cnc
                 Assert.Equal(12 * 3600 + 30 * 60 + 5, r["PowerOnTime"].Int32);
                 Assert.Equal(90, r["CuttingTimePerCycle"].Int32);
                 Assert.Equal(42, r["PartCount"].Int32);
-                Assert.Equal("IDLE", r["Status"].StringValue);
+                Assert.Equal(status, r["Status"].StringValue);
                 Assert.Equal("7.000000", r["ToolNumber"].StringValue);
                 Assert.Equal(2500, r["ActSpindleSpeed"].Int32);
             }

@@ -75,7 +75,7 @@ namespace SCADA.CNC.Haas
                 }
                 else if (msg.MessageStr.StartsWith(">STATUS"))
                 {
-                    ListenReg[Status].StringValue = Regex.Split(msg.Value, " ")[1];
+                    ListenReg[Status].StringValue = msg.Value;
                 }
                 ListenReg[Status].LastUpdateTime = now;
                 msg = GetMacroValue(1098);
