@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using SCADA.SMT.NPM;
 using Xunit;
 
@@ -15,7 +16,8 @@ namespace SCADA.Tests.SecsSmt
                 new Verification { TransactionID = 5, Date = "20240102", MCNo = 2, FAdd = 10, Parts = "R0402", ReelID = "RL1", ChipRemain = 900 },
                 new Verification { TransactionID = 6, MCNo = 3, Operator = "op" },
             };
-            var bytes = new NPMLNBCommand { CommandName = nameof(Verification), NPMCommand = sent }.Encoding();
+            var bytes = new NPMLNBCommand { CommandName = nameof(Verification), SeqID = 9, NPMCommand = sent }.Encoding();
+            Assert.Equal("9", XDocument.Parse(System.Text.Encoding.UTF8.GetString(bytes.ToArray())).Root.Element("Header").Element("SessionId").Value);
 
             var msg = new NPMMessage();
             msg.Decoding(bytes);

@@ -31,7 +31,7 @@ namespace SCADA.Tests.SecsSmt
                 using (var host = new NXTHostInteface(new TcpComm("127.0.0.1", port), 0) { Events = events })
                 {
                     host.CommandReceived += (s, c) => { lock (cmds) cmds.Add(c); };
-                    host.OnBeforeScan(null);
+                    host.BeginListen("");
                     Assert.True(connected.Wait(3000));
                     var got = new List<string>();
                     foreach (var m in messages)
@@ -51,17 +51,22 @@ namespace SCADA.Tests.SecsSmt
                 $"PCBCHECKOUT\t11\t{T}\tL1\tM1\t1\tPG1\tP001\t30\tOK",
                 $"MCALARMON\t12\t{T}\tL1\tM1\t3\t0000ABCD\t00000001",
                 $"MCSTATECHANGE\t13\t{T}\tL1\tM1\t3\tIDLE\tRUN",
-                $"FEEDERUSAGE\t14\t{T}\tL1\tM1\t3\t1\r1\t2\tF01\t10\t0\t0\t0\t0");
+                $"FEEDERUSAGE\t14\t{T}\tL1\tM1\t3\t2\r1\t2\tF01\t10\t0\t0\t0\t0\r1\t3\tF02\t7\t1\t0\t0\t0",
+                $"HEADUSAGE\t15\t{T}\tL1\tM1\t3\t0",
+                $"NOZZLEUSAGE\t16\t{T}\tL1\tM1\t3\t1\r1\t2\tN01\tNZ\t0\tOK\t5\t0\t0\t0\t0\t0\t0");
             Assert.Equal(new[]
             {
                 "\u0002PCBCHECKOUT_ACK\t11\tOK\tM1\t1\tPG1\tP001\u0003",
                 "\u0002MCALARMON_ACK\t12\tOK\tM1\t3\u0003",
                 "\u0002MCSTATECHANGE_ACK\t13\tOK\tM1\t3\u0003",
                 "\u0002FEEDERUSAGE_ACK\t14\tOK\tM1\t3\u0003",
+                "\u0002HEADUSAGE_ACK\t15\tOK\tM1\t3\u0003",
+                "\u0002NOZZLEUSAGE_ACK\t16\tOK\tM1\t3\u0003",
             }, acks);
-            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE" }, cmds.Select(c => c.CommandName));
+            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE" }, cmds.Select(c => c.CommandName));
             var checkout = (PCBCHECKOUT)cmds[0];
             Assert.Equal(("P001", new DateTime(2024, 1, 2, 3, 4, 5), 30, "OK"), (checkout.PanelID, checkout.Time, checkout.CriticalMslRemainingTime, checkout.PanelStatus));
+            Assert.Equal(new[] { "F01", "F02" }, ((FEEDERUSAGE)cmds[3]).FeederUsageInfos.Select(f => f.FeederID));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace SCADA.SMT.NPM
         public override List<byte> Encoding()
         {
             XElement na = new XElement("root");
-            na.Add(new Header { CommandName = CommandName, ResultCode = 0 }.ToXElement());
+            na.Add(new Header { SessionId = SeqID, CommandName = CommandName, ResultCode = 0 }.ToXElement());
 
             XElement cmd = new XElement(CommandName);
             foreach (var item in NPMCommand)

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class AUTOPGCHANGE : HostInterfaceCommand
+    public class AUTOPGCHANGE : HostInterfaceCommand
     {
         public AUTOPGCHANGE() { }
         public AUTOPGCHANGE(string str)

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class BOMLIST : HostInterfaceCommand
+    public class BOMLIST : HostInterfaceCommand
     {
         #region property
 
@@ -50,7 +50,7 @@ namespace SCADA.SMT.NXT
         }
     }
 
-        internal class UsedBOM
+        public class UsedBOM
         {
             /// <summary>
             /// ボックス名

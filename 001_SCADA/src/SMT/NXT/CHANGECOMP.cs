@@ -5,11 +5,14 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class CHANGECOMP : HostInterfaceCommand
+    public class CHANGECOMP : HostInterfaceCommand
     {
         public CHANGECOMP() { }
         public CHANGECOMP(string str)
         {
+            var data = str.Trim().Split('\r');
+            this.Fill(data[0], nameof(CommandName), nameof(SeqID), nameof(Time), nameof(LineName), nameof(MachineName), nameof(ModuleNo));
+            CHANGECOMPONENTs = data.Skip(1).Select(NXTHelper.ToInfo<CHANGECOMPONENT>).ToList();
         }
 
         public List<CHANGECOMPONENT> CHANGECOMPONENTs { get; set; } = new List<CHANGECOMPONENT>();
@@ -37,7 +40,7 @@ namespace SCADA.SMT.NXT
         }
     }
 
-    internal class CHANGECOMPONENT
+    public class CHANGECOMPONENT
     {
         public string StageNo { get; set; }
         public string SlotNo { get; set; }

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class FEEDERUSAGE : HostInterfaceCommand
+    public class FEEDERUSAGE : HostInterfaceCommand
     {   
         public List<FeederUsageInfo> FeederUsageInfos { get; set; }=new List<FeederUsageInfo>();
         public FEEDERUSAGE() { }
@@ -23,6 +23,7 @@ namespace SCADA.SMT.NXT
             LineName = strArray[3];
             MachineName = strArray[4];
             ModuleNo =int.Parse(strArray[5]);
+            FeederUsageInfos = str.Trim().Split('\r').Skip(1).Select(NXTHelper.ToInfo<FeederUsageInfo>).ToList();
         }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace SCADA.SMT.NXT
     /// <summary>
     /// 飞达使用情况
     /// </summary>
-    internal class FeederUsageInfo
+    public class FeederUsageInfo
     {
         public string StageNo { get; set; }
         public string SlotNo { get; set; }

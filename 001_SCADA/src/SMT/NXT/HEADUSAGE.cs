@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class HEADUSAGE : HostInterfaceCommand
+    public class HEADUSAGE : HostInterfaceCommand
     {
         public List<string> HEADUSAGEs { get; set; } = new List<string>();
         public HEADUSAGE() { }
@@ -20,8 +20,9 @@ namespace SCADA.SMT.NXT
             }
             SeqID = Int32.Parse(strArray[1]);
             Time =NXTHelper.DateTimePares( strArray[2]);
-            MachineName = strArray[3];
-            ModuleNo = int.Parse(strArray[4]);
+            LineName = strArray[3];
+            MachineName = strArray[4];
+            ModuleNo = int.Parse(strArray[5]);
         }
 
         /// <summary>

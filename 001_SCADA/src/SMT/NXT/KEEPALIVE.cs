@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class KEEPALIVE : HostInterfaceCommand
+    public class KEEPALIVE : HostInterfaceCommand
     {
         public KEEPALIVE() { }
         public KEEPALIVE(string str)

@@ -5,11 +5,14 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class LOADCOMP : HostInterfaceCommand
+    public class LOADCOMP : HostInterfaceCommand
     {
         public LOADCOMP() { }
         public LOADCOMP(string str)
         {
+            var data = str.Trim().Split('\r');
+            this.Fill(data[0], nameof(CommandName), nameof(SeqID), nameof(Time), nameof(LineName), nameof(MachineName), nameof(ModuleNo));
+            LOADCOMPs = data.Skip(1).Select(NXTHelper.ToInfo<CHANGECOMPONENT>).ToList();
         }
 
         public List<CHANGECOMPONENT> LOADCOMPs { get; set; } = new List<CHANGECOMPONENT>();

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    internal class MCALARMOFF : HostInterfaceCommand
+    public class MCALARMOFF : HostInterfaceCommand
     {
        
         public MCALARMOFF() { }

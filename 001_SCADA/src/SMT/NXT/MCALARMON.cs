@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    class MCALARMON : HostInterfaceCommand
+    public class MCALARMON : HostInterfaceCommand
     {
         #region 构造函数
         public MCALARMON()

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    class MCSTATECHANGE : HostInterfaceCommand
+    public class MCSTATECHANGE : HostInterfaceCommand
     {
         #region 构造函数
         public MCSTATECHANGE()

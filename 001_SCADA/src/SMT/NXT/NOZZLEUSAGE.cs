@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    class NOZZLEUSAGE : HostInterfaceCommand
+    public class NOZZLEUSAGE : HostInterfaceCommand
     {
         #region 吸嘴使用情况信息
         public List<NozzleUsageInfo> NozzleUsageInfos { get; set; } = new List<NozzleUsageInfo>();
@@ -18,6 +18,9 @@ namespace SCADA.SMT.NXT
 
         public NOZZLEUSAGE(string str)
         {
+            var data = str.Trim().Split('\r');
+            this.Fill(data[0], nameof(CommandName), nameof(SeqID), nameof(Time), nameof(LineName), nameof(MachineName), nameof(ModuleNo));
+            this.NozzleUsageInfos = data.Skip(1).Select(NXTHelper.ToInfo<NozzleUsageInfo>).ToList();
         }
         #endregion
 
@@ -54,7 +57,7 @@ namespace SCADA.SMT.NXT
         }
     }
 
-    class NozzleUsageInfo
+    public class NozzleUsageInfo
     {
         #region 吸嘴编号
         public string NozzleNo { get; set; }

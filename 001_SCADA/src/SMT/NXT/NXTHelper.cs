@@ -37,5 +37,27 @@ namespace SCADA.SMT.NXT
                 throw new Exception("日期格式错误");
             }
         }
+
+        /// <summary>
+        /// 一行 \t 分隔的字段依次填入 target 的各名属性(时间按 yyyyMMddHHmmss)
+        /// </summary>
+        public static T Fill<T>(this T target, string line, params string[] names)
+        {
+            var vals = line.Split('\t');
+            for (int i = 0; i < names.Length && i < vals.Length; i++)
+            {
+                var p = typeof(T).GetProperty(names[i]);
+                p.SetValue(target, p.PropertyType == typeof(DateTime) ? vals[i].DateTimePares() : Convert.ChangeType(vals[i], p.PropertyType));
+            }
+            return target;
+        }
+
+        /// <summary>
+        /// 明细行按属性声明顺序填入新对象, 与明细类 ToString 的顺序一致
+        /// </summary>
+        public static T ToInfo<T>(this string line) where T : new()
+        {
+            return new T().Fill(line, typeof(T).GetProperties().Select(p => p.Name).ToArray());
+        }
     }
 }

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    class PARTSSUPPLY : HostInterfaceCommand
+    public class PARTSSUPPLY : HostInterfaceCommand
     {
         #region 构造函数
         public PARTSSUPPLY()
@@ -14,6 +14,8 @@ namespace SCADA.SMT.NXT
 
         public PARTSSUPPLY(string str)
         {
+            this.Fill(str.Trim(), nameof(CommandName), nameof(SeqID), nameof(Time), nameof(LineName), nameof(MachineName), nameof(ModuleNo), nameof(StageNo), nameof(GroupNo),
+                nameof(SlotNo), nameof(SubSlotNo), nameof(PartNo), nameof(ReelID), nameof(ManualPermission), nameof(VerifyType), nameof(TrayCount), nameof(TrayX), nameof(TrayY));
         }
         #endregion
 

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    class PGCHANGE : HostInterfaceCommand
+    public class PGCHANGE : HostInterfaceCommand
     {
         #region 构造函数
         public PGCHANGE()

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace SCADA.SMT.NXT
 {
-    class PGCHANGEII : HostInterfaceCommand
+    public class PGCHANGEII : HostInterfaceCommand
     {
         #region 使用的所有供料单元内物料信息(用于供料方式判断)
         public List<UsedPG> UsedPGs { get; set; } = new List<UsedPG>();
@@ -69,7 +69,7 @@ namespace SCADA.SMT.NXT
             return this.SendByte;
         }
     }
-    class UsedPG
+    public class UsedPG
     {
         #region -载具号
         public string StageNo { get; set; }

@@ -7,7 +7,7 @@ namespace SCADA.SMT.NXT
     ///<summary>
     ///生产完了报告
     ///</summary>
-    class PRODCOMPLETED : HostInterfaceCommand
+    public class PRODCOMPLETED : HostInterfaceCommand
     {
         public PRODCOMPLETED()
         {

@@ -7,7 +7,7 @@ namespace SCADA.SMT.NXT
     /// <summary>
     /// 回收信息上报
     /// </summary>
-    class RECOVERYUP : HostInterfaceCommand
+    public class RECOVERYUP : HostInterfaceCommand
     {
         public RECOVERYUP()
         {

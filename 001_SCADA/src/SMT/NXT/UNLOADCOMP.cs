@@ -1,6 +1,6 @@
 namespace SCADA.SMT.NXT
 {
-    class UNLOADCOMP : LOADCOMP
+    public class UNLOADCOMP : LOADCOMP
     {
         public UNLOADCOMP()
         {
