@@ -47,6 +47,32 @@ namespace SCADA.Tests.Mitsubishi
         }
 
         [Fact]
+        public void ThirtyTwoBitCountersKeepTheirHighWord()
+        {
+            using (var plc = new FxStandIn())
+            using (var fx = new FX2N(TestNet.Comm(plc.Port), 0))
+            {
+                Assert.True(fx.WriteReg("CC200", 100000));
+                Assert.True(fx.WriteReg("CC201", -7));
+                Assert.Equal(100000, (int?)fx.ReadReg("CC200"));
+                Assert.Equal(-7, (int?)fx.ReadReg("CC201"));
+            }
+        }
+
+        [Fact]
+        public void EFormForcedTimerAndCounterContactsReadBack()
+        {
+            using (var plc = new FxStandIn())
+            using (var fx = new FX3U(TestNet.Comm(plc.Port), "0"))
+            {
+                Assert.True(fx.SetBit("T5"));
+                Assert.True(fx.SetBit("C3"));
+                Assert.Equal(1, (int?)fx.ReadReg("T5"));
+                Assert.Equal(1, (int?)fx.ReadReg("C3"));
+            }
+        }
+
+        [Fact]
         public void EnetModelsSendTheSameFramesOverTcp()
         {
             using (var plc = new FxStandIn())

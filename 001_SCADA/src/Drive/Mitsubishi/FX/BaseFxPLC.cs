@@ -91,6 +91,8 @@ namespace SCADA.Drive.Mitsubishi.FX
             if (@params.Count() == 0)
                 return false;
             RegArea regArea = GetRegArea(regName);
+            if (regArea.AreaName == FxAddressType.CC.ToString() && !(this is MC.MCF1))
+                regArea = GetRegistersByRangeName(regName).FirstOrDefault().Value.RegArea;
             if (regArea.AddressType == AddressType.MixHex && @params.Count() == 1)
                 return WriteBit(regName, @params[0] == 1);
             RegRange reg = TagExtersion.RangeParse(regName, regArea.AddressType);
