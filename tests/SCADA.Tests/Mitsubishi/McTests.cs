@@ -36,6 +36,18 @@ namespace SCADA.Tests.Mitsubishi
         }
 
         [Fact]
+        public void MC1EAsciiBitsReadBackAsWritten()
+        {
+            using (var plc = new MC1EStandIn())
+            using (var mc = new MC1EASCII(TestNet.Comm(plc.Port), 0))
+            {
+                Assert.True(mc.WriteReg("M20", 1));
+                Assert.Equal(1, (int?)mc.ReadReg("M20"));
+                Assert.Equal(0, (int?)mc.ReadReg("M28"));
+            }
+        }
+
+        [Fact]
         public void MC1EEndCodeAndSilenceAreFailures()
         {
             using (var plc = new MC1EStandIn())

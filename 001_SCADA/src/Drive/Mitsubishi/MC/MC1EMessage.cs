@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 
 namespace SCADA.Drive.Mitsubishi.MC
@@ -46,6 +47,10 @@ namespace SCADA.Drive.Mitsubishi.MC
                     else
                     {
                         this.DataBody = MsgExtersion.SubBody(responseMsg, 4, int.MaxValue);
+                        if (this.RegArea.RegDataType == RegDataType.Bit)//位软元件按字返回,每字高字节在前
+                        {
+                            this.DataBody = this.DataBody.Select((t, i) => this.DataBody[i ^ 2]).ToList();
+                        }
                     }
                     this.Data = MsgExtersion.Decoding(this.DataBody, this.Protocol, this.RegArea);
                 }
