@@ -44,5 +44,19 @@ namespace SCADA.Tests.Mitsubishi
                 Assert.Equal(5678, (int?)q.ReadReg("D11"));
             }
         }
+
+        [Fact]
+        public void QJ71E71BitsReadBackAsSet()
+        {
+            using (var plc = new MelsoftStandIn())
+            using (var q = new QJ71E71(TestNet.Comm(plc.Port), 0))
+            {
+                Assert.True(q.SetBit("M3"));
+                Assert.True(q.WriteReg("M5", 1));
+                Assert.Equal(1, (int?)q.ReadReg("M3"));
+                Assert.Equal(0, (int?)q.ReadReg("M4"));
+                Assert.Equal(1, (int?)q.ReadReg("M5"));
+            }
+        }
     }
 }

@@ -85,10 +85,11 @@ namespace SCADA.Drive.Mitsubishi.QPLC
             });
 
 
-            sendBody.AddRange(BitConverter.GetBytes(Address));
+            bool bitRead = DataDirect == DataDirect.Read && RegArea.ParentRegArea.RegDataType == RegDataType.Bit;//位软元件按字读取,从对齐的字开始
+            sendBody.AddRange(BitConverter.GetBytes(bitRead ? Address - Address % 16 : Address));
             if (DataDirect == DataDirect.Read)
             {
-                sendBody.AddRange(BitConverter.GetBytes((short)DataLength));
+                sendBody.AddRange(BitConverter.GetBytes((short)(bitRead ? (Address % 16 + DataLength + 15) / 16 : DataLength)));
             }
             else
             {
