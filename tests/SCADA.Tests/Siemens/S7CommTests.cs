@@ -69,5 +69,19 @@ namespace SCADA.Tests.Siemens
                 Assert.Equal("ab", plc.ReadNReg("DB2.STRING10[20]")["DB2.STRING10[20]"].StringValue);
             }
         }
+
+        [Fact]
+        public void S7_1200WriteMulRegPutsItemsOfSeveralDbsAndAreasAtTheirOwnOffsets()
+        {
+            using (var dev = new S7CommDevice())
+            using (var plc = new S7_1200(TestNet.Comm(dev.Port), 1))
+            {
+                Assert.True(plc.WriteMulReg(new Dictionary<string, object[]> { { "DB5.DBW0", new object[] { (short)11 } }, { "DB5.DBW2", new object[] { (short)-22 } }, { "DB5.DBB4", new object[] { (byte)7 } }, { "DB6.DBB5", new object[] { (byte)8 } }, { "MW20", new object[] { (short)33 } } }));
+                Assert.Equal(11, (int?)plc.ReadReg("DB5.DBW0"));
+                Assert.Equal(-22, plc.ReadNReg("DB5.DBW2")["DB5.DBW2"].Short);
+                Assert.Equal(8, (int?)plc.ReadReg("DB6.DBB5"));
+                Assert.Equal(33, (int?)plc.ReadReg("MW20"));
+            }
+        }
     }
 }

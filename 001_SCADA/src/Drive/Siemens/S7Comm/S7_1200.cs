@@ -557,7 +557,7 @@ namespace SCADA.Drive.Siemens.S7Comm
             {
                 regValues[item.Key] = GetWriteByte(item.Key, encoding ?? Encoding.UTF8, item.Value);
             }
-            foreach (var item in regValues.GroupBy(t => t.Key.RegArea.AreaName))
+            foreach (var item in regValues.GroupBy(t => Regex.Match(t.Key.RegName, @"^DB\d+\.").Value + t.Key.RegArea.AreaName))
             {
                 var kvs = item.Select(t => t).OrderBy(t => t.Key.Address).ToList();
                 if (kvs.Count > 1)
@@ -566,7 +566,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                     for (int i = 1; i < kvs.Count; i++)
                     {
                         var next = kvs[i];
-                        if ((first.Key.Address + first.Value.Count == next.Key.Address) && (first.Value.Count + next.Value.Count < next.Key.RegArea.OnceReadCnt))
+                        if ((first.Key.Address + first.Value.Count * ((int)first.Key.RegArea.RegDataType / 8) == next.Key.Address) && (first.Value.Count + next.Value.Count < next.Key.RegArea.OnceReadCnt))
                         {
                             first.Value.AddRange(next.Value);
                             regValues.Remove(next.Key);
@@ -634,11 +634,12 @@ namespace SCADA.Drive.Siemens.S7Comm
                     foreach (var item in regValues)
                     {
                         string regName = item.Key.RegName;
+                        RegArea area;
+                        int addrNo, dbNo;
                         if (regName.StartsWith("DB"))
                         {
-                            var area = GetRegArea(Regex.Match(regName, "STRING|DB[XBWD]").Value);
-                            var dbNo = int.Parse(Regex.Match(regName, @"(?<=DB)\d{1,}").Value);
-                            int addrNo;
+                            area = GetRegArea(Regex.Match(regName, "STRING|DB[XBWD]").Value);
+                            dbNo = int.Parse(Regex.Match(regName, @"(?<=DB)\d{1,}").Value);
                             if (area.AreaName == "STRING")
                             {
                                 var addrAndLength = Regex.Match(regName, @"\d{1,}\[\d{1,}").Value.Split('[');
@@ -661,11 +662,17 @@ namespace SCADA.Drive.Siemens.S7Comm
                                     addrNo = TagExtersion.AddrParse(addrRegName, AddressType.DEC);
                                 }
                             }
-                            var cmdTemp = CreateCmd(area, addrNo, dbNo, DataDirect.Write, item.Value.Count);
-                            cmdTemp.DataLength = item.Value.Count;
-                            cmdTemp.WriteParams = item.Value.ToList();
-                            s7CommCmds.Add(cmdTemp);
                         }
+                        else
+                        {
+                            area = GetRegArea(TagExtersion.AreaParse(regName));
+                            dbNo = area.AreaName.StartsWith("V") ? 1 : 0;
+                            addrNo = area.AddressWidth == AddressWidth.AddressLayoutBit ? S7Extersions.S7BitRegParse(regName).StartAddress : TagExtersion.AddrParse(regName, AddressType.DEC);
+                        }
+                        var cmdTemp = CreateCmd(area, addrNo, dbNo, DataDirect.Write, item.Value.Count);
+                        cmdTemp.DataLength = item.Value.Count;
+                        cmdTemp.WriteParams = item.Value.ToList();
+                        s7CommCmds.Add(cmdTemp);
                     }
 
                     cmd = CreateMulWriteCmd(s7CommCmds);
