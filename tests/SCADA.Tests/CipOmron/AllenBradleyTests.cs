@@ -31,6 +31,20 @@ namespace SCADA.Tests.CipOmron
         }
 
         [Fact]
+        public void Logix5000ReadsLintAndUlintTags()
+        {
+            using (var plc = new EtherNetIpDevice())
+            using (var logix = new Logix5000(TestNet.Comm(plc.Port), 0))
+            {
+                plc.SetTag("Total", 0xC5, BitConverter.GetBytes(-5000000000L));
+                plc.SetTag("Count", 0xC9, BitConverter.GetBytes(6000000000L));
+                var regs = logix.ReadNReg("Total;Count");
+                Assert.Equal(-5000000000L, regs["Total"].Int64);
+                Assert.Equal(6000000000L, regs["Count"].Int64);
+            }
+        }
+
+        [Fact]
         public void Logix5000UnknownTagGivesEmptyResult()
         {
             using (var plc = new EtherNetIpDevice())

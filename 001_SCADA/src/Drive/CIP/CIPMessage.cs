@@ -197,7 +197,9 @@ namespace SCADA.Drive.CIP
                 return;
             }
 
-            if (this.CipDataType == CipDataType.Double)
+            if (this.CipDataType == CipDataType.Double
+                || this.CipDataType == CipDataType.Long
+                || this.CipDataType == CipDataType.ULong)
             {
                 for (int i = 0; i + 8 <= Newdata.Length; i += 8)
                 {
