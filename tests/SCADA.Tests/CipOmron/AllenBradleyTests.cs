@@ -78,5 +78,18 @@ namespace SCADA.Tests.CipOmron
                 Assert.Equal(0, (int?)ml.ReadReg("T4:0.PRE"));
             }
         }
+
+        [Fact]
+        public void MicroLogixPollsATimerSubElement()
+        {
+            using (var plc = new EtherNetIpDevice())
+            using (var ml = new MicroLogix(TestNet.Comm(plc.Port), 0))
+            {
+                Assert.True(ml.WriteReg("T4:0.PRE", 1000));
+                Assert.True(ml.WriteReg("T4:0.ACC", 500));
+                ml.BeginListen("T4:0.ACC", 50);
+                Assert.True(TestNet.WaitUntil(() => ml.ListenReg["T4:0.ACC"].Value == 500));
+            }
+        }
     }
 }

@@ -635,9 +635,11 @@ namespace SCADA.Drive.AllenBradley
             }
             else
             {
+                int subAddress = 0;
+                var subArea = SubElementArea(regNameRange, ref subAddress);
                 for (int i = regRange.Min; i <= regRange.Max; i++)
                 {
-                    string keyReg = tempRegName+i;
+                    string keyReg = tempRegName+i + (subArea == null ? "" : "." + subArea.AreaName);
 
                     if (regArea.AddressWidth == AddressWidth.AddressLayoutBit)
                     {
@@ -645,7 +647,7 @@ namespace SCADA.Drive.AllenBradley
                     }
                     else
                     {
-                        result.Add(keyReg, new RegInfo(this, keyReg, keyReg.ABRegRangeParese().Min) { Extend = GetFileNo(keyReg), RegArea = regArea });
+                        result.Add(keyReg, new RegInfo(this, keyReg, keyReg.ABRegRangeParese().Min) { Extend = GetFileNo(keyReg), RegArea = subArea ?? regArea });
                     }
                 }
             }
