@@ -31,6 +31,20 @@ namespace SCADA.Tests.CipOmron
         }
 
         [Fact]
+        public void Logix5000ReadsLintAndUlintTags()
+        {
+            using (var plc = new EtherNetIpDevice())
+            using (var logix = new Logix5000(TestNet.Comm(plc.Port), 0))
+            {
+                plc.SetTag("Total", 0xC5, BitConverter.GetBytes(-5000000000L));
+                plc.SetTag("Count", 0xC9, BitConverter.GetBytes(6000000000L));
+                var regs = logix.ReadNReg("Total;Count");
+                Assert.Equal(-5000000000L, regs["Total"].Int64);
+                Assert.Equal(6000000000L, regs["Count"].Int64);
+            }
+        }
+
+        [Fact]
         public void Logix5000UnknownTagGivesEmptyResult()
         {
             using (var plc = new EtherNetIpDevice())
@@ -62,6 +76,19 @@ namespace SCADA.Tests.CipOmron
                 Assert.True(ml.WriteReg("T4:0.ACC", 500));
                 Assert.Equal(500, (int?)ml.ReadReg("T4:0.ACC"));
                 Assert.Equal(0, (int?)ml.ReadReg("T4:0.PRE"));
+            }
+        }
+
+        [Fact]
+        public void MicroLogixPollsATimerSubElement()
+        {
+            using (var plc = new EtherNetIpDevice())
+            using (var ml = new MicroLogix(TestNet.Comm(plc.Port), 0))
+            {
+                Assert.True(ml.WriteReg("T4:0.PRE", 1000));
+                Assert.True(ml.WriteReg("T4:0.ACC", 500));
+                ml.BeginListen("T4:0.ACC", 50);
+                Assert.True(TestNet.WaitUntil(() => ml.ListenReg["T4:0.ACC"].Value == 500));
             }
         }
     }
