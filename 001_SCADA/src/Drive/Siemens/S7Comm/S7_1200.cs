@@ -666,7 +666,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                         else
                         {
                             area = GetRegArea(TagExtersion.AreaParse(regName));
-                            dbNo = area.AreaName.StartsWith("V") ? 1 : 0;
+                            dbNo = 0;//S7_1200 has no V areas, so a non-DB item has no block number
                             addrNo = area.AddressWidth == AddressWidth.AddressLayoutBit ? S7Extersions.S7BitRegParse(regName).StartAddress : TagExtersion.AddrParse(regName, AddressType.DEC);
                         }
                         var cmdTemp = CreateCmd(area, addrNo, dbNo, DataDirect.Write, item.Value.Count);
