@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 using Xceed.Wpf.Toolkit.Primitives;
 
@@ -118,5 +119,11 @@ namespace Xceed.Wpf.Toolkit.Zoombox
                 viewport.ScrollToVerticalOffset(viewport.ScrollableHeight / 2);
             }
         }
+    }
+
+    /// <summary>The Zoombox's viewport: a ScrollViewer that leaves the mouse wheel to the Zoombox's handlers.</summary>
+    public class ZoomboxViewport : ScrollViewer
+    {
+        protected override void OnMouseWheel(MouseWheelEventArgs e) { }
     }
 }

@@ -38,6 +38,7 @@ namespace SCADA.CommonCtrl.WpfControl
 
         public override void EndInit()
         {
+            base.EndInit();
             // Only a QueryFrm content gets the model here; a SmartGrid is filled later by Query.
             if(Content is QueryFrm)
             {

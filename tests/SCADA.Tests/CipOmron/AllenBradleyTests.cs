@@ -80,15 +80,21 @@ namespace SCADA.Tests.CipOmron
         }
 
         [Fact]
-        public void MicroLogixPollsATimerSubElement()
+        public void MicroLogixReadsAndPollsSeveralTimerSubElements()
         {
             using (var plc = new EtherNetIpDevice())
             using (var ml = new MicroLogix(TestNet.Comm(plc.Port), 0))
             {
                 Assert.True(ml.WriteReg("T4:0.PRE", 1000));
                 Assert.True(ml.WriteReg("T4:0.ACC", 500));
-                ml.BeginListen("T4:0.ACC", 50);
-                Assert.True(TestNet.WaitUntil(() => ml.ListenReg["T4:0.ACC"].Value == 500));
+                Assert.True(ml.WriteReg("T4:1.ACC", 11));
+                Assert.True(ml.WriteReg("T4:1.PRE", 777));
+                Assert.True(ml.WriteReg("T4:2.ACC", 22));
+                Assert.True(ml.WriteReg("T4:5.ACC", 55));
+                Assert.Equal(new[] { 500, 11, 22 }, ml.ReadNReg("T4:0.ACC~T4:2.ACC").Values.Select(t => t.Value.Value));
+
+                ml.BeginListen("T4:0.ACC,T4:2.ACC,T4:5.ACC", 50);
+                Assert.True(TestNet.WaitUntil(() => ml.ListenReg["T4:0.ACC"].Value == 500 && ml.ListenReg["T4:2.ACC"].Value == 22 && ml.ListenReg["T4:5.ACC"].Value == 55));
             }
         }
     }

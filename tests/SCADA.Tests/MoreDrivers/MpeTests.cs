@@ -51,5 +51,15 @@ namespace SCADA.Tests.MoreDrivers
                 Assert.Equal(1, (int?)mp.ReadReg("GB000072"));
             }
         }
+
+        [Fact]
+        public void MP3000WithNoDeviceFailsWritesWithoutThrowing()
+        {
+            using (var mp = new MPE_MP3000(new UdpComm("127.0.0.1", TestNet.FreePort()) { RespondTimeOut = 300 }, 0))
+            {
+                Assert.False(mp.WriteReg("MW00010", 1));
+                Assert.False(mp.SetBit("MB000125"));
+            }
+        }
     }
 }

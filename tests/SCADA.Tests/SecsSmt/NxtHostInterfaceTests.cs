@@ -53,7 +53,10 @@ namespace SCADA.Tests.SecsSmt
                 $"MCSTATECHANGE\t13\t{T}\tL1\tM1\t3\tIDLE\tRUN",
                 $"FEEDERUSAGE\t14\t{T}\tL1\tM1\t3\t2\r1\t2\tF01\t10\t0\t0\t0\t0\r1\t3\tF02\t7\t1\t0\t0\t0",
                 $"HEADUSAGE\t15\t{T}\tL1\tM1\t3\t0",
-                $"NOZZLEUSAGE\t16\t{T}\tL1\tM1\t3\t1\r1\t2\tN01\tNZ\t0\tOK\t5\t0\t0\t0\t0\t0\t0");
+                $"NOZZLEUSAGE\t16\t{T}\tL1\tM1\t3\t1\r1\t2\tN01\tNZ\t0\tOK\t5\t0\t0\t0\t0\t0\t0",
+                $"PGCHANGE\t17\t{T}\tL1\tM1\t3\tL2\tPG2",
+                $"PGCHANGEII\t18\t{T}\tL1\tM1\t3\tL2\tPG3",
+                $"UNLOADCOMP\t19\t{T}\tL1\tM1\t3\t0");
             Assert.Equal(new[]
             {
                 "\u0002PCBCHECKOUT_ACK\t11\tOK\tM1\t1\tPG1\tP001\u0003",
@@ -62,8 +65,11 @@ namespace SCADA.Tests.SecsSmt
                 "\u0002FEEDERUSAGE_ACK\t14\tOK\tM1\t3\u0003",
                 "\u0002HEADUSAGE_ACK\t15\tOK\tM1\t3\u0003",
                 "\u0002NOZZLEUSAGE_ACK\t16\tOK\tM1\t3\u0003",
+                "\u0002PGCHANGE_ACK\t17\tOK\tM1\t3\tL2\tPG2\u0003",
+                "\u0002PGCHANGEII_ACK\t18\tOK\tM1\t3\tL2\tPG3\u0003",
+                "\u0002UNLOADCOMP_ACK\t19\tM1\t3\t0\r\u0003",
             }, acks);
-            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE" }, cmds.Select(c => c.CommandName));
+            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE", "PGCHANGE", "PGCHANGEII", "UNLOADCOMP" }, cmds.Select(c => c.CommandName));
             var checkout = (PCBCHECKOUT)cmds[0];
             Assert.Equal(("P001", new DateTime(2024, 1, 2, 3, 4, 5), 30, "OK"), (checkout.PanelID, checkout.Time, checkout.CriticalMslRemainingTime, checkout.PanelStatus));
             Assert.Equal(new[] { "F01", "F02" }, ((FEEDERUSAGE)cmds[3]).FeederUsageInfos.Select(f => f.FeederID));

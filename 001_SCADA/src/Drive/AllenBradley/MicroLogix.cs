@@ -235,7 +235,7 @@ namespace SCADA.Drive.AllenBradley
                 AreaDescription = "定时器",
                 AddressType = AddressType.DEC,
                 RegDataType = RegDataType.DoubleWord,
-                OnceReadCnt = 100,
+                OnceReadCnt = 42, // 子元素按整个元素(6 字节)读,一次回复不超过 255 字节
                 AddressWidth = AddressWidth.AddressLayoutInt32,
                 RegRanges = new List<RegRange>()
                        {
@@ -249,7 +249,7 @@ namespace SCADA.Drive.AllenBradley
                 AreaDescription = "计数器",
                 AddressType = AddressType.DEC,
                 RegDataType = RegDataType.DoubleWord,
-                OnceReadCnt = 100,
+                OnceReadCnt = 42, // 子元素按整个元素(6 字节)读,一次回复不超过 255 字节
                 AddressWidth = AddressWidth.AddressLayoutInt32,
                 RegRanges = new List<RegRange>()
                        {
@@ -340,7 +340,8 @@ namespace SCADA.Drive.AllenBradley
 
                     var cmdAddress = startAddress;
                     var subArea = SubElementArea(regNameRange, ref cmdAddress);
-                    var rcmd = CreateCmd(subArea ?? regArea, cmdAddress, length,fileNo,DataDirect.Read);
+                    // T/C 元素占三个字(控制字、PRE、ACC):子元素按整个元素读,元素 i 的子元素在第 3*i+子元素号 个字
+                    var rcmd = CreateCmd(subArea ?? regArea, subArea == null ? cmdAddress : startAddress, subArea == null ? length : length * 3, fileNo, DataDirect.Read);
 
                     var msg = SendCmd(rcmd);
 
@@ -364,7 +365,8 @@ namespace SCADA.Drive.AllenBradley
                             {
                                 var tempAddress = startAddress + i;
                                 string keyReg = $"{tempRegName}{tempAddress}" + (subArea == null ? "" : "." + subArea.AreaName);
-                                result.Add(keyReg, new RegInfo(this, keyReg, tempAddress) { Value = msg.Data[i], Int32 = msg.Int32[i], Int64 = msg.Int64[i] });
+                                var at = subArea == null ? i : i * 3 + (cmdAddress >> 8);
+                                result.Add(keyReg, new RegInfo(this, keyReg, tempAddress) { Value = msg.Data[at], Int32 = msg.Int32[at], Int64 = msg.Int64[at] });
                             }
 
                         }

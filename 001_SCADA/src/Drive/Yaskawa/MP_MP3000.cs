@@ -112,6 +112,16 @@ namespace SCADA.Drive.Yaskawa
         }
 
         /// <summary>
+        /// 写寄存器:握手未成功时不发送,返回失败
+        /// </summary>
+        public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)
+        {
+            if (Handshake() == false) return new ExecuteResult<bool>() { IsSucceed = false, ErrorMessage = "免配置协议握手失败" };
+
+            return base.WriteReg(regName, @params);
+        }
+
+        /// <summary>
         /// 带有命令序列的设备地址
         /// </summary>
         List<byte> DeviceCode { get; set; }

@@ -26,7 +26,13 @@ namespace SCADA.SMT.NXT
                 ScadaExtersion.PrintTraceError("命令内容与命令名称匹配错误,命令名称是" + CommandName);
                 return;
             }
-            throw new MissingMethodException();
+            this.SeqID = int.Parse(data[1]);
+            this.Time = NXTHelper.DateTimePares(data[2]);
+            this.LineName = data[3];
+            this.MachineName = data[4];
+            this.ModuleNo = int.Parse(data[5]);
+            this.LaneNo = data[6];
+            this.ProgramName = data[7];
         }
 
         #endregion

@@ -43,7 +43,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append($"{CommandName}\t{SeqID}\t{Result}\t{MachineName}\t{ModuleNo}\t{LaneNo}\t{ProgramName}");
+            sb.Append($"{CommandName}\t{SeqID}\t{Result.BoolToResult()}\t{MachineName}\t{ModuleNo}\t{LaneNo}\t{ProgramName}");
             string str = sb.ToString();
 
             SendByte = str.CommandWarp();

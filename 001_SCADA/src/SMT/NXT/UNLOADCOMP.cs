@@ -7,7 +7,7 @@ namespace SCADA.SMT.NXT
 
         }
 
-        public UNLOADCOMP(string str) : base()
+        public UNLOADCOMP(string str) : base(str)
         {
 
         }
