@@ -26,13 +26,7 @@ namespace SCADA.SMT.NXT
                 ScadaExtersion.PrintTraceError("命令内容与命令名称匹配错误,命令名称是" + CommandName);
                 return;
             }
-            this.SeqID = int.Parse(data[1]);
-            this.Time = NXTHelper.DateTimePares(data[2]);
-            this.LineName = data[3];
-            this.MachineName = data[4];
-            this.ModuleNo = int.Parse(data[5]);
-            this.LaneNo = data[6];
-            this.ProgramName = data[7];
+            this.Fill(str.Trim(), nameof(CommandName), nameof(SeqID), nameof(Time), nameof(LineName), nameof(MachineName), nameof(ModuleNo), nameof(LaneNo), nameof(ProgramName));
         }
 
         #endregion
