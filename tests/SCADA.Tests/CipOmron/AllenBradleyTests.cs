@@ -91,10 +91,11 @@ namespace SCADA.Tests.CipOmron
                 Assert.True(ml.WriteReg("T4:1.PRE", 777));
                 Assert.True(ml.WriteReg("T4:2.ACC", 22));
                 Assert.True(ml.WriteReg("T4:5.ACC", 55));
-                Assert.Equal(new[] { 500, 11, 22 }, ml.ReadNReg("T4:0.ACC~T4:2.ACC").Values.Select(t => t.Value.Value));
+                var read = ml.ReadNReg("T4:0.ACC~T4:2.ACC");
+                Assert.Equal(new[] { 500, 11, 22, 777 }, new[] { "T4:0.ACC", "T4:1.ACC", "T4:2.ACC", "T4:1.PRE" }.Select(t => read[t].Value.Value));
 
-                ml.BeginListen("T4:0.ACC,T4:2.ACC,T4:5.ACC", 50);
-                Assert.True(TestNet.WaitUntil(() => ml.ListenReg["T4:0.ACC"].Value == 500 && ml.ListenReg["T4:2.ACC"].Value == 22 && ml.ListenReg["T4:5.ACC"].Value == 55));
+                ml.BeginListen("T4:0.ACC,T4:0.PRE,T4:2.ACC,T4:5.ACC", 50);
+                Assert.True(TestNet.WaitUntil(() => ml.ListenReg["T4:0.ACC"].Value == 500 && ml.ListenReg["T4:0.PRE"].Value == 1000 && ml.ListenReg["T4:2.ACC"].Value == 22 && ml.ListenReg["T4:5.ACC"].Value == 55));
             }
         }
     }

@@ -364,9 +364,13 @@ namespace SCADA.Drive.AllenBradley
                             for (int i = regRange.Min- (startAddress); i < Math.Min(length, regRange.Max + 1 - (startAddress)); i++)
                             {
                                 var tempAddress = startAddress + i;
-                                string keyReg = $"{tempRegName}{tempAddress}" + (subArea == null ? "" : "." + subArea.AreaName);
-                                var at = subArea == null ? i : i * 3 + (cmdAddress >> 8);
-                                result.Add(keyReg, new RegInfo(this, keyReg, tempAddress) { Value = msg.Data[at], Int32 = msg.Int32[at], Int64 = msg.Int64[at] });
+                                // 整个元素已读回:子元素区同时给出元素的 PRE 与 ACC,同一包里监听的两者都有值
+                                foreach (var sub in subArea == null ? new[] { "" } : new[] { subArea.AreaName, subArea.AreaName == "ACC" ? "PRE" : "ACC" })
+                                {
+                                    string keyReg = $"{tempRegName}{tempAddress}" + (sub.Length == 0 ? "" : "." + sub);
+                                    var at = subArea == null ? i : i * 3 + (sub == "ACC" ? 2 : 1);
+                                    result.Add(keyReg, new RegInfo(this, keyReg, tempAddress) { Value = msg.Data[at], Int32 = msg.Int32[at], Int64 = msg.Int64[at] });
+                                }
                             }
 
                         }
