@@ -56,7 +56,9 @@ namespace SCADA.Tests.SecsSmt
                 $"NOZZLEUSAGE\t16\t{T}\tL1\tM1\t3\t1\r1\t2\tN01\tNZ\t0\tOK\t5\t0\t0\t0\t0\t0\t0",
                 $"PGCHANGE\t17\t{T}\tL1\tM1\t3\tL2\tPG2",
                 $"PGCHANGEII\t18\t{T}\tL1\tM1\t3\tL2\tPG3",
-                $"UNLOADCOMP\t19\t{T}\tL1\tM1\t3\t0");
+                $"UNLOADCOMP\t19\t{T}\tL1\tM1\t3\t0",
+                // a bad date gets no ACK, and the KEEPALIVE after it is answered on the same link
+                $"MCALARMON\t20\t2024-13-99\tL1\tM1\t3\t0000ABCD\t00000001\u0003\u0002KEEPALIVE\t25");
             Assert.Equal(new[]
             {
                 "\u0002PCBCHECKOUT_ACK\t11\tOK\tM1\t1\tPG1\tP001\u0003",
@@ -68,8 +70,9 @@ namespace SCADA.Tests.SecsSmt
                 "\u0002PGCHANGE_ACK\t17\tOK\tM1\t3\tL2\tPG2\u0003",
                 "\u0002PGCHANGEII_ACK\t18\tOK\tM1\t3\tL2\tPG3\u0003",
                 "\u0002UNLOADCOMP_ACK\t19\tM1\t3\t0\r\u0003",
+                "\u0002KEEPALIVE_ACK\t25\u0003",
             }, acks);
-            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE", "PGCHANGE", "PGCHANGEII", "UNLOADCOMP" }, cmds.Select(c => c.CommandName));
+            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE", "PGCHANGE", "PGCHANGEII", "UNLOADCOMP", "KEEPALIVE" }, cmds.Select(c => c.CommandName));
             var checkout = (PCBCHECKOUT)cmds[0];
             Assert.Equal(("P001", new DateTime(2024, 1, 2, 3, 4, 5), 30, "OK"), (checkout.PanelID, checkout.Time, checkout.CriticalMslRemainingTime, checkout.PanelStatus));
             Assert.Equal(new[] { "F01", "F02" }, ((FEEDERUSAGE)cmds[3]).FeederUsageInfos.Select(f => f.FeederID));

@@ -1,6 +1,7 @@
 using SCADA.Comm;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 
 namespace SCADA.SMT.NXT
@@ -49,23 +50,30 @@ namespace SCADA.SMT.NXT
         /// <param name="e"></param>
         private void Comm_DataReceived(object sender, DataReceivedEventArg e)
         {
-            // STX 命令名\t... ETX: 按命令名解析为同名类; 需要回复时回复同名 _ACK(同名属性照抄, 结果OK)
-            var str = System.Text.Encoding.ASCII.GetString(e.ReceivedData.ToArray()).Trim('\x02', '\x03');
-            var name = str.Split('\t')[0];
-            var type = Type.GetType($"{GetType().Namespace}.{name}");
-            if (type == null) return;
-            var cmd = (HostInterfaceCommand)Activator.CreateInstance(type, str);
-            CommandReceived?.Invoke(this, cmd);
-            var ackType = Type.GetType($"{type.FullName}_ACK");
-            if (ackType == null || Events.FirstOrDefault(t => t.EventName == name)?.NeedAck == false) return;
-            var ack = (HostInterfaceCommand)Activator.CreateInstance(ackType);
-            foreach (var p in ackType.GetProperties().Where(p => p.DeclaringType != typeof(BaseCmd) && p.Name != nameof(ack.CommandName)))
+            // STX 命令名\t... ETX: 按命令名解析为同名类; 需要回复时回复同名 _ACK(同名属性照抄, 结果OK); 解析不了的命令不回复
+            try
             {
-                var src = type.GetProperty(p.Name);
-                if (src?.PropertyType == p.PropertyType) p.SetValue(ack, src.GetValue(cmd));
+                var str = System.Text.Encoding.ASCII.GetString(e.ReceivedData.ToArray()).Trim('\x02', '\x03');
+                var name = str.Split('\t')[0];
+                var type = Type.GetType($"{GetType().Namespace}.{name}");
+                if (type == null) return;
+                var cmd = (HostInterfaceCommand)Activator.CreateInstance(type, str);
+                CommandReceived?.Invoke(this, cmd);
+                var ackType = Type.GetType($"{type.FullName}_ACK");
+                if (ackType == null || Events.FirstOrDefault(t => t.EventName == name)?.NeedAck == false) return;
+                var ack = (HostInterfaceCommand)Activator.CreateInstance(ackType);
+                foreach (var p in ackType.GetProperties().Where(p => p.DeclaringType != typeof(BaseCmd) && p.Name != nameof(ack.CommandName)))
+                {
+                    var src = type.GetProperty(p.Name);
+                    if (src?.PropertyType == p.PropertyType) p.SetValue(ack, src.GetValue(cmd));
+                }
+                ackType.GetProperty("Result")?.SetValue(ack, true);
+                Comm.SendBytes(ack.Encoding());
             }
-            ackType.GetProperty("Result")?.SetValue(ack, true);
-            Comm.SendBytes(ack.Encoding());
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.ToString());
+            }
         }
 
 
