@@ -190,7 +190,9 @@ namespace SCADA.Comm
                     }
                     else  if (!SocketEx.IsConnected(socket))
                     {
-                        socket.Close();
+                        OnUnConnected();
+
+                        ExceptionHannder(socket);
                     }
                 }
                 else

@@ -68,6 +68,36 @@ namespace SCADA.Tests.CoreJobs
         }
 
         [Fact]
+        public void TcpCommConnectsAgainWhenItsPeerCloses()
+        {
+            var peer = new TcpListener(IPAddress.Loopback, 0);
+            peer.Start();
+            try
+            {
+                using (var comm = new TcpComm("127.0.0.1", ((IPEndPoint)peer.LocalEndpoint).Port))
+                {
+                    Assert.True(TestNet.WaitUntil(peer.Pending));
+                    // the peer restarts: the link sees it close and connects again after its pause
+                    peer.AcceptSocket().Close();
+                    Assert.True(TestNet.WaitUntil(peer.Pending, 10000));
+                    using (var again = peer.AcceptSocket())
+                    {
+                        Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected));
+                        Assert.True(comm.SendBytes(new byte[] { 9 }));
+                        again.ReceiveTimeout = 3000;
+                        var got = new byte[1];
+                        Assert.Equal(1, again.Receive(got));
+                        Assert.Equal(9, got[0]);
+                    }
+                }
+            }
+            finally
+            {
+                peer.Stop();
+            }
+        }
+
+        [Fact]
         public void UdpCommSendsToItsPeerAndRaisesFramedReplies()
         {
             using (var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
