@@ -59,6 +59,7 @@ namespace SCADA.Tests.MoreDrivers
             {
                 Assert.False(mp.WriteReg("MW00010", 1));
                 Assert.False(mp.SetBit("MB000125"));
+                Assert.Null(mp.ReadNReg("MW00010~MW00012"));
             }
         }
     }

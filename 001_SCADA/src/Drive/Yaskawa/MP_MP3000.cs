@@ -112,6 +112,16 @@ namespace SCADA.Drive.Yaskawa
         }
 
         /// <summary>
+        /// 读一段寄存器:握手未成功时不发送,返回 null
+        /// </summary>
+        public override Dictionary<string, RegInfo> ReadNReg(string regNameRange)
+        {
+            if (Handshake() == false) return null;
+
+            return base.ReadNReg(regNameRange);
+        }
+
+        /// <summary>
         /// 写寄存器:握手未成功时不发送,返回失败
         /// </summary>
         public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)
