@@ -174,7 +174,7 @@ namespace SCADA
             {
                 throw new ArgumentOutOfRangeException("起始位置和长度超过了范围");
             }
-            return (~((high) << (startIndex + length - 1)) & value) >> startIndex;
+            return (int)((~((long)high << (startIndex + length)) & (uint)value) >> startIndex);
         }
         /// <summary>
         /// 判断当前数值在某段字节上的值
@@ -188,7 +188,8 @@ namespace SCADA
             {
                 throw new ArgumentOutOfRangeException("起始位置和长度超过了范围");
             }
-            return (~((high) << (startIndex + length - 1)) & value) >> startIndex;
+            ulong field = startIndex + length >= 64 ? (ulong)value : (ulong)(~((high) << (startIndex + length)) & value);
+            return (long)(field >> startIndex);
         }
         /// <summary>
         /// 将bool数组转换成int，限制最大长度为32
@@ -204,7 +205,7 @@ namespace SCADA
             // length are read, and the entry at startIndex lands in bit 0. For true, false, true
             // with the defaults the result is 5, and with startIndex 1 and length 2 it is 2; an
             // empty input gives 0.
-            for (int index = startIndex; index < Math.Min(tempList.Count, (startIndex + length)); index++)
+            for (int index = startIndex; index < tempList.Count && index - startIndex < length; index++)
             {
                 value |= (tempList[index] ? (int)1 : 0) << (index - startIndex);
             }
@@ -220,7 +221,7 @@ namespace SCADA
         {
             long value = 0;
             var tempList = bits.ToList();
-            for (int index = startIndex; index < Math.Min(tempList.Count, (startIndex + length)); index++)
+            for (int index = startIndex; index < tempList.Count && index - startIndex < length; index++)
             {
                 // The flag is widened to long before the shift, so entries up to 63 places past
                 // startIndex reach the high bits of the result.
