@@ -17,9 +17,9 @@ namespace SCADA.CNC.Fanuc
                    { FanucAlarmType.SP,"Spindle alarm" },
                     { FanucAlarmType.DS,"Other alarm(DS)" },
                      { FanucAlarmType.IE,"Alarm concerning Malfunction prevent functions" },
-                      { FanucAlarmType.BG,"Parameter switch on" },
+                      { FanucAlarmType.BG,"Background P/S" },
                        { FanucAlarmType.SN,"Syncronized error" },
-                        { FanucAlarmType.EX,"Syncronized error" },
+                        { FanucAlarmType.EX,"Extended alarm" },
                          { FanucAlarmType.PC,"PMC error" },
         };
 
