@@ -222,6 +222,11 @@ namespace SCADA.CNC.Syntec
             }
             catch (Exception)
             {
+                foreach (var reg in ListenReg)
+                {
+                    ListenReg[reg.Key].State = RegState.Bad;
+                }
+                ConnectState = ConnectStates.UnConnect;
             }
             return false;
         }
