@@ -521,8 +521,9 @@ namespace SCADA.Comm
                 _communicationLock.Set();
                 return responseBytes;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ScadaExtersion.Print(ex);
                 _communicationLock.Set();
                 return null;
             }
@@ -544,8 +545,9 @@ namespace SCADA.Comm
                 _communicationLock.WaitOne();
                 responseBytes = ReceiveBytes(ef);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ScadaExtersion.Print(ex);
                 return null;
             }
             finally
@@ -574,8 +576,9 @@ namespace SCADA.Comm
                 _communicationLock.WaitOne();
                 responseBytes = ReceiveBytes(responseInfo);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ScadaExtersion.Print(ex);
                 return null;
             }
             finally
@@ -606,8 +609,9 @@ namespace SCADA.Comm
                 _communicationLock.Set();
                 return responseBytes;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ScadaExtersion.Print(ex);
                 _communicationLock.Set();
                 return null;
             }
@@ -635,8 +639,9 @@ namespace SCADA.Comm
                 _communicationLock.Set();
                 return responseBytes;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ScadaExtersion.Print(ex);
                 _communicationLock.Set();
                 return null;
             }
@@ -663,8 +668,9 @@ namespace SCADA.Comm
                     _communicationLock.WaitOne();
                     responseBytes = ReceiveBytes(efs);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ScadaExtersion.Print(ex);
                     return null;
                 }
                 finally
@@ -694,8 +700,9 @@ namespace SCADA.Comm
                 _communicationLock.WaitOne();
                 responseBytes = ReceiveBytes(responseInfos);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ScadaExtersion.Print(ex);
                 return null;
             }
             finally
