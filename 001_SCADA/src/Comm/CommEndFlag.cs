@@ -107,17 +107,22 @@ namespace SCADA.Comm
                 if (source.Count >= FixedEndChars.Count)
                 {
                     int index = source.Count - FixedEndChars.Count;
+                    bool matched = true;
                     for (int i = 0; i < FixedEndChars.Count; i++)
                     {
                         if (source[index + i] != (byte)FixedEndChars[i])
                         {
-                            return false;
+                            matched = false;
+                            break;
                         }
                     }
-                    IsEndFlagShown = true;
-                    if (EndBytesLength == 0)
+                    if (matched)
                     {
-                        return true;
+                        IsEndFlagShown = true;
+                        if (EndBytesLength == 0)
+                        {
+                            return true;
+                        }
                     }
                 }
             }
@@ -143,6 +148,7 @@ namespace SCADA.Comm
         public void Reset()
         {
             IsEndFlagShown = false;
+            EndFlagShowBytes = 0;
         }
 
         /// <summary>
