@@ -175,14 +175,14 @@ namespace SCADA.Comm
                 return false;
             }
             DateTime startTime = DateTime.UtcNow;
-            DateTime endTime = startTime.AddMilliseconds(timeout);
+            DateTime endTime = startTime.AddMilliseconds(timeout <= 0 ? 10000 : timeout);
             while (!IsTimeout(startTime, endTime))
             {
                 //只有收到了新数据的时候，才重新判断
                 if (dataCount != ReceiveBuffer.Count)
                 {
                     dataCount = ReceiveBuffer.Count;
-                    byte[] checkData = new byte[dataCount];
+                    byte[] checkData = new byte[dataCount - checkStartIndex];
                     ReceiveBuffer.CopyTo(checkStartIndex, checkData, 0, dataCount - checkStartIndex);
                     for (int i = 0; i < checkData.Length - endFlags.Length + 1; i++)
                     {
@@ -471,6 +471,7 @@ namespace SCADA.Comm
                     byte[] data = new byte[ArrivedDataCount];
                     OnBeginDataReceive();
                     int readCount = sp.Read(data, 0, ArrivedDataCount);
+                    Array.Resize(ref data, readCount);
                     ReceiveBuffer.AddRange(data);
                     LastDataReceivedTime = DateTime.UtcNow;
                     OnDataReceived(new DataArrived() { ArrivedDataCount = readCount });
@@ -639,7 +640,7 @@ namespace SCADA.Comm
                 if (IsTryConnecting)
                 {
 
-                    if ((DateTime.UtcNow - LastPrintConnectLogTime).Minutes >= 1)
+                    if ((DateTime.UtcNow - LastPrintConnectLogTime).TotalMinutes >= 1)
                     {
                         ScadaExtersion.PrintDebugLine($"{CommInfo} connection is trying");
                         LastPrintConnectLogTime = DateTime.UtcNow;
@@ -691,6 +692,7 @@ namespace SCADA.Comm
                     if (Simulated)
                     {
                         ConnectState = ConnectStates.Connected;
+                        IsTryConnecting = false;
                         return;
                     }
 
@@ -703,6 +705,7 @@ namespace SCADA.Comm
                 }
                 IsTryConnecting = false;
             });
+            connectingThread.IsBackground = true;
             connectingThread.Start();
         }
         #endregion
