@@ -16,9 +16,9 @@ namespace SCADA.Drive.AllenBradley
             get => symbolType;
             set {
                 symbolType = value;
-                // Bit 0x4000 is tested before 0x2000, so a symbol type of 0x6000 gives 2
-                // dimensions, not 1.
-                ArrayDimension  = (symbolType&0x4000)==0x4000 ? 2: (symbolType & 0x2000) == 0x2000? 1:0;
+                // Bits 0x6000 hold the dimension count, so a symbol type of 0x6000 gives 3
+                // dimensions.
+                ArrayDimension  = (symbolType & 0x6000) >> 13;
                 IsStruct =( symbolType & 0x8000) == 0x8000;
             }
         }
