@@ -70,9 +70,13 @@ namespace SCADA.Drive.Atlas
             var msg = e.ReceiveMsg.Trim().Split(',');
             foreach (var msgItem in msg)
             {
-                if (ItemParse(msgItem,out var key,out var value))
+                if (ItemParse(msgItem,out var key,out var value) && key.Length > 0)
                 {
                     var newKey= key.Substring(0, 1).ToUpper() + key.Substring(1);
+                    if (!ListenReg.ContainsKey(newKey))
+                    {
+                        continue;
+                    }
                     if (newKey=="Status")
                     {
                         ListenReg[newKey].Value = (int?)value;
