@@ -59,7 +59,7 @@ namespace SCADA.Drive.CIP
                         }
                         else ScadaExtersion.PrintDebugLine($"{GetType().Name} 在握手时收到的数据长度小于{reqRegister.Count}");
                     }
-                    catch (Exception) { }
+                    catch (Exception ex) { ScadaExtersion.Print(ex); }
                 }
                 ConnectState = ret ? ConnectStates.Connected : ConnectStates.Disconnect;
                 return ret;
