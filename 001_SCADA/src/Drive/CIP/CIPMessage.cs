@@ -178,7 +178,7 @@ namespace SCADA.Drive.CIP
             {
                 for (int i = 0; i + 2 <= Newdata.Length; i+=2)
                 {
-                    short value =BitConverter.ToInt16(Newdata, i);
+                    int value = CipDataType == CipDataType.UShort ? (int)BitConverter.ToUInt16(Newdata, i) : BitConverter.ToInt16(Newdata, i);
                     Data.Add(value);
                 }
                 return;
