@@ -217,7 +217,7 @@ namespace SCADA.Drive
             switch (addressLayout)
             {
                 case AddressWidth.AddressLayoutBit:
-                    return dataLength / 8;
+                    return (dataLength + 7) / 8;
                 case AddressWidth.AddressLayoutByte:
                     return dataLength;
                 case AddressWidth.AddressLayoutInt16:
@@ -274,7 +274,7 @@ namespace SCADA.Drive
             switch (addressType)
             {
                 case AddressType.BIN:
-                    return addr.ToString();
+                    return Convert.ToString(addr, 2);
                 case AddressType.DEC:
                     return addr.ToString();
                 case AddressType.HEX:
