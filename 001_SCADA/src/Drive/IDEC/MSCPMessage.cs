@@ -21,6 +21,14 @@ namespace SCADA.Drive.IDEC
                             DataBody = responseMsg.SubBody(4, responseMsg.Count - 3);
                             Data = MsgExtersion.Decoding(DataBody, Protocol, RegArea);
                         }
+                        else
+                        {
+                            ErrorMsg = "响应状态错误";
+                        }
+                    }
+                    else
+                    {
+                        ErrorMsg = "校验错误";
                     }
                 }
                 else
