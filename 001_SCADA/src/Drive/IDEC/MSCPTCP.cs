@@ -57,22 +57,22 @@ namespace SCADA.Drive.IDEC
                 },
                 new RegArea(){
                     AreaName=IDECAddressType.CP.ToString(),AreaDescription="计数器设定值",AddressWidth=AddressWidth.AddressLayoutInt16,RegDataType=RegDataType.Word,AddressType=AddressType.DEC,
-                    OnceReadCnt=MaxPackageWordLength*16,
+                    OnceReadCnt=MaxPackageWordLength,
                     RegRanges=new List<RegRange>(){new RegRange(0,2047) }
                 },
                 new RegArea(){
                     AreaName=IDECAddressType.CC.ToString(),AreaDescription="计数器当前值",AddressWidth=AddressWidth.AddressLayoutInt16,RegDataType=RegDataType.Word,AddressType=AddressType.DEC,
-                    OnceReadCnt=MaxPackageWordLength*16,
+                    OnceReadCnt=MaxPackageWordLength,
                     RegRanges=new List<RegRange>(){new RegRange(0,2047) }
                 },
                 new RegArea(){
                     AreaName=IDECAddressType.TP.ToString(),AreaDescription="定时器设定值",AddressWidth=AddressWidth.AddressLayoutInt16,RegDataType=RegDataType.Word,AddressType=AddressType.DEC,
-                    OnceReadCnt=MaxPackageWordLength*16,
+                    OnceReadCnt=MaxPackageWordLength,
                     RegRanges=new List<RegRange>(){new RegRange(0,2047) }
                 },
                 new RegArea(){
                     AreaName=IDECAddressType.TC.ToString(),AreaDescription="计数器当前值",AddressWidth=AddressWidth.AddressLayoutInt16,RegDataType=RegDataType.Word,AddressType=AddressType.DEC,
-                    OnceReadCnt=MaxPackageWordLength*16,
+                    OnceReadCnt=MaxPackageWordLength,
                     RegRanges=new List<RegRange>(){new RegRange(0,2047) }
                 },
                 new RegArea(){
