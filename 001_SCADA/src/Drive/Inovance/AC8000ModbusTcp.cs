@@ -144,7 +144,7 @@ namespace SCADA.Drive.Inovance
                 {
                     var range = regNameRange.S7BitRegRangeParse();
                     var startAddr = (range.StartAddr - range.StartAddr % 16) / 16;
-                    var endAddr = (range.EndAddr + (16 - (range.EndAddr % 16))) / 16;
+                    var endAddr = (range.EndAddr - range.EndAddr % 16) / 16;
                     cmd = this.CreateCmd($"{regArea.AreaName}{startAddr * 16}", regArea, DataDirect.Read, (endAddr - startAddr + 1) * 16);
                     cmd.RegRange = new RegRange(startAddr * 16, endAddr *16);
                 }
