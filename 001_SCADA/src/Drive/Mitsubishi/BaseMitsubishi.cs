@@ -35,8 +35,12 @@ namespace SCADA.Drive.Mitsubishi
                                    $"~{MsgExtersion.IntToHex(regName.AddrParse(area.AddressType) + length - 1)}";
                 else if (area.AddressType == AddressType.MixHex)
                 {
-                    int maxAddr = regName.DataRegBitRangeParse().Min + length - 1;
-                    regNameRange = regName + $"~{maxAddr >> 4}.{maxAddr % 16}";
+                    var parentAddrType = GetRegArea(area.AreaName).AddressType;
+                    int maxAddr = regName.DataRegBitRangeParse(parentAddrType).Min + length - 1;
+                    if (parentAddrType == AddressType.HEX)
+                        regNameRange = regName + $"~{GetHexAddr(maxAddr >> 4)}.{maxAddr % 16:X}";
+                    else
+                        regNameRange = regName + $"~{maxAddr >> 4}.{maxAddr % 16:X}";
                 }
                 else regNameRange = regName + $"~{regName.AddrParse(AddressType.DEC) + length - 1}";
 
