@@ -15,7 +15,7 @@ namespace SCADA.Drive.Mitsubishi.FX
         {
         }
 
-        protected FX0N(IComm comm, string address) : this(comm, int.Parse(address))
+        protected FX0N(IComm comm, string address) : this(comm, string.IsNullOrWhiteSpace(address) ? 0 : int.Parse(address))
         {
         }
 
