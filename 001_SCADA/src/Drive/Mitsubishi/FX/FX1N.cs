@@ -33,7 +33,7 @@ namespace SCADA.Drive.Mitsubishi.FX
     [Company("三菱电机(Mitsubishi)"), DisplayName("三菱FX1N ENET模块"), Description("三菱 FX1N PLC 使用 ENET模块通信,模块使用GxWorks端口,ENET-ADP 默认端口5556,ENET-L 默认端口5551"), DefaultCommWay(typeof(TcpComm), IPAddress = "127.0.0.1", Port = 5556)]
     public class FX1NENET : FX1N
     {
-        public FX1NENET(IComm comm, string address) : this(comm, int.Parse(address))
+        public FX1NENET(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 
