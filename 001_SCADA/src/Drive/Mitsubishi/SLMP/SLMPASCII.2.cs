@@ -48,7 +48,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 {
                     AreaName = "X" ,
                     AreaDescription = "输入继电器",
-                    RegSample = "Y0",
+                    RegSample = "X0",
                     AddressWidth = AddressWidth.AddressLayoutHalfByte,
                     RegDataType = RegDataType.Bit,
                     AddressType = AddressType.OCT,
@@ -428,7 +428,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                      TowByteSeq = TowByteSeq.BA,
                      ASCIITowByteSeq = TowByteSeq.AB,
                      ASCIIFourByteSeq = FourByteSeq.ABCD ,
-                     OnceReadCnt = 15200,
+                     OnceReadCnt = 950,
                      RegRanges = new List<RegRange>() { new RegRange(0, 2047) }
                  },
                  new RegArea
@@ -488,7 +488,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 if (tagArea.AddressType == AddressType.MixHex)
                 {
                     tagRange = regNameRange.DataRegBitRangeParse(tagArea.ParentRegArea.AddressType);
-                    var parRang = Regex.Replace(regNameRange, @"\.[A-Fa-f0-9]{1,}", "").RangeParse(AddressType.HEX);
+                    var parRang = Regex.Replace(regNameRange, @"\.[A-Fa-f0-9]{1,}", "").RangeParse(tagArea.ParentRegArea.AddressType);
                     tagRange.ParentRegRang = parRang;
                 }
                 cmd = CreateCmd(tagArea, tagRange.ParentRegRang.Min, DataLength: tagRange.ParentRegRang.RangeLength);
@@ -529,8 +529,8 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                         ComputeLengthFromData = data =>
                         {
                             var dataLen = int.Parse(
-                                                   $"{Convert.ToChar(data[19])}{Convert.ToChar(data[18])}" +
-                                                   $"{Convert.ToChar(data[17])}{Convert.ToChar(data[16])}",
+                                                   $"{Convert.ToChar(data[16])}{Convert.ToChar(data[17])}" +
+                                                   $"{Convert.ToChar(data[18])}{Convert.ToChar(data[19])}",
                                                    NumberStyles.HexNumber);
                             return dataLen;
                         }
