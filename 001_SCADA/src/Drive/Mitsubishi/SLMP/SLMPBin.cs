@@ -38,16 +38,19 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                     AreaName = "SD",
                     AreaDescription = "特殊继电器",
                     RegSample = "SD0" ,
-                    AddressWidth = AddressWidth.AddressLayoutHalfByte,
-                    RegDataType = RegDataType.Bit,
-                    OnceReadCnt = 3584,
+                    AddressWidth = AddressWidth.AddressLayoutInt16,
+                    RegDataType = RegDataType.Word,
+                    TowByteSeq = TowByteSeq.BA,
+                    ASCIITowByteSeq = TowByteSeq.AB,
+                    ASCIIFourByteSeq = FourByteSeq.ABCD,
+                    OnceReadCnt = 950,
                     RegRanges = new List<RegRange>() { new RegRange(0, 8191) }
                 },
                 new RegArea
                 {
                     AreaName = "X" ,
                     AreaDescription = "输入继电器",
-                    RegSample = "Y0",
+                    RegSample = "X0",
                     AddressWidth = AddressWidth.AddressLayoutHalfByte,
                     RegDataType = RegDataType.Bit,
                     AddressType = AddressType.OCT,
@@ -226,7 +229,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                     AreaDescription = "累计定时器触点" ,
                     RegSample = "SS0",
                     AddressWidth = AddressWidth.AddressLayoutHalfByte,
-                    RegDataType = RegDataType.Word ,
+                    RegDataType = RegDataType.Bit ,
                     TowByteSeq = TowByteSeq.BA,
                     ASCIITowByteSeq = TowByteSeq.AB,
                     ASCIIFourByteSeq =FourByteSeq.ABCD,
@@ -409,7 +412,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                      AreaDescription = "变址寄存器(Z)位 ",
                      RegSample = "Z0.0",
                      AddressWidth = AddressWidth.AddressLayoutBit ,
-                     RegDataType = RegDataType.Word,
+                     RegDataType = RegDataType.Bit,
                      TowByteSeq = TowByteSeq.BA,
                      ASCIITowByteSeq = TowByteSeq.AB,
                      ASCIIFourByteSeq = FourByteSeq.ABCD,
@@ -427,7 +430,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                      TowByteSeq = TowByteSeq.BA,
                      ASCIITowByteSeq = TowByteSeq.AB,
                      ASCIIFourByteSeq = FourByteSeq.ABCD ,
-                     OnceReadCnt = 15200,
+                     OnceReadCnt = 950,
                      RegRanges = new List<RegRange>() { new RegRange(0, 2047) }
                  },
                  new RegArea
@@ -436,7 +439,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                      AreaDescription = "文件寄存器(R)位",
                      RegSample = "R0.0",
                      AddressWidth = AddressWidth.AddressLayoutBit,
-                     RegDataType = RegDataType.Word,
+                     RegDataType = RegDataType.Bit,
                      TowByteSeq = TowByteSeq.BA,
                      ASCIITowByteSeq = TowByteSeq.AB,
                      ASCIIFourByteSeq = FourByteSeq.ABCD ,
@@ -464,7 +467,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                      AreaDescription = "文件寄存器(ZR)位",
                      RegSample = "ZR0.0",
                      AddressWidth = AddressWidth.AddressLayoutBit,
-                     RegDataType = RegDataType.Word,
+                     RegDataType = RegDataType.Bit,
                      TowByteSeq = TowByteSeq.BA,
                      ASCIITowByteSeq = TowByteSeq.AB,
                      ASCIIFourByteSeq = FourByteSeq.ABCD,
@@ -488,7 +491,7 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 {
                     tagArea.ParentRegArea = GetRegArea(tagArea.AreaName);
                     tagRange = regNameRange.DataRegBitRangeParse(tagArea.ParentRegArea.AddressType);
-                    var parRang = Regex.Replace(regNameRange, @"\.[A-Fa-f0-9]{1,}", "").RangeParse(AddressType.DEC);
+                    var parRang = Regex.Replace(regNameRange, @"\.[A-Fa-f0-9]{1,}", "").RangeParse(tagArea.ParentRegArea.AddressType);
                     tagRange.ParentRegRang = parRang;
                 }
                 cmd = CreateCmd(tagArea, tagRange.ParentRegRang.Min, DataLength: tagRange.ParentRegRang.RangeLength);
