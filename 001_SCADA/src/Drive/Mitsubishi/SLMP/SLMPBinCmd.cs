@@ -33,6 +33,8 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 case AddressWidth.AddressLayoutBit:
                 case AddressWidth.AddressLayoutByte:
                 case AddressWidth.AddressLayoutInt32:
+                    if (RegArea.ParentRegArea.AddressWidth != AddressWidth.AddressLayoutHalfByte && RegArea.ParentRegArea.AddressWidth != AddressWidth.AddressLayoutInt16)
+                        sendData.Add(0x00);//子命令
                     sendData.Add(0x00);//子命令
                     var tempAdd = RegRange.ParentRegRang.Min;
                     if (RegArea.ParentRegArea.RegDataType == RegDataType.Bit && DataDirect == DataDirect.Read)
