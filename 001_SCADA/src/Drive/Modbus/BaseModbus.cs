@@ -486,7 +486,7 @@ namespace SCADA.Drive.Modbus
                     key += $".{i % 16}";
                     reg[key] = new RegInfo(this, key, regArea, i)
                     {
-                        ParentReg = new RegInfo(this, key.Split('.')[0], regArea.ParentRegArea, index)
+                        ParentReg = new RegInfo(this, key.Split('.')[0], regArea.ParentRegArea, (i - i % 16) / 16)
                     };
                 }
             }
