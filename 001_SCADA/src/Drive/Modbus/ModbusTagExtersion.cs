@@ -21,7 +21,7 @@ namespace SCADA.Drive.Modbus
                 return addrstr.Substring(0, 1);
             else
                 //字母类区先自定义格式 read(10004.0)
-                return Regex.Match(addrstr, @"^[a-zA-z]{1,}").Value;
+                return Regex.Match(addrstr, @"^[a-zA-Z]{1,}").Value;
         }
         /// <summary>
         /// 获取最小范围
