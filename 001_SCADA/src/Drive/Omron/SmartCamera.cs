@@ -120,10 +120,15 @@ namespace SCADA.Drive.Omron
             var recv = str.Trim().Split(',').Skip(1).ToArray();
             for (int i = 0; i < recv.Length; i++)
             {
-                var val = float.Parse(recv[i]);
+                float val;
+                if (!float.TryParse(recv[i], out val))
+                    val = float.NaN;
                 //更新内部变量
-                ListenReg[$"Item{i}"].Float = val ;
-                ListenReg[$"Item{i}"].LastUpdateTime = DateTime.Now;
+                if (i < 20)
+                {
+                    ListenReg[$"Item{i}"].Float = val ;
+                    ListenReg[$"Item{i}"].LastUpdateTime = DateTime.Now;
+                }
                 testComplted.TestItem.Add(val);
             }
         }
