@@ -37,7 +37,7 @@ namespace SCADA.Drive.Panasonic
         /// <returns></returns>
         internal static FPBitReg FPBitRegParse(this string regName)
         {
-            Match match = Regex.Match(regName, @"\d{0,}[0-9a-fA-F]{1}");
+            Match match = Regex.Match(regName, @"\d{0,}[0-9a-fA-F]{1}$");
             if (match.Value.Length > 0)
             {
                 var wordLength = match.Value.Length;
