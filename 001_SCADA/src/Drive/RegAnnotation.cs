@@ -96,6 +96,7 @@ namespace SCADA.Drive
                     OnPropertyChanged("StringLength");
                     OnPropertyChanged("StringSquence");
                     OnPropertyChanged("StringEncoding");
+                    OnPropertyChanged("ByteSequence");
                 }
             }
         }
@@ -399,7 +400,7 @@ namespace SCADA.Drive
 
         public RegAnnotation Clone()
         {
-            return new RegAnnotation(this._StringEncoding,this._encoding) { Scale = this._Scale, Offset = this._Offset, Annotation = this._Annotation, Unit = this._Unit, Variable = this._Variable,ViewType=this._ViewType, RegName = this._RegName,StringLength=this._stringLength,StringSquence=this._StringSquence,IsReadOnly=this._IsReadOnly,GroupName=this._GroupName,OutputLog=this._OutputLog,ByteSequence=this._ByteSequence,StringEncoding=this._StringEncoding,StringFormat=this._StringFormat,DataDictionaryName=this._DataDictionaryName,DataDictionary=this.DataDictionary };
+            return new RegAnnotation(this._StringEncoding,this._encoding) { Scale = this._Scale, Offset = this._Offset, Annotation = this._Annotation, Unit = this._Unit, Variable = this._Variable,ViewType=this._ViewType, RegName = this._RegName,StringLength=this._stringLength,StringSquence=this._StringSquence,IsReadOnly=this._IsReadOnly,GroupName=this._GroupName,OutputLog=this._OutputLog,ByteSequence=this._ByteSequence,StringEncoding=this._StringEncoding,StringFormat=this._StringFormat,DataDictionaryName=this._DataDictionaryName,DataDictionary=this.DataDictionary,RegKind=this._RegKind,Formula=this._Formula };
         }
 
 
