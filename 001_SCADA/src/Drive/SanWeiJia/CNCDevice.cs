@@ -128,7 +128,9 @@ namespace SCADA.Drive.SanWeiJia
                 {
                     cmdModel.Group = "";
                     cmdModel.Type = "3";
-                    cmdModel.Addr = paraAddressDic[range.Min];
+                    if (!paraAddressDic.TryGetValue(range.Min, out var paraAddr))
+                        return result;
+                    cmdModel.Addr = paraAddr;
                 }
                 else
                 {
@@ -182,7 +184,7 @@ namespace SCADA.Drive.SanWeiJia
                 }
                 else if (areaName == "SERVO")
                 {
-                    var regName = areaName + Convert.ToString(range.Min, 8);
+                    var regName = areaName + Convert.ToString(TagExtersion.RangeParse(regNameRange, AddressType.OCT).Min, 8);
                     result.Add(regName, new RegInfo(this, regName, 0));
                 }
                 else
