@@ -181,7 +181,7 @@ namespace SCADA.Drive.Siemens
                 AddressWidth = AddressWidth.AddressLayoutBit,
                 RegDataType = RegDataType.Bit,
                 OnceReadCnt = 256,
-                RegRanges = new List<RegRange>() { new RegRange(0, 5119) }
+                RegRanges = new List<RegRange>() { new RegRange(0, 40959) }
             });
             this.RegAreas.Add(new RegArea
             {
