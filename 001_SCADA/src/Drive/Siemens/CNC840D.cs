@@ -12,9 +12,14 @@ namespace SCADA.Drive.Siemens
     [Company("西门子(Siemens)")]
     public class CNC840Dsl : S7_300
     {
-        public CNC840Dsl(Comm.IComm commWay, string address) : this(commWay, 1)
+        public CNC840Dsl(Comm.IComm commWay, string address) : this(commWay, ParseAddress(address))
         {
            
+        }
+        private static int ParseAddress(string address)
+        {
+            int value;
+            return int.TryParse(address, out value) ? value : 1;
         }
         public CNC840Dsl(Comm.IComm commWay, int address) : base(commWay,address)
         {
