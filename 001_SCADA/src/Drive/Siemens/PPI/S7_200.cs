@@ -25,7 +25,7 @@ namespace SCADA.Drive.Siemens.PPI
         /// <summary>
         /// The address text must be a decimal integer; anything else makes int.Parse throw.
         /// </summary>
-        public S7_200(IComm commWay, string address) : base(commWay, int.Parse(address))
+        public S7_200(IComm commWay, string address) : this(commWay, int.Parse(address))
         {
         }
 
@@ -185,7 +185,7 @@ namespace SCADA.Drive.Siemens.PPI
                 {
                     address = TagExtersion.AddrParse(regName, AddressType.DEC);
                 }
-                cmd = CreateCmd(area, address, DataDirect.Write, @params.Length);
+                cmd = CreateCmd(area, area.AreaName == "AIW" || area.AreaName == "AQW" ? address * 2 : address, DataDirect.Write, @params.Length);
             }
             // The length and the values are refreshed on every call, so a cached command sends the
             // current values.
