@@ -108,7 +108,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                             regRange = new RegRange(regRange.Min, regRange.Max + 1);
                         }
                         int width = (int)regArea.AddressWidth;
-                        var charNumber = (regRange.RangeLength / (width / 8)) + (regRange.RangeLength % (width / 8) == 0 ? 0 : width / 8);
+                        var charNumber = (int)Math.Ceiling((regRange.RangeLength - 1 + width / 8) * 1d / (width / 8));
                         if (regArea.AreaName == "AIW" || regArea.AreaName == "AQW")
                         {
                             cmd = CreateCmd(regArea.AreaName + (regRange.Min * 2).ToString(), DataLength: charNumber);
@@ -147,7 +147,7 @@ namespace SCADA.Drive.Siemens.S7Comm
             {
                 addr = regName.AddrParse();
             }
-            var cmd = CreateCmd(regArea.AreaName + addr.ToString(), DataDirect.Write, @params.Length);
+            var cmd = CreateCmd(regArea.AreaName + (regArea.AreaName == "AIW" || regArea.AreaName == "AQW" ? addr * 2 : addr).ToString(), DataDirect.Write, @params.Length);
             cmd.WriteParams = @params.ToList();
             return SendWriteCmd(cmd);
         }
@@ -669,7 +669,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                     RequestedDataLength = command.DataLength,
                     DBNumber = command.DBNo
                 };
-                S7CommParameterItem.Area = (S7AddressType)Enum.Parse(typeof(S7AddressType), S7CommParameterItem.RegArea.AreaName);
+                S7CommParameterItem.Area = (S7AddressType)Enum.Parse(typeof(S7AddressType), S7CommParameterItem.RegArea.ParentRegArea.AreaName);
                 S7CommBody.Parameter.S7CommParameterItems.Add(S7CommParameterItem);
 
                 S7CommBody.Parameter.FunctionCode = FunctionCode.Write;
