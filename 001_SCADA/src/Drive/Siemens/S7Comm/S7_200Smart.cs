@@ -44,8 +44,14 @@ namespace SCADA.Drive.Siemens.S7Comm
             }
         }
 
-        public S7_200Smart(IComm commWay, string address) : this(commWay, 1)
+        public S7_200Smart(IComm commWay, string address) : this(commWay, ParseAddress(address))
         {
+        }
+
+        private static int ParseAddress(string address)
+        {
+            int value;
+            return int.TryParse(address, out value) ? value : 1;
         }
 
         public S7_200Smart(IComm commWay, int address) : base(commWay, address)
@@ -227,7 +233,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                 {
                     address = TagExtersion.AddrParse(regName, AddressType.DEC);
                 }
-                cmd = CreateCmd(area, address, area.AreaName.StartsWith("V") ? 1 : 0, DataDirect.Write, @params.Length);
+                cmd = CreateCmd(area, area.AreaName == "AIW" || area.AreaName == "AQW" ? address * 2 : address, area.AreaName.StartsWith("V") ? 1 : 0, DataDirect.Write, @params.Length);
             }
             // The length and the values are set on every call, so a cached command carries the
             // current values rather than those of an earlier write.
