@@ -9,8 +9,8 @@ namespace SCADA.Drive.XinJie
 {
     [Company("信捷(XINJIE)")]
     [DisplayName("信捷PLC XD/XL CPU(RTU)")]
-    [Description("此协议 支持台达 DVP CPU通信,默认参数 9600,E,7,1,地址是2")]
-    [DefaultCommWay(typeof(SerialComm), PortName = "COM1", BaudRate = 9600, DataBits = 7, Parity = Parity.Even, StopBits = StopBits.One)]
+    [Description("此协议 支持台达 DVP CPU通信,默认参数 9600,E,8,1,地址是2")]
+    [DefaultCommWay(typeof(SerialComm), PortName = "COM1", BaudRate = 9600, DataBits = 8, Parity = Parity.Even, StopBits = StopBits.One)]
     public class XinJieRtu : BaseXinJie
     {
         public XinJieRtu(IComm comm,string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
