@@ -440,6 +440,7 @@ namespace SCADA.Drive.Yaskawa
 
                 var cmd = CreateCmd(regArea.AreaName + GetMixHexAddressStr(range.Min), DataDirect.Read, range.RangeLength);
                 var res = SendCmd(cmd);
+                if (res == null || res.ErrorMsg != null) return null;
                 var dict = new Dictionary<string, RegInfo>();
                 for (var i = (int)min; i <= max; i++)
                 {
