@@ -29,6 +29,8 @@ namespace SCADA.Instrument.Base
         public BaseScale(IComm comm, int addr)
         {
             Comm = comm;
+            if (comm != null)
+                comm.ConnectStateChanged += Comm_ConnectStateChanged;
             DeviceAddress = addr;
             ListenReg.Add("GrossWeight", new RegInfo
             {
