@@ -86,6 +86,8 @@ namespace SCADA.Instrument
         public override void Dispose()
         {
             IsDisposed = true;
+            if (Comm != null)
+                Comm.DataReceived -= Comm_DataReceived;
             base.Dispose();
         }
 
