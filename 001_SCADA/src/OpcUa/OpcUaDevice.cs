@@ -129,6 +129,7 @@ namespace SCADA.OpcUa
                             }
                         }
                     });
+                    connectingThread.IsBackground = true;
                     connectingThread.Start();
                 }
             }
