@@ -26,7 +26,7 @@ namespace SCADA.OpcUa
             {
                 return "[正常]" + Time.ToString("  yyyy-MM-dd HH:mm:ss  ") + Text;
             }
-            return "[异常]";
+            return "[异常]" + Time.ToString("  yyyy-MM-dd HH:mm:ss  ") + Text;
         }
     }
 }
