@@ -44,9 +44,10 @@ namespace SCADA.Robot
                 if (data != null)
                 {
                     var arr = data.ListToString().Trim().Split(',');
+                    var vals = Enumerable.Range(0, 6).Select(k => double.Parse(arr[k])).ToArray();
                     for (int i = 0; i < 6; i++)
                     {
-                        ListenReg[$"J{i + 1}Torque"].Double = double.Parse(arr[i]);
+                        ListenReg[$"J{i + 1}Torque"].Double = vals[i];
                         ListenReg[$"J{i + 1}Torque"].LastUpdateTime = DateTime.Now;
                     }
                     ConnectState = ConnectStates.Connected;
@@ -61,9 +62,10 @@ namespace SCADA.Robot
                 if (data != null)
                 {
                     var arr = data.ListToString().Trim().Split(',');
+                    var vals = Enumerable.Range(0, 6).Select(k => double.Parse(arr[k])).ToArray();
                     for (int i = 0; i < 6; i++)
                     {
-                        ListenReg[$"J{i + 1}Angle"].Double = double.Parse(arr[i]);
+                        ListenReg[$"J{i + 1}Angle"].Double = vals[i];
                         ListenReg[$"J{i + 1}Angle"].LastUpdateTime = DateTime.Now;
                     }
                     ConnectState = ConnectStates.Connected;
@@ -74,9 +76,9 @@ namespace SCADA.Robot
                 }
                 return torqueArrived && data != null;
             }
-            catch(Exception)
+            catch(Exception ex)
             {
-
+                System.Diagnostics.Trace.WriteLine(ex);
             }
             return false;
         }
