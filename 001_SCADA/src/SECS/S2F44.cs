@@ -6,7 +6,7 @@ namespace SCADA.SECS
     public class S2F44 : BaseSxFx
     {
         public byte RSPACK { get; set; }
-        public List<RSA> RSAs { get; set; }
+        public List<RSA> RSAs { get; set; } = new List<RSA>();
         public S2F44()
         { }
         public S2F44(List<byte> bytes) : base(bytes)
@@ -73,6 +73,6 @@ namespace SCADA.SECS
     {
         public byte STRID { get; set; }
         public byte STRACK { get; set; }
-        public List<byte> FCNIDs { get; set; }
+        public List<byte> FCNIDs { get; set; } = new List<byte>();
     }
 }
