@@ -235,7 +235,7 @@ namespace SCADA.SECS
         /// <param name="bytes"></param>
         public S3F7(List<byte> bytes) : base(bytes)
         {
-            MF = this.MessageBody.SubMessageBody[0].Message;
+            MF = this.MessageBody.SubMessageBody[0].Message[0];
             QUA = this.MessageBody.SubMessageBody[1].Message;
             MID = this.MessageBody.SubMessageBody[2].Message;
         }
