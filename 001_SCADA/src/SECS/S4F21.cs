@@ -10,7 +10,7 @@ namespace SCADA.SECS
 
         public string TRCMDNAME { get; set; }
 
-        public List<Parameter> Parameters { get; set; }
+        public List<Parameter> Parameters { get; set; } = new List<Parameter>();
 
         public S4F21() { }
 
@@ -20,7 +20,7 @@ namespace SCADA.SECS
             TRCMDNAME = MessageBody.SubMessageBody[1].Message;
             Parameters = MessageBody.SubMessageBody[2].SubMessageBody.Select(t =>
             {
-                return new Parameter() { CPNAME = t.SubMessageBody[0], CPVAL = t.SubMessageBody[1]};
+                return new Parameter() { CPNAME = t.SubMessageBody[0].Message, CPVAL = t.SubMessageBody[1].Message};
             }).ToList();
         }
 
