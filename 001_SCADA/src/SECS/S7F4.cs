@@ -15,7 +15,7 @@ namespace SCADA.SECS
         public S7F4(List<byte> bytes) : base(bytes)
         {
 
-            this.ACKC7 = this.MessageBody.Message;
+            this.ACKC7 = this.MessageBody.Message[0];
         }
 
         public byte ACKC7 { set; get; }
