@@ -75,7 +75,7 @@ namespace SCADA.SECS
     {
         public dynamic DATAID { get; set; }
         public dynamic CEID { get; set; }
-        public List<Report> Reports { get; set; }
+        public List<Report> Reports { get; set; } = new List<Report>();
         public S6F11()
         {
         }
@@ -126,7 +126,7 @@ namespace SCADA.SECS
         public class Report
         {
             public dynamic RPTID { get; set; }
-            public List<dynamic> V { get; set; }
+            public List<dynamic> V { get; set; } = new List<dynamic>();
         }
     }
 
@@ -247,7 +247,7 @@ namespace SCADA.SECS
     public class DataSet
     {
         public dynamic DSID { get; set; }
-        public List<DataValueItem> DataValues { get; set; }
+        public List<DataValueItem> DataValues { get; set; } = new List<DataValueItem>();
     }
     public class DataValueItem
     {
