@@ -69,7 +69,7 @@ namespace SCADA.SECS
         public S1F5(List<byte> bytes) 
             : base(bytes) 
         {
-            SFCD = MessageBody.Message;
+            SFCD = MessageBody.Message is List<byte> ? MessageBody.Message[0] : MessageBody.Message;
         }
 
         public override List<byte> Encoding()
@@ -115,7 +115,10 @@ namespace SCADA.SECS
     }
     public class S1F7 : S1F6
     {
-        public S1F7() { }
+        public S1F7()
+        {
+            Header.RequireReply = true;
+        }
 
         public S1F7(List<byte> bytes) 
             : base(bytes) 
