@@ -18,12 +18,13 @@ namespace SCADA.SMT.NXT
             }
             SeqID = Int32.Parse(strArray[1]);
             Time = NXTHelper.DateTimePares(strArray[2]);
-            MachineName = strArray[3];
-            ModuleNo = int.Parse(strArray[4]);
-            LaneNo = strArray[5];
-            MachineComServerName = strArray[6];
-            ProgramName = strArray[7];
-            ResponseTime = int.Parse(strArray[8]);
+            LineName = strArray[3];
+            MachineName = strArray[4];
+            ModuleNo = int.Parse(strArray[5]);
+            LaneNo = strArray[6];
+            MachineComServerName = strArray[7];
+            ProgramName = strArray[8];
+            ResponseTime = int.Parse(strArray[9]);
            
 
         }
