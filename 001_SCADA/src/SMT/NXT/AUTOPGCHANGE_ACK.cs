@@ -19,13 +19,14 @@ namespace SCADA.SMT.NXT
             }
             SeqID = Int32.Parse(strArray[1]);
             Result =NXTHelper.ResultToBool(strArray[2]);
-            MachineName = strArray[3];
-            ModuleNo = int.Parse(strArray[4]);
-            LaneNo = strArray[5];
-            ProgramName = strArray[6];
+            LineName = strArray[3];
+            MachineName = strArray[4];
+            ModuleNo = int.Parse(strArray[5]);
+            LaneNo = strArray[6];
             ProgramName = strArray[7];
-            APIName = strArray[8];
-            ErrorCode = strArray[9];
+            ProgramName = strArray[8];
+            APIName = strArray[9];
+            ErrorCode = strArray[10];
             
         }
 
