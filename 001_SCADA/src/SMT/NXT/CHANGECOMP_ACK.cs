@@ -24,7 +24,7 @@ namespace SCADA.SMT.NXT
             var str = new StringBuilder();
             str.Append($"{CommandName}\t{SeqID}\t{MachineName}\t{ ModuleNo}\t");
             str.Append($"{CHANGECOMPONENT_ACKs.Count}\r");
-            str.Append(string.Join("\r", CHANGECOMPONENT_ACKs.Select(t => t.ToString())));
+            str.Append(string.Join("\r", CHANGECOMPONENT_ACKs.Select(t => $"{t.StageNo}\t{t.SlotNo}\t{t.Result.BoolToResult()}\t{t.FeederID}\t{t.ReelID}\t{t.RemainingTime}")));
             var s = str.ToString();
             SendByte = NXTHelper.CommandWarp(s);
             return SendByte;
