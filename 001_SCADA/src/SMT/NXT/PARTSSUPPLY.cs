@@ -15,7 +15,7 @@ namespace SCADA.SMT.NXT
         public PARTSSUPPLY(string str)
         {
             this.Fill(str.Trim(), nameof(CommandName), nameof(SeqID), nameof(Time), nameof(LineName), nameof(MachineName), nameof(ModuleNo), nameof(StageNo), nameof(GroupNo),
-                nameof(SlotNo), nameof(SubSlotNo), nameof(PartNo), nameof(ReelID), nameof(ManualPermission), nameof(VerifyType), nameof(TrayCount), nameof(TrayX), nameof(TrayY));
+                nameof(SlotNo), nameof(SubSlotNo), nameof(PartType), nameof(PartNo), nameof(ReelID), nameof(ManualPermission), nameof(VerifyType), nameof(TrayCount), nameof(TrayX), nameof(TrayY));
         }
         #endregion
 
@@ -78,7 +78,7 @@ namespace SCADA.SMT.NXT
             var values = new StringBuilder();
             values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t",
                 CommandName, this.SeqID, this.Time, this.LineName, this.MachineName, this.ModuleNo, this.StageNo, this.GroupNo, this.SlotNo, this.SubSlotNo));
-            values.Append(this.PartNo + "\t" + this.ReelID + "\t" + this.ManualPermission + "\t" + this.VerifyType + "\t" + this.TrayCount + "\t" + this.TrayX + "\t" + this.TrayY);
+            values.Append(this.PartType + "\t" + this.PartNo + "\t" + this.ReelID + "\t" + this.ManualPermission + "\t" + this.VerifyType + "\t" + this.TrayCount + "\t" + this.TrayX + "\t" + this.TrayY);
             string strData = values.ToString();
             this.SendByte = NXTHelper.CommandWarp(strData);
             return this.SendByte;
