@@ -80,7 +80,7 @@ namespace SCADA.SMT.NXT
             var values = new StringBuilder();
             values.Append(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t",
                 CommandName, this.SeqID, this.Result.BoolToResult(), this.LineName, this.MachineName, this.ModuleNo, this.StageNo, this.GroupNo, this.SlotNo, this.SubSlotNo));
-            values.Append(this.PartNo + "\t" + this.ReelID + "\t" + this.ManualPermission + "\t" + this.VerifyType + "\t" + this.TrayCount + "\t" + this.TrayX + "\t" + this.TrayY + "\t" + this.DeviceStatus + "\t" + this.ErrorCode);
+            values.Append(this.PartType + "\t" + this.PartNo + "\t" + this.ReelID + "\t" + this.ManualPermission + "\t" + this.VerifyType + "\t" + this.TrayCount + "\t" + this.TrayX + "\t" + this.TrayY + "\t" + this.DeviceStatus + "\t" + this.ErrorCode);
             string strData = values.ToString();
             this.SendByte = NXTHelper.CommandWarp(strData);
             return this.SendByte;
