@@ -60,9 +60,9 @@ namespace SCADA.SMT.NXT
                 this.ModuleNo,
                 this.LaneNo,
                 this.ProgramName));
-            values.Append(string.Format("{0}\r", UsedPGs.Count));
+            values.Append(string.Format("\t{0}\r", UsedPGs.Count));
             values.Append(string.Join("\t", UsedPGs.Select(t => t.ToString())));
-            values.Append(string.Format("{0}\r", Parts.Count));
+            values.Append(string.Format("\t{0}\r", Parts.Count));
             values.Append(string.Join("\r", Parts.Select(t => t.ToString())));
             string strData = values.ToString();
             this.SendByte = NXTHelper.CommandWarp(strData);
