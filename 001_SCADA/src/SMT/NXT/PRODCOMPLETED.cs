@@ -28,9 +28,10 @@ namespace SCADA.SMT.NXT
             ModuleNo = strs[5];
             LaneNo = strs[6];
             ProductMode = strs[7];
-            PanelNo = strs[8];
-            BlockCount = int.Parse(strs[9]);
-            BlockSkipCount = int.Parse(strs[10]); 
+            ProgramName = strs[8];
+            PanelNo = strs[9];
+            BlockCount = int.Parse(strs[10]);
+            BlockSkipCount = int.Parse(strs[11]); 
             
         }
 
