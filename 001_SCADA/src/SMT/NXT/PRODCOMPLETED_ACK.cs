@@ -22,13 +22,13 @@ namespace SCADA.SMT.NXT
                 ScadaExtersion.PrintTraceError("命令内容与命令名称匹配错误,命令名称是" + CommandName);
                 return;
             }
-            Result = strs[1].ResultToBool();
-            MachineName=strs[2];
-            ModuleNo=strs[3];
-            LaneNo=strs[4];
-            ProductMode=strs[5];
-            ProgramName=strs[6];
-            ProductMode=strs[7];
+            SeqID = Int32.Parse(strs[1]);
+            Result = strs[2].ResultToBool();
+            MachineName=strs[3];
+            ModuleNo=strs[4];
+            LaneNo=strs[5];
+            ProductMode=strs[6];
+            ProgramName=strs[7];
             PanelNo=strs[8];
         }
 
