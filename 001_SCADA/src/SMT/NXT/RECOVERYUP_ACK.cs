@@ -56,7 +56,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append($"{CommandName}\t{SeqID}\t{Result.BoolToResult()}\t{MachineName}\t{ModuleNo}\t{StageNo}\t{SlotNo}\t{PartNo}\t{ReelID}\t{FeederID}\t{FeederID}");
+            sb.Append($"{CommandName}\t{SeqID}\t{Result.BoolToResult()}\t{MachineName}\t{ModuleNo}\t{StageNo}\t{SlotNo}\t{PartNo}\t{ReelID}\t{FeederID}");
             string str = sb.ToString();
 
             SendByte = str.CommandWarp();
