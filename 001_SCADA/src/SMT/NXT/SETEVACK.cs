@@ -14,9 +14,10 @@ SETEV_ACK<TAB>SEQID<TAB>MACHINENAME<TAB>RESULT<LF>
     {
         public SETEVACK()
         {
+            CommandName = "SETEV_ACK";
         }
 
-        public SETEVACK(string str)
+        public SETEVACK(string str) : this()
         {
             var strs = str.Trim().Split('\t');
             if (strs[0] != CommandName)
@@ -41,7 +42,7 @@ SETEV_ACK<TAB>SEQID<TAB>MACHINENAME<TAB>RESULT<LF>
         public override List<byte> Encoding()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append($"{CommandName}_ACK\t{SeqID}\t{MachineName}\t{Result.BoolToResult()}");
+            sb.Append($"{CommandName}\t{SeqID}\t{MachineName}\t{Result.BoolToResult()}");
             string str = sb.ToString();
             SendByte = str.CommandWarp();
             return SendByte;
