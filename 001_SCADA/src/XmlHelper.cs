@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -9,6 +10,7 @@ namespace SCADA
 {
     static class XmlHelper
     {
+        private static readonly ConcurrentDictionary<Tuple<Type, string>, XmlSerializer> _rootSerializers = new ConcurrentDictionary<Tuple<Type, string>, XmlSerializer>();
         public static string Serializer<T>(this T obj, string root = null)
         {
             if (obj == null)
@@ -23,7 +25,7 @@ namespace SCADA
             }
             else
             {
-                xz = new XmlSerializer(obj.GetType(), new XmlRootAttribute(root));
+                xz = _rootSerializers.GetOrAdd(Tuple.Create(obj.GetType(), root), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
             }
             using (XmlWriter writer = XmlWriter.Create(sb, new XmlWriterSettings
             {
@@ -64,7 +66,7 @@ namespace SCADA
                     }
                     else
                     {
-                        xmldes = new XmlSerializer(type, new XmlRootAttribute(root));
+                        xmldes = _rootSerializers.GetOrAdd(Tuple.Create(type, root), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
 
                     }
                     return xmldes.Deserialize(sr);
@@ -219,7 +221,7 @@ namespace SCADA
             }
             else
             {
-                xz = new XmlSerializer(type, new XmlRootAttribute(rootName));
+                xz = _rootSerializers.GetOrAdd(Tuple.Create(type, rootName), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
             }
             return xz.Deserialize(xElement.CreateReader());
         }
