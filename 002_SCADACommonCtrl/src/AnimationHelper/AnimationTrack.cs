@@ -212,6 +212,8 @@ namespace SCADA.CommonCtrl.AnimationHelper
             }
             if (_annotation != null && Target != null)
             {
+                _annotation.Duration = _duration;
+                _annotation.Completed -= _annotation_Completed;
                 _annotation.Completed += _annotation_Completed;
                 switch (TrackType)
                 {
@@ -222,8 +224,8 @@ namespace SCADA.CommonCtrl.AnimationHelper
                         TransformGroup rotateTrans = new TransformGroup();
                         Target.RenderTransform = rotateTrans;
                         RotateTransform rotate = new RotateTransform();
-                        rotate.CenterX = 0.5;
-                        rotate.CenterY = 0.5;//相对中心点的坐标
+                        rotate.CenterX = Target.ActualWidth / 2;
+                        rotate.CenterY = Target.ActualHeight / 2;//相对中心点的坐标
                         rotateTrans.Children.Add(rotate);
                         rotate.BeginAnimation(RotateTransform.AngleProperty, _annotation);
                         break;
