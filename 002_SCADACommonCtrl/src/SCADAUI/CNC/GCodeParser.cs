@@ -27,7 +27,7 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
             // 每次解析整段程序：模态与上次坐标从 G90、原点重新开始
             _currentModalGCode = "G90";
             _lastAxisValues.Clear();
-            string[] lines = gCodeText.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = gCodeText.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
             int lineNum = 0;
             GCodeCommand lastGCommand = null;
 
@@ -101,7 +101,7 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
             var mMatch = Regex.Match(line, @"M(\d+)");
             
             // 如果这一行既没有G指令，也没有F、M指令，且之前 G00~G03 有效，本行可能是参数补充行
-            if (gMatches.Count == 0 && !fMatch.Success && !mMatch.Success && lastGCommand != null)
+            if (gMatches.Count == 0 && !fMatch.Success && !mMatch.Success && lastGCommand != null && cmd.AxisValues.Count > 0)
             {
                 cmd.GCode = lastGCommand.GCode;
                 cmd.IsGCode = lastGCommand.IsGCode;
