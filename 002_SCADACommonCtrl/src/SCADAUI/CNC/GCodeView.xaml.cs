@@ -45,15 +45,15 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
 
         public static readonly DependencyProperty MaxXProperty =
                 DependencyProperty.Register("MaxX", typeof(int),
-                typeof(GCodeView), new PropertyMetadata(500));
+                typeof(GCodeView), new PropertyMetadata(500, AxisPropertyChangedCallBack));
 
         public static readonly DependencyProperty MaxYProperty =
                 DependencyProperty.Register("MaxY", typeof(int),
-                typeof(GCodeView), new PropertyMetadata(500));
+                typeof(GCodeView), new PropertyMetadata(500, AxisPropertyChangedCallBack));
 
         public static readonly DependencyProperty MinXProperty =
                 DependencyProperty.Register("MinX", typeof(int),
-                typeof(GCodeView), new PropertyMetadata(-500));
+                typeof(GCodeView), new PropertyMetadata(-500, AxisPropertyChangedCallBack));
 
         public static readonly DependencyProperty MinYProperty =
                 DependencyProperty.Register("MinY", typeof(int),
@@ -176,12 +176,13 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
                 MessageBox.Show("请先生成轨迹！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            _currentPointIndex = 0;
+            if (_currentPointIndex >= _trajectoryPoints.Count - 1)
+                _currentPointIndex = 0;
             _animationTimer.Interval = TimeSpan.FromMilliseconds(50/ sliderSpeed.Value);
             _animationTimer.Start();
             btnPlay.IsEnabled = false;
             btnPause.IsEnabled = true;
-            txtStatus.Text = $"动画播放中：速度{0d}倍 (x={sliderSpeed.Value}) | 进度：{_currentPointIndex}/{_trajectoryPoints.Count}";
+            txtStatus.Text = $"动画播放中：速度{sliderSpeed.Value}倍 (x={sliderSpeed.Value}) | 进度：{_currentPointIndex}/{_trajectoryPoints.Count}";
         }
 
         private void BtnPause_Click(object sender, RoutedEventArgs e)
@@ -254,7 +255,7 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
             }
             _currentPointIndex++;
             UpdateToolPosition();
-            txtStatus.Text = $"动画播放中：速度{0d}倍 (x={sliderSpeed.Value}) | 进度：{_currentPointIndex}/{_trajectoryPoints.Count} | 当前坐标：X={_trajectoryPoints[_currentPointIndex].X:F2} Y={_trajectoryPoints[_currentPointIndex].Y:F2} Z={_trajectoryPoints[_currentPointIndex].Z:F2}";
+            txtStatus.Text = $"动画播放中：速度{sliderSpeed.Value}倍 (x={sliderSpeed.Value}) | 进度：{_currentPointIndex}/{_trajectoryPoints.Count} | 当前坐标：X={_trajectoryPoints[_currentPointIndex].X:F2} Y={_trajectoryPoints[_currentPointIndex].Y:F2} Z={_trajectoryPoints[_currentPointIndex].Z:F2}";
         }
         private void LoadFile_Click(object sender, OpenFileButton.OpenFileButtonMouseEventArgs e)
         {
@@ -289,6 +290,7 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
                 ellipseTool.Width = 6/ scaleX;
                 Canvas.SetLeft(ellipseTool, -ellipseTool.Width/2);
                 Canvas.SetTop(ellipseTool, -ellipseTool.Width/2);
+                UpdateToolPosition();
             }
         }
 
