@@ -97,7 +97,7 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
             double angleStep = (endAngle - startAngle) / 150;
             if (endAngle == startAngle)
             {
-                endAngle = startAngle + 2 * Math.PI;
+                endAngle = startAngle + (isClockwise ? -2 : 2) * Math.PI;
                 angleStep = (endAngle - startAngle) / 150;
             }
 
@@ -108,7 +108,7 @@ namespace SCADA.CommonCtrl.SCADAUI.CNC
                 {
                     X = centerX + radius * Math.Cos(angle),
                     Y = centerY + radius * Math.Sin(angle),
-                    Z = start.Z,
+                    Z = start.Z + (end.Z - start.Z) * a / 150.0,
                     CommandLine = end.CommandLine,
                     GCode = end.GCode
                 });
