@@ -116,6 +116,7 @@ namespace SCADA.CommonCtrl.SCADAUI
                     OnPropertyChanged(nameof(StringVisibility));
                     OnPropertyChanged(nameof(NumVisibility));
                     OnPropertyChanged(nameof(ByteSequenceSource));
+                    OnPropertyChanged(nameof(ByteSequence));
                 }
             }
         }
