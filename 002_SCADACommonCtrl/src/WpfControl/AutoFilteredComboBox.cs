@@ -69,6 +69,12 @@ namespace SCADA.CommonCtrl.WpfControl
             // Subscribes this instance to value changes of IsCaseSensitive, which calls
             // OnIsCaseSensitiveChanged on every change.
             dpDescriptor.AddValueChanged(this, new EventHandler(OnIsCaseSensitiveChanged));
+            this.Unloaded += (s, e) => dpDescriptor.RemoveValueChanged(this, new EventHandler(OnIsCaseSensitiveChanged));
+            this.Loaded += (s, e) =>
+            {
+                dpDescriptor.RemoveValueChanged(this, new EventHandler(OnIsCaseSensitiveChanged));
+                dpDescriptor.AddValueChanged(this, new EventHandler(OnIsCaseSensitiveChanged));
+            };
         }	// Sets how the combo box behaves with regards to its Focus.
 
         [Description("The way the combo box behaves when it receives focus."),
@@ -202,7 +208,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     if (dv.Table.Columns[this.DisplayMemberPath]?.DataType == typeof(string))
                     {
                         System.Data.DataRow[] drs;
-                        if (dv.Table.Columns[this.SelectedValuePath].DataType == typeof(string))
+                        if (dv.Table.Columns[this.SelectedValuePath]?.DataType == typeof(string))
                         {
                             // Table.Select searches the whole table regardless of the current
                             // RowFilter; a typed "ab'c" becomes the literal 'ab''c'.
@@ -228,7 +234,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     }
                     else
                     {
-                        if (dv.Table.Columns[this.SelectedValuePath].DataType == typeof(string))
+                        if (dv.Table.Columns[this.SelectedValuePath]?.DataType == typeof(string))
                         {
                             ((System.Data.DataView)this.ItemsSource).RowFilter = this.DisplayMemberPath + " like '%" + EscapeFilterValue(FilterString, true) + "%' or " + this.SelectedValuePath + " like '%" + EscapeFilterValue(FilterString, true) + "%'";
                         }
