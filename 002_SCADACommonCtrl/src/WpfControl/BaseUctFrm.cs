@@ -55,12 +55,19 @@ namespace SCADA.CommonCtrl.WpfControl
 
             else if (Content is SmartGrid)
             {
-                AnimationConfig.Show();
-                var grid = (Content as SmartGrid);
-                // The awaited result is cast to DataTable, so the query model must return one or
-                // this throws and the busy animation stays shown.
-                grid.DataSource = (DataTable)await QueryModel.Query();
-                AnimationConfig.Hide();
+                try
+                {
+                    AnimationConfig.Show();
+                    var grid = (Content as SmartGrid);
+                    // The awaited result is cast to DataTable, so the query model must return one or
+                    // this throws and the error is shown.
+                    grid.DataSource = (DataTable)await QueryModel.Query();
+                }
+                catch (Exception e)
+                {
+                    MessageBox.Show($"{e}");
+                }
+                finally { AnimationConfig.Hide(); }
             }
 
         }
