@@ -94,7 +94,16 @@ namespace SCADA.CommonCtrl.WpfControl.Charts
                 if (ChartType == XRType.XType)
                 {
                     Section_USL.Visibility = Visibility.Visible;
+                    Section_LSL.Visibility = Visibility.Visible;
+                    Section_UCL.Visibility = Visibility.Visible;
+                    Section_LCL.Visibility = Visibility.Visible;
                     Section_CL.Visibility = Visibility.Visible;
+
+                    Ele_CL.Visibility = Visibility.Visible;
+                    Ele_LCL.Visibility = Visibility.Visible;
+                    Ele_LSL.Visibility = Visibility.Visible;
+                    Ele_UCL.Visibility = Visibility.Visible;
+                    Ele_USL.Visibility = Visibility.Visible;
                     AxisY.MaxValue = XRModel.YAxisMaxVal;
                     AxisY.MinValue = XRModel.YAxisMinVal;
 
@@ -115,7 +124,7 @@ namespace SCADA.CommonCtrl.WpfControl.Charts
 
                     // The axis runs from 0 to 10% above the largest range; for example, a maximum
                     // range of 0.5 gives an axis maximum of 0.55.
-                    AxisY.MaxValue = XRModel.DayCPKList.Max(t => t.Range) * 1.1;
+                    AxisY.MaxValue = XRModel.DayCPKList.Any() ? XRModel.DayCPKList.Max(t => t.Range) * 1.1 : double.NaN;
                     AxisY.MinValue = 0;
                 }
             });
