@@ -22,6 +22,7 @@ namespace SCADA.CommonCtrl.WpfControl
     using System.Windows.Shapes;
     using System.Windows.Input;
     using System.ComponentModel;
+    using System.Globalization;
 
     /// <summary>
     /// ChildWindow.xaml 的交互逻辑
@@ -74,7 +75,7 @@ namespace SCADA.CommonCtrl.WpfControl
         #endregion
 
         /// <summary>
-        /// Invoked after a successful OK and again when the close animation completes, where it is
+        /// Invoked once, after a successful OK or otherwise when the close animation completes, and
         /// then cleared; the object overload of ShowDialog resets it to null.
         /// </summary>
         System.Action OKClose { get; set; }
@@ -133,6 +134,7 @@ namespace SCADA.CommonCtrl.WpfControl
             if (res)
             {
                 this.OKClose?.Invoke();
+                this.OKClose = null;
                 // Clearing the change flag after a successful save means a later cancel on the
                 // same content will not raise the discard prompt.
                 if (this.Content is BaseUserControl control)
@@ -232,6 +234,7 @@ namespace SCADA.CommonCtrl.WpfControl
             DoubleAnimation myDoubleAnimation = new DoubleAnimation(0, 1, new Duration(TimeSpan.FromMilliseconds(200)));
             this.BeginAnimation(OpacityProperty, myDoubleAnimation);
             this.Visibility = Visibility.Visible;
+            this.IsEnabled = true;
             this.CallBack = callBack;
             // Requires Application.Current.MainWindow to be set when the dialog opens.
             this.Icon = Application.Current.MainWindow.Icon;
@@ -273,7 +276,7 @@ namespace SCADA.CommonCtrl.WpfControl
                 content.CloseCallBack = Close;
                 // Lets the content trigger the same validation or callback path as the OK button
                 // and then notify the owner.
-                content.OnOkClose = async () => { await OnOkClick(); OKClose?.Invoke(); };
+                content.OnOkClose = async () => { if (await OnOkClick()) { OKClose?.Invoke(); OKClose = null; } };
             }
         }
         #endregion 
@@ -444,7 +447,7 @@ namespace SCADA.CommonCtrl.WpfControl
             Path Data = new Path();
             // A straight line from the current offset to the origin; an offset of (120, -40) gives
             // "M 120,-40 L0,0", and the content slides back over 0.1 s.
-            string path = string.Format("M {0},{1} L0,0", matrix.OffsetX, matrix.OffsetY);
+            string path = string.Format(CultureInfo.InvariantCulture, "M {0},{1} L0,0", matrix.OffsetX, matrix.OffsetY);
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Geometry));
             Data.Data = (Geometry)converter.ConvertFrom(path);
             MatrixAnimationUsingPath matrixAnimation = new MatrixAnimationUsingPath();
