@@ -77,12 +77,14 @@ namespace SCADA.CommonCtrl.WpfControl
     }
 
     /// <summary>
-    /// Moves the hosted form out of this tab into its own window. The tab's Content must be a
-    /// BaseUctFrm, otherwise uc is null and uc.Parent throws.
+    /// Moves the hosted form out of this tab into its own window. If the tab's Content is not a
+    /// BaseUctFrm, nothing happens.
     /// </summary>
     private void PopupButton_Click(object sender, RoutedEventArgs e)
     {
       var uc = this.Content as BaseUctFrm;
+      if (uc == null)
+        return;
       var c = uc.Parent;
       // The form must be detached from its current presenter before it can be set as the window's
       // Content, since a WPF element can have only one logical parent.
