@@ -235,8 +235,11 @@ namespace SCADA.CommonCtrl.WpfControl
                         { "自定义",DateRangeInterval.自定义 }
                     };
                     // A dependency property callback fires only when the value actually changes.
-                    // If TimeInterval is already 当班, the range is not recomputed here.
-                    dateSelecter.TimeInterval = DateRangeInterval.当班;
+                    // If TimeInterval is already 当班, the range is recomputed directly here.
+                    if (dateSelecter.TimeInterval == DateRangeInterval.当班)
+                        TimeIntervalPropertyChanged(dateSelecter, new DependencyPropertyChangedEventArgs());
+                    else
+                        dateSelecter.TimeInterval = DateRangeInterval.当班;
                 }
 
             }
