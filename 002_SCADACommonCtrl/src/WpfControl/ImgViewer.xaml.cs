@@ -48,15 +48,15 @@ namespace SCADA.CommonCtrl.WpfControl
 
         private void Btn_revolve_Click(object sender, RoutedEventArgs e)
         {
-            // Only a TransformedBitmap source rotates; any other image source makes this a no-op.
-            if (Source is TransformedBitmap b)
+            // Only a bitmap source rotates; any other image source makes this a no-op.
+            if (Source is BitmapSource src)
             {
                 var rotateTransform = new RotateTransform();
-                BitmapSource baseBitmap = b;
+                BitmapSource baseBitmap = src;
                 // An existing rotation is rebuilt on its inner source with the summed angle, so
                 // transforms never nest: 90 becomes 180 over the original bitmap. Any other
-                // transform is wrapped as is with 90.
-                if (b.Transform is RotateTransform t)
+                // bitmap is wrapped as is with 90.
+                if (src is TransformedBitmap b && b.Transform is RotateTransform t)
                 {
                     rotateTransform.Angle = t.Angle + 90;
                     baseBitmap = b.Source;
