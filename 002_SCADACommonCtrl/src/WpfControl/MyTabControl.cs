@@ -76,6 +76,13 @@ namespace SCADA.CommonCtrl.WpfControl
     private void PopupButton_Click(object sender, RoutedEventArgs e)
     {
       tableItemListPopup.IsOpen = true;
+      foreach (var child in tabItemListStackPanel.Children)
+      {
+        if (child is MenuItem oldMenuItem)
+        {
+          oldMenuItem.Icon = null;
+        }
+      }
       tabItemListStackPanel.Children.Clear();
       foreach (var item in Items)
       {
