@@ -206,6 +206,8 @@ namespace SCADA.CommonCtrl.WpfControl
             template2.AddHandler(Button.ClickEvent, new RoutedEventHandler((s,e)=>
             {
                 CurrentNode = (s as Control).DataContext == null ? null : ((s as Control).DataContext as MyTreeModel);
+                if (CurrentNode != null)
+                    CurrentNode.IsFocused = true;
                 ItemClicked?.Invoke(this, new MyTreeViewItemClickEventArgs() { ClickedItem = CurrentNode });
             }));
             template2.Name = "contentBlock";
