@@ -67,13 +67,13 @@ namespace SCADA.CommonCtrl.WpfControl
         public void SetQueryModel(BaseQuery model, List<string> filterPropertys)
         {
 
-            // Setting the model rebuilds the view right away, before filterPropertys is updated
-            // below, so a new filter only shows once the view is rebuilt again.
-            this.QueryModel = model;
+            // Setting the model rebuilds the view right away, so filterPropertys is updated
+            // first and the new filter shows in that rebuild.
             if (filterPropertys != null)
             {
                 this.filterPropertys = filterPropertys.ToList();
             }
+            this.QueryModel = model;
         }
 
         public void ClearQueryModel()
@@ -199,10 +199,11 @@ namespace SCADA.CommonCtrl.WpfControl
         public async void Query()
         {
 
+            BaseUctFrm parent = null;
             try
             {
 
-                var parent = VisualHelper.GetParentObject<BaseUctFrm>(this);
+                parent = VisualHelper.GetParentObject<BaseUctFrm>(this);
                 if (parent != null)
                 {
                     // The loading notice is shown only when a BaseUctFrm ancestor exists.
@@ -218,12 +219,14 @@ namespace SCADA.CommonCtrl.WpfControl
 
                 }
 
-                // On an exception this line is skipped, so the loading notice stays visible.
-                parent?.AnimationConfig.Hide();
             }
             catch (Exception ex)
             {
                 Log.Error(ex);
+            }
+            finally
+            {
+                parent?.AnimationConfig.Hide();
             }
 
         }
