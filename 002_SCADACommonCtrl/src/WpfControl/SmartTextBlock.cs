@@ -154,6 +154,7 @@ namespace SCADA.CommonCtrl.WpfControl
             }
             // Stop and remove the previous run on the part, then empty the storyboard so each
             // branch can add the animation once.
+            Thickness currentMargin = PART_Text.Margin;
             sb.Stop(PART_Text);
             sb.Remove(PART_Text);
             sb.Children.Clear();
@@ -188,8 +189,9 @@ namespace SCADA.CommonCtrl.WpfControl
                 }
                 else
                 {
-                    // When the text fits, the margin returns to zero over 0.1 s. From keeps
-                    // whatever value an earlier scroll set.
+                    // When the text fits, the margin returns to zero over 0.1 s, starting from
+                    // the margin shown before the rebuild.
+                    animation.From = currentMargin;
                     animation.To = new Thickness(0d);
                     animation.Duration = TimeSpan.FromSeconds(0.1D);
                     animation.RepeatBehavior = new RepeatBehavior(TimeSpan.Zero);
