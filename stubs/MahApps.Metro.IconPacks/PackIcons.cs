@@ -25,7 +25,7 @@ namespace MahApps.Metro.IconPacks
         }
     }
 
-    public enum PackIconMaterialKind { None, Account, Alarm, AlertCircleOutline, ArrowDown, ArrowExpandHorizontal, ArrowExpandVertical, ArrowLeft, ArrowRight, ArrowUp, Barcode, Bug, Bugle, CalendarBlank, CalendarToday, Cart, CashRegister, Cellphone, ChartBar, ChartLine, Check, Close, Cog, CommentAlert, ContentCopy, ContentPaste, ContentSave, Database, DesktopClassic, Devices, Download, Ethernet, Eye, File, FileExport, FileImport, Folder, FolderOpen, HammerWrench, Home, Information, InformationOutline, Key, Login, Logout, Magnify, Menu, MonitorDashboard, NotificationClearAll, Pencil, Play, PlaylistPlus, PlaylistRemove, Plus, Printer, QrcodeScan, Reload, SerialPort, Sitemap, Stop, Table, Television, TrashCan, Undo, Upload, WaterPump, Web }
+    public enum PackIconMaterialKind { None, Account, Alarm, AlertCircleOutline, ArrowDown, ArrowExpandHorizontal, ArrowExpandVertical, ArrowLeft, ArrowRight, ArrowUp, Barcode, Bug, Bugle, CalendarBlank, CalendarToday, Cart, CashRegister, Cellphone, ChartBar, ChartLine, Check, Close, Cog, CommentAlert, ContentCopy, ContentPaste, ContentSave, Database, DesktopClassic, Devices, Download, Ethernet, Eye, File, FileExport, FileImport, Folder, FolderOpen, HammerWrench, Home, Information, InformationOutline, Key, Login, Logout, Magnify, Menu, MonitorDashboard, NotificationClearAll, Pause, Pencil, Play, PlaylistPlus, PlaylistRemove, Plus, Printer, QrcodeScan, Reload, Restart, SerialPort, Sitemap, Stop, Table, Television, TrashCan, Undo, Upload, WaterPump, Web }
 
     public enum PackIconRemixIconKind { None }
 

@@ -65,6 +65,7 @@ namespace SCADA.CommonCtrl.WpfHelper
                       {"厚","厚度"},
                       {"厚度","厚度"},
                       {"HEIGH","厚度"},
+                      {"HEIGHT","厚度"},
                       {"宽","宽度"},
                       {"宽度","宽度"},
                       {"WIDTH","宽度"},
@@ -90,7 +91,7 @@ namespace SCADA.CommonCtrl.WpfHelper
                          {"看板","看板" },
                           {"DASHBOARD","看板"},
                           { "工具" , "工具"},
-                          {"Tools" , "工具"},
+                          {"TOOLS" , "工具"},
                           {"TIME" , "时钟"},
                            {"TIMER" , "时钟"},
                          { "时间",  "时钟"},
@@ -160,9 +161,9 @@ namespace SCADA.CommonCtrl.WpfHelper
         public static FrameworkElement CreateIcon(NormalIconType iconType, Brush forground = null)
         {
             // This conversion wraps the icon in a Viewbox, which is not a Control, so the brush
-            // check below does not match it.
+            // is applied to the Viewbox's child.
             FrameworkElement icon = ((NormalIcon)iconType).Icon;
-            if (icon is Control control && forground != null)
+            if (((icon as Viewbox)?.Child ?? icon) is Control control && forground != null)
                 control.Foreground = forground;
             return icon;
         }
@@ -275,6 +276,10 @@ namespace SCADA.CommonCtrl.WpfHelper
                     return new PackIconMaterial() { Kind = PackIconMaterialKind.Play };
                 case "停止":
                     return new PackIconMaterial() { Kind = PackIconMaterialKind.Stop };
+                case "暂停":
+                    return new PackIconMaterial() { Kind = PackIconMaterialKind.Pause };
+                case "重启":
+                    return new PackIconMaterial() { Kind = PackIconMaterialKind.Restart };
                 case "添加":
                     return new PackIconMaterial() { Kind = PackIconMaterialKind.Plus };
                 case "打开":
