@@ -75,7 +75,14 @@ namespace SCADA.CommonCtrl.WpfHelper
             }
             // GetFullPath resolves a relative path against the current directory, so the log shows
             // the exact location that was checked.
-            Trace.TraceInformation("没有找到图片文件 " + Path.GetFullPath(filePath));
+            try
+            {
+                Trace.TraceInformation("没有找到图片文件 " + Path.GetFullPath(filePath));
+            }
+            catch (Exception)
+            {
+                Trace.TraceInformation("没有找到图片文件 " + filePath);
+            }
             return null;
         }
 
@@ -114,7 +121,7 @@ namespace SCADA.CommonCtrl.WpfHelper
             try
             {
                 //转换的时候不能用原来的，有可能抛出参数异常（暂时不知道为啥）
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(bmp);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(bmp))
                 using (MemoryStream stream = new MemoryStream())
                 {
                     bitmap.Save(stream, imageFormat);
@@ -287,7 +294,13 @@ namespace SCADA.CommonCtrl.WpfHelper
             //render为空时代码如下
             if (element.ActualWidth <= 0 || element.ActualHeight <= 0)
             {
-                var desiredSize = new Size { Width = (int)element.Width, Height = (int)element.Height };
+                if (double.IsNaN(element.Width) || double.IsNaN(element.Height))
+                    element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                var desiredSize = new Size
+                {
+                    Width = double.IsNaN(element.Width) ? element.DesiredSize.Width : (int)element.Width,
+                    Height = double.IsNaN(element.Height) ? element.DesiredSize.Height : (int)element.Height
+                };
                 element.Arrange(new Rect(new Point(0, 0), desiredSize));
             }
             else
