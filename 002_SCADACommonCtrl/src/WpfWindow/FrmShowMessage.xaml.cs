@@ -156,6 +156,7 @@ namespace SCADA.CommonCtrl.WpfWindow
             // Assigning Interval on a running timer restarts its countdown, so a replacement
             // message gets its full time. With AutoReset false, the timer fires only once.
             tm.Interval = time;
+            tm.Elapsed -= Tm_Elapsed;
             tm.Elapsed += Tm_Elapsed;
             tm.Enabled = true;
             tm.AutoReset = false;
@@ -177,6 +178,8 @@ namespace SCADA.CommonCtrl.WpfWindow
             if (e.Key == Key.Escape)
             {
                 Close();
+                tm.Enabled = false;
+                frmShowMessage = null;
             }
         }
 
