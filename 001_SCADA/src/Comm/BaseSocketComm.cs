@@ -318,6 +318,7 @@ namespace SCADA.Comm
                     if (Simulated)
                     {
                         ConnectState = ConnectStates.Connected;
+                        IsTryConnecting = false;
                         break;
                     }
 
