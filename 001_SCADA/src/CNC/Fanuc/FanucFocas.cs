@@ -257,7 +257,7 @@ namespace SCADA.CNC.Fanuc
             }
             catch (Exception ex)
             {
-
+                ScadaExtersion.Print(ex);
             }
             return false;
         }
