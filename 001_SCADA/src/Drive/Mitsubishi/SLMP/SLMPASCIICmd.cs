@@ -28,6 +28,8 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                 case AddressWidth.AddressLayoutBit:  //位操作
                 case AddressWidth.AddressLayoutByte: //字操作
                 case AddressWidth.AddressLayoutInt32: //双字操作
+                    if (RegArea.ParentRegArea.AddressWidth != AddressWidth.AddressLayoutHalfByte && RegArea.ParentRegArea.AddressWidth != AddressWidth.AddressLayoutInt16)
+                        SendStr += "0000";
                     SendStr += (RegArea.AreaName + "**").Substring(0, 2);
                     var TempRegAddr = RegRange.ParentRegRang.Min;
                     if (RegArea.ParentRegArea.RegDataType == RegDataType.Bit && DataDirect == DataDirect.Read)
