@@ -64,7 +64,7 @@ namespace SCADA.SECS
     public class HCC
     {
         public bool HOACK { get; set; }
-        public List<Error> ERRORs { get; set; }
+        public List<Error> ERRORs { get; set; } = new List<Error>();
     }
 
     [System.ComponentModel.Description("Not Used")]

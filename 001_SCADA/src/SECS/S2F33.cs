@@ -77,6 +77,6 @@ namespace SCADA.SECS
     public class DR
     {
         public dynamic RPTID { get; set; }
-        public List<dynamic> VIDs { get; set; }
+        public List<dynamic> VIDs { get; set; } = new List<dynamic>();
     }
 }

@@ -76,6 +76,6 @@ namespace SCADA.SECS
     public class LER
     {
         public dynamic CEID { get; set; }
-        public List<dynamic> RPTIDs { get; set; }
+        public List<dynamic> RPTIDs { get; set; } = new List<dynamic>();
     }
 }

@@ -9,7 +9,7 @@ namespace SCADA.SECS
     {
         public string PORTGRPNAME { get; set; }
         public object? PORTACCESS { get; set; }
-        public List<object> PTNs { get; set; }
+        public List<object> PTNs { get; set; } = new List<object>();
         public S3F21()
         {
 

@@ -14,7 +14,7 @@ namespace SCADA.SECS
 
         public bool TRACK { get; set; }
 
-        public List<Error> ERRs { get; set; }
+        public List<Error> ERRs { get; set; } = new List<Error>();
 
         public S4F23() { }
 

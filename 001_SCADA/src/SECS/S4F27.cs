@@ -8,7 +8,7 @@ namespace SCADA.SECS
     {
         public string EQNAME { get; set; }
 
-        public List<HR> HRs { get; set; }
+        public List<HR> HRs { get; set; } = new List<HR>();
 
         public S4F27() { }
 

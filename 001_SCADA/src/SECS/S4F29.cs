@@ -12,7 +12,7 @@ namespace SCADA.SECS
 
         public string HOCMDNAME { get; set; }
 
-        public List<Parameter> Parameters { get; set; }
+        public List<Parameter> Parameters { get; set; } = new List<Parameter>();
 
         public S4F29() { }
 

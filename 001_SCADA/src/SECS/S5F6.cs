@@ -9,7 +9,7 @@ namespace SCADA.SECS
     [Description("List Alarm Data (LAD) (E->H)")]
     public class S5F6 : BaseSxFx
     {
-        public List<LAD> LADs { get; set; }
+        public List<LAD> LADs { get; set; } = new List<LAD>();
 
         public S5F6()
         {

@@ -13,7 +13,7 @@ namespace SCADA.SECS
         public string EXID { get; set; }
         public string EXTYPE { get; set; }
         public string EXMESSAGE { get; set; }
-        public List<string> EXRECVRAs { get; set; }
+        public List<string> EXRECVRAs { get; set; } = new List<string>();
         public S5F9()
         {
         }
