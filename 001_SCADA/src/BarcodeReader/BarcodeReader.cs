@@ -53,7 +53,7 @@ namespace SCADA.BarcodeReader
             }
         }
 
-        public BarcodeReader(IComm comm, string address) : this(comm, int.Parse(address))
+        public BarcodeReader(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

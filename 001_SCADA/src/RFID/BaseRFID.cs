@@ -12,7 +12,7 @@ namespace SCADA.RFID
         public abstract T ReadVersion<T>();
         public abstract string ReadID();
         public abstract T ReadParameter<T>();
-        protected BaseRFID(IComm comm, string address) : this(comm, int.Parse(address))
+        protected BaseRFID(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
         /// <summary>

@@ -28,7 +28,7 @@ namespace SCADA.Robot
             ConnectState = Comm.ConnectState;
         }
 
-        public Rokae(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public Rokae(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
         public override ExecuteResult<bool> WriteReg(string regName, params int[] @params)

@@ -38,7 +38,7 @@ namespace SCADA.CNC.Fanuc
                 port = (ushort)socket.Port;
             }
         }
-        public FanucFocas(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public FanucFocas(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
 

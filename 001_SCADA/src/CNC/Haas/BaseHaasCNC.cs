@@ -159,7 +159,7 @@ namespace SCADA.CNC.Haas
         public HaasCNCSerial(IComm comm, int addr) : base(comm, CommunicationModel.Serial, addr)
         {
         }
-        public HaasCNCSerial(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public HaasCNCSerial(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
     }
@@ -170,7 +170,7 @@ namespace SCADA.CNC.Haas
         public HaasCNCTcp(IComm comm, int addr) : base(comm, CommunicationModel.Tcp, addr)
         {
         }
-        public HaasCNCTcp(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public HaasCNCTcp(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
     }

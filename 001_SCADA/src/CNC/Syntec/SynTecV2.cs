@@ -23,6 +23,6 @@ namespace SCADA.CNC.Syntec
         /// </summary>
         /// <param name="comm">通讯方式</param>
         /// <param name="addr">通讯地址</param>
-        public SynTecV2(IComm comm, string addr) : this(comm, int.Parse(addr)) { }
+        public SynTecV2(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr)) { }
     }
 }

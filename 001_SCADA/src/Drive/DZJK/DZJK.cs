@@ -37,7 +37,7 @@ namespace SCADA.Drive.DZJK
             }
         }
 
-        public DZJK(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public DZJK(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
 
         }

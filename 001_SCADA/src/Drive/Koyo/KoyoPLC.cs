@@ -51,7 +51,7 @@ namespace SCADA.Drive.Koyo
     [Description("此协议 光洋PLC SH2 CPU通信")]
     public class CCMPLC : BaseKoyoPLC
     {
-        public CCMPLC(SCADA.Comm.IComm comm, string address) : this(comm, int.Parse(address))
+        public CCMPLC(SCADA.Comm.IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

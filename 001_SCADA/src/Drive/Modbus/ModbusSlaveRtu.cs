@@ -33,7 +33,7 @@ namespace SCADA.Drive.Modbus
                 comm.DataReceived += Comm_DataReceived;
             }
         }
-        public ModbusSlaveRtu(IComm comm, string address = "1") : this(comm, int.Parse(address)) { }
+        public ModbusSlaveRtu(IComm comm, string address = "1") : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address)) { }
 
         protected BaseCmd ExcuteCmd(List<byte> bytes)
         {

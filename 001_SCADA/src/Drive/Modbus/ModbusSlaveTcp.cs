@@ -54,7 +54,7 @@ namespace SCADA.Drive.Modbus
 
         }
 
-        public ModbusSlaveTcp(IComm comm, string address) : this(comm, int.Parse(address)) { }
+        public ModbusSlaveTcp(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address)) { }
 
         public override void Dispose()
         {

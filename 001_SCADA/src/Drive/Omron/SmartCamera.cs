@@ -56,7 +56,7 @@ namespace SCADA.Drive.Omron
             this.ConnectState = e.ConnectState;
         }
 
-        public FxxxSmartCamera(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public FxxxSmartCamera(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         { }
 
 

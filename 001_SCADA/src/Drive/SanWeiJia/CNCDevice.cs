@@ -19,7 +19,7 @@ namespace SCADA.Drive.SanWeiJia
         /// </summary>
         /// <param name="comm"></param>
         /// <param name="address"></param>
-        public CNCDevice(IComm comm, string address) : this(comm, int.Parse(address))
+        public CNCDevice(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

@@ -17,7 +17,7 @@ namespace SCADA.Drive.XinYang
         {
         }
 
-        public CXT2518_4(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public CXT2518_4(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
     }

@@ -53,7 +53,7 @@ namespace SCADA.Drive.YaoHua
             }
         }
 
-        public XK3190(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public XK3190(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
 

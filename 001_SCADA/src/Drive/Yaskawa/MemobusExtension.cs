@@ -17,7 +17,7 @@ namespace SCADA.Drive.Yaskawa
     [DefaultCommWay(typeof(TcpComm), IPAddress = "192.168.1.1", Port = 10000)]
     public class MemobusExtension : BaseYaskawaProtocol
     {
-        public MemobusExtension(IComm comm, string address) : this(comm, int.Parse(address)) { }
+        public MemobusExtension(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address)) { }
 
         public MemobusExtension(IComm comm, int address = 1) : base(comm, address)
         {

@@ -36,7 +36,7 @@ namespace SCADA.Drive.YingZhan
             }
         }
 
-        public AWH(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public AWH(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
 
         }

@@ -60,7 +60,7 @@ namespace SCADA.Instrument.Ainuo
 
         }
 
-        public AN96616FM(IComm comm, string address) : this(comm, int.Parse(address))
+        public AN96616FM(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

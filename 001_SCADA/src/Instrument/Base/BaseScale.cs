@@ -104,7 +104,7 @@ namespace SCADA.Instrument.Base
             return (ExecuteResult<bool>)true;
         }
 
-        public BaseScale(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public BaseScale(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
     }

@@ -15,7 +15,7 @@ namespace SCADA.Instrument.JISC
     [DefaultCommWay(typeof(SerialComm), PortName = "COM1", BaudRate = 9600, DataBits = 8, Parity = Parity.None, StopBits = StopBits.One)]
     public class PRO : BaseInstrument
     {
-        public PRO(IComm comm, string address) : this(comm, int.Parse(address))
+        public PRO(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

@@ -26,7 +26,7 @@ namespace SCADA.Instrument.OMKQN
             ConnectState = ((IComm)sender).ConnectState;
         }
 
-        public YG211S(IComm comm, string address) : this(comm, int.Parse(address))
+        public YG211S(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
         protected override void Comm_DataReceived(object sender, DataReceivedEventArg e)

@@ -31,7 +31,7 @@ namespace SCADA.Instrument.ShinKO
             }
         }
 
-        public ShinKoScale(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public ShinKoScale(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
 

@@ -21,7 +21,7 @@ namespace SCADA.Instrument.WenLingSanJia
         {
         }
 
-        public FlowAndRpmMetter(IComm comm, string addr) : this(comm, int.Parse(addr))
+        public FlowAndRpmMetter(IComm comm, string addr) : this(comm, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr))
         {
         }
 

@@ -15,7 +15,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
     /// </summary>
     public class IQT1_X_R4_V1 : BaseRFID
     {
-        public IQT1_X_R4_V1(IComm comm, string address) : this(comm, int.Parse(address))
+        public IQT1_X_R4_V1(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

@@ -11,7 +11,7 @@ namespace SCADA.Drive.Mitsubishi.FX
     public abstract class BaseFxPLC : BaseMitsubishi
     {
         protected FxType FxType { get; set; }
-        protected BaseFxPLC(IComm comm, string address) : this(comm, int.Parse(address))
+        protected BaseFxPLC(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

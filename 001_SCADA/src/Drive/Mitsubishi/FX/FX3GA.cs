@@ -14,7 +14,7 @@ namespace SCADA.Drive.Mitsubishi.FX {
         }
 
 
-        public FX3GA(IComm comm, string address) : this(comm, int.Parse(address)) {
+        public FX3GA(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address)) {
         }
 
         protected override int MaxPackageWordLength { get; set; } = 64;

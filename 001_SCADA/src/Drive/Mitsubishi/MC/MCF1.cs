@@ -19,7 +19,7 @@ namespace SCADA.Drive.Mitsubishi.MC
         public MCF1(string comName) : this(new SerialComm(new SerialPort(comName, 9600, Parity.Even, 7)), 1)
         {
         }
-        public MCF1(Comm.IComm comm, string address) : this(comm, int.Parse(address))
+        public MCF1(Comm.IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
         public MCF1(Comm.IComm commWay, int address) : base(commWay,address)

@@ -15,7 +15,7 @@ namespace SCADA.Drive.Mitsubishi.MC
         public MCF4(string comName) : this(new SerialComm(new System.IO.Ports.SerialPort(comName, 9600, System.IO.Ports.Parity.Even, 7)), 1)
         {
         }
-        public MCF4(Comm.IComm comm, string address) : this(comm, int.Parse(address))
+        public MCF4(Comm.IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

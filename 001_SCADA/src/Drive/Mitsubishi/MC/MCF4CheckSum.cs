@@ -16,7 +16,7 @@ namespace SCADA.Drive.Mitsubishi.MC
         {
         }
 
-        public MCF4CheckSum(Comm.IComm comm, string address) : this(comm, int.Parse(address))
+        public MCF4CheckSum(Comm.IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

@@ -13,7 +13,7 @@ namespace SCADA.Drive.Mitsubishi.QPLC
     [Description("此协议支持三菱QJ71E71(MelSoft) 端口号5002不可改,默认网络号 2")]
     public class QJ71E71 : SLMP.SLMPBin
     {
-        public QJ71E71(Comm.IComm comm, string address) : this(comm, int.Parse(address))
+        public QJ71E71(Comm.IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
         public int NetID { get; set; } = 2;

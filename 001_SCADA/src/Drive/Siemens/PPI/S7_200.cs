@@ -25,7 +25,7 @@ namespace SCADA.Drive.Siemens.PPI
         /// <summary>
         /// The address text must be a decimal integer; anything else makes int.Parse throw.
         /// </summary>
-        public S7_200(IComm commWay, string address) : this(commWay, int.Parse(address))
+        public S7_200(IComm commWay, string address) : this(commWay, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 

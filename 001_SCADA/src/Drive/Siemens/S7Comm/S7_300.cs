@@ -15,7 +15,7 @@ namespace SCADA.Drive.Siemens.S7Comm
     [DefaultCommWay(typeof(TcpComm), Port = 102)]
     public class S7_300 : S7_1200
     {
-        public S7_300(IComm comm, string address) : this(comm, int.Parse(address))
+        public S7_300(IComm comm, string address) : this(comm, string.IsNullOrEmpty(address) ? 0 : int.Parse(address))
         {
         }
 
