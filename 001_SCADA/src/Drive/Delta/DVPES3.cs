@@ -163,7 +163,8 @@ namespace SCADA.Drive.Delta
     }
     [Company("台达(Delta)")]
     [DisplayName("台达DVP CPU(RTU)")]
-    [Description("此协议 支持台达 DVP CPU通信,默认参数 9600,E,7,1")]
+    [Description("此协议 支持台达 DVP CPU通信,默认参数 9600,E,8,1")]
+    [DefaultCommWay(typeof(SerialComm), PortName = "COM1", BaudRate = 9600, DataBits = 8, Parity = System.IO.Ports.Parity.Even, StopBits = System.IO.Ports.StopBits.One)]
     public class DVPRtu : DVP
     {
         public DVPRtu(IComm comm, int address) : base(comm, address)
