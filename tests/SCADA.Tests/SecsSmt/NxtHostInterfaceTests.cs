@@ -57,6 +57,10 @@ namespace SCADA.Tests.SecsSmt
                 $"PGCHANGE\t17\t{T}\tL1\tM1\t3\tL2\tPG2",
                 $"PGCHANGEII\t18\t{T}\tL1\tM1\t3\tL2\tPG3",
                 $"UNLOADCOMP\t19\t{T}\tL1\tM1\t3\t0",
+                $"AUTOPGCHANGE\t30\t{T}\tL1\tM1\t3\tL2\tSRV\tPG4\t60",
+                $"PRODCOMPLETED\t31\t{T}\tL1\tM1\t3\tL2\tNORMAL\tPG4\tP01\t4\t1",
+                $"PARTSSUPPLY\t32\t{T}\tL1\tM1\t3\t1\t0\t5\t0\tTP\tPN1\tR1\tY\t1\t0\t0\t0",
+                $"RECOVERYUP\t33\t{T}\tL1\tM1\t3\t1\t5\tPN1\tR1\tF1\tOK",
                 // a bad date gets no ACK, and the KEEPALIVE after it is answered on the same link
                 $"MCALARMON\t20\t2024-13-99\tL1\tM1\t3\t0000ABCD\t00000001\u0003\u0002KEEPALIVE\t25");
             Assert.Equal(new[]
@@ -70,12 +74,17 @@ namespace SCADA.Tests.SecsSmt
                 "\u0002PGCHANGE_ACK\t17\tOK\tM1\t3\tL2\tPG2\u0003",
                 "\u0002PGCHANGEII_ACK\t18\tOK\tM1\t3\tL2\tPG3\u0003",
                 "\u0002UNLOADCOMP_ACK\t19\tM1\t3\t0\r\u0003",
+                "\u0002AUTOPGCHANGE_ACK\t30\tOK\tL1\tM1\t3\tL2\tPG4\tPG4\t\t\u0003",
+                "\u0002PRODCOMPLETED_ACK\t31\tOK\tM1\t3\tL2\tNORMAL\tPG4\tP01\u0003",
+                "\u0002PARTSSUPPLY_ACK\t32\tOK\tL1\tM1\t3\t1\t0\t5\t0\tTP\tPN1\tR1\tY\t1\t0\t0\t0\t\t\u0003",
+                "\u0002RECOVERYUP_ACK\t33\tOK\tM1\t3\t1\t5\tPN1\tR1\tF1\u0003",
                 "\u0002KEEPALIVE_ACK\t25\u0003",
             }, acks);
-            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE", "PGCHANGE", "PGCHANGEII", "UNLOADCOMP", "KEEPALIVE" }, cmds.Select(c => c.CommandName));
+            Assert.Equal(new[] { "PCBCHECKOUT", "MCALARMON", "MCSTATECHANGE", "FEEDERUSAGE", "HEADUSAGE", "NOZZLEUSAGE", "PGCHANGE", "PGCHANGEII", "UNLOADCOMP", "AUTOPGCHANGE", "PRODCOMPLETED", "PARTSSUPPLY", "RECOVERYUP", "KEEPALIVE" }, cmds.Select(c => c.CommandName));
             var checkout = (PCBCHECKOUT)cmds[0];
             Assert.Equal(("P001", new DateTime(2024, 1, 2, 3, 4, 5), 30, "OK"), (checkout.PanelID, checkout.Time, checkout.CriticalMslRemainingTime, checkout.PanelStatus));
             Assert.Equal(new[] { "F01", "F02" }, ((FEEDERUSAGE)cmds[3]).FeederUsageInfos.Select(f => f.FeederID));
+            Assert.Equal(4, ((PRODCOMPLETED)cmds[10]).BlockCount);
         }
 
         [Fact]
