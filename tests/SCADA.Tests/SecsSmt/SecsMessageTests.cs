@@ -44,6 +44,12 @@ namespace SCADA.Tests.SecsSmt
 
             var s7f2 = RoundTrip(new S7F2 { PPGNT = GrantStatus.NoSpace }, b => new S7F2(b));
             Assert.Equal(GrantStatus.NoSpace, s7f2.PPGNT);
+
+            Assert.Equal(2, RoundTrip(new S3F7 { MF = 2, QUA = 5u, MID = "M1" }, b => new S3F7(b)).MF);
+            Assert.Equal(4, RoundTrip(new S7F4 { ACKC7 = 4 }, b => new S7F4(b)).ACKC7);
+            var s4f21 = RoundTrip(new S4F21 { TRJOBID = new List<byte> { 1 }, TRCMDNAME = "GO", Parameters = { new Parameter { CPNAME = "A", CPVAL = 1 } } }, b => new S4F21(b));
+            Assert.Equal(new object[] { "A", 1 }, s4f21.Parameters.SelectMany(p => new object[] { p.CPNAME, p.CPVAL }));
+            Assert.Empty(RoundTrip(new S6F11 { DATAID = 0u, CEID = 1u }, b => new S6F11(b)).Reports);
         }
 
         [Fact]
@@ -52,6 +58,7 @@ namespace SCADA.Tests.SecsSmt
             Assert.True(new S1F13().Header.RequireReply);
             Assert.Equal(0x81, new S1F13().Encoding()[6]);
             Assert.Equal(0x01, new S1F14().Encoding()[6]);
+            Assert.Equal(0x81, new S1F7().Encoding()[6]);
         }
 
         [Fact]
