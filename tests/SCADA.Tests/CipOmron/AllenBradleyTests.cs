@@ -31,16 +31,18 @@ namespace SCADA.Tests.CipOmron
         }
 
         [Fact]
-        public void Logix5000ReadsLintAndUlintTags()
+        public void Logix5000ReadsLintUlintAndUintTags()
         {
             using (var plc = new EtherNetIpDevice())
             using (var logix = new Logix5000(TestNet.Comm(plc.Port), 0))
             {
                 plc.SetTag("Total", 0xC5, BitConverter.GetBytes(-5000000000L));
                 plc.SetTag("Count", 0xC9, BitConverter.GetBytes(6000000000L));
-                var regs = logix.ReadNReg("Total;Count");
+                plc.SetTag("Level", 0xC7, BitConverter.GetBytes((ushort)65535));
+                var regs = logix.ReadNReg("Total;Count;Level");
                 Assert.Equal(-5000000000L, regs["Total"].Int64);
                 Assert.Equal(6000000000L, regs["Count"].Int64);
+                Assert.Equal(65535, regs["Level"].Value);
             }
         }
 
