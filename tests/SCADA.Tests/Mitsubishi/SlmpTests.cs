@@ -28,6 +28,12 @@ namespace SCADA.Tests.Mitsubishi
                 Assert.True(slmp.SetBit("D0.5"));
                 Assert.Equal(1, (int?)slmp.ReadReg("D0.5"));
                 Assert.Equal(32, (int?)slmp.ReadReg("D0"));
+                Assert.True(slmp.SetBit("D0.C"));
+                Assert.Equal(1, slmp.ReadNReg("D0.A", 3)["D0.C"].Value);
+                Assert.True(slmp.WriteReg("SD10", 1234));
+                Assert.Equal(1234, (int?)slmp.ReadReg("SD10"));
+                Assert.True(slmp.SetBit("R0.3"));
+                Assert.Equal(8, (int?)slmp.ReadReg("R0"));
                 Assert.True(slmp.WriteObject("D20", null, 123456789));
                 Assert.Equal(123456789, slmp.ReadNReg("D20", 2)["D20"].Int32);
                 Assert.True(slmp.WriteReg("D30", "AB12"));
