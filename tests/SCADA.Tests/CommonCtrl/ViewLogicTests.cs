@@ -38,6 +38,14 @@ namespace SCADA.Tests.CommonCtrl
             Assert.Equal(Math.Sqrt(50), cw[75].X, 6);               // G02 from (0,10) to (10,0) passes 45°
             Assert.Equal(0, path.Last().X, 6);
             Assert.Equal(10, path.Last().Y, 6);
+
+            // blank lines keep the editor's numbering; a line with no axes after a move is no move
+            Assert.Equal(new[] { 1, 3, 5 }, parser.Parse("G01 X10\r\n\r\nX20\r\nS1000\r\nY5").Select(c => c.LineNumber));
+            var circle = new TrajectoryGenerator().Generate(parser.Parse("N1 G00 X10\nN2 G02 X10 Y0 I-10 J0")).Where(p => p.CommandLine == 2).ToList();
+            Assert.True(circle[1].Y < 0);                           // a full G02 circle turns clockwise
+            Assert.Equal(-10, circle[75].X, 6);
+            var helix = new TrajectoryGenerator().Generate(parser.Parse("N1 G00 X10\nN2 G03 X-10 Y0 Z5 I-10 J0")).Where(p => p.CommandLine == 2).ToList();
+            Assert.Equal(2.5, helix[75].Z, 6);                      // Z rises evenly along the arc
         }
 
         [Fact]
