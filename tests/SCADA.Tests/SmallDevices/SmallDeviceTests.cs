@@ -78,7 +78,8 @@ namespace SCADA.Tests.SmallDevices
             using (var tool = new TcpClient("127.0.0.1", port))
             {
                 Assert.True(TestNet.WaitConnected(comm));
-                var line = Encoding.ASCII.GetBytes("\"finalTorque\" 12.5,\"finalAngle\" 30.25,\"status\" 1\r\n");
+                // a field the driver does not hold, and one with no quoted name, are passed over
+                var line = Encoding.ASCII.GetBytes("\"finalTorque\" 12.5,\"batch\" 3,x 4,\"finalAngle\" 30.25,\"status\" 1\r\n");
                 tool.GetStream().Write(line, 0, line.Length);
                 Assert.True(TestNet.WaitUntil(() => pf.ListenReg["Status"].Value == 1));
                 Assert.Equal(12.5f, pf.ListenReg["FinalTorque"].Float);
