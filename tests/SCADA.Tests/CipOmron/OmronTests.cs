@@ -54,6 +54,13 @@ namespace SCADA.Tests.CipOmron
                 Assert.True(done.Wait(3000));
                 Assert.Equal(new[] { 1.5f, -2.25f, 0.025f }, items);
                 Assert.Equal(-2.25f, fh.ListenReg["Item1"].Float);
+
+                // a field that is not a number keeps its place as NaN
+                cam.Result = "normal,1.5,NG,0.025";
+                done.Reset();
+                Assert.True(fh.Start());
+                Assert.True(done.Wait(3000));
+                Assert.Equal(new[] { 1.5f, float.NaN, 0.025f }, items);
             }
         }
     }
