@@ -31,6 +31,8 @@ namespace SCADA.Tests.Siemens
                 Assert.Equal(500, (int?)plc.ReadReg("T3"));
                 Assert.True(plc.WriteReg("C4", 9));
                 Assert.Equal(9, (int?)plc.ReadReg("C4"));
+                Assert.True(plc.WriteReg("AQW1", 300));
+                Assert.Equal(300, (int?)plc.ReadReg("AQW1"));
             }
         }
     }
