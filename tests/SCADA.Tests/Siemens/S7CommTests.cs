@@ -21,6 +21,8 @@ namespace SCADA.Tests.Siemens
                 Assert.Equal(4, (int?)plc.ReadReg("QB1"));
                 Assert.True(plc.WriteReg("IB2", 9));
                 Assert.Equal(1, (int?)plc.ReadReg("I2.3"));
+                Assert.True(plc.WriteReg("AQW1", 300));
+                Assert.Equal(300, (int?)plc.ReadReg("AQW1"));
             }
         }
 
