@@ -22,12 +22,16 @@ namespace SCADA.Tests.Core
                 Assert.True(TestNet.WaitConnected(slaveComm, master.Comm));
                 var changes = new ConcurrentQueue<string>();
                 master.RegValueChanged += (s, e) => changes.Enqueue(((RegInfo)s).RegName + "=" + e.NewValue);
-                master.BeginListen("HR1,HR8;C2", 50);
+                master.BeginListen("HR1,HR8;C2;400003.3,400004", 50);
 
                 slave.ListenReg["HR8"].Value = 42;
                 slave.ListenReg["C2"].Value = 1;
                 Assert.True(TestNet.WaitUntil(() => changes.Contains("HR8=42") && changes.Contains("C2=1")));
                 Assert.Equal(42, master.ListenReg["HR8"].Value);
+                // a bit of a numbered word and the word after it are read together
+                slave.ListenReg["HR2"].Value = 8;
+                slave.ListenReg["HR3"].Value = 5;
+                Assert.True(TestNet.WaitUntil(() => master.ListenReg["400004"].Value == 5 && master.ListenReg["400003.3"].Value == 1));
                 Assert.Equal(1, master.SystemReg[SysTagNames.SystemTag_ConnectState].Value);
                 Assert.True(TestNet.WaitUntil(() => !string.IsNullOrEmpty(master.SystemReg[SysTagNames.SystemTag_LastScanTime].StringValue)));
                 Assert.NotNull(master.SystemReg[SysTagNames.SystemTag_ScanPeriod].Value);
