@@ -26,6 +26,11 @@ namespace SCADA.Tests.MoreDrivers
                 Assert.Equal(0, (int?)serial.ReadReg("M11"));
                 Assert.True(serial.ResetBit("M12"));
                 Assert.Equal(0, (int?)tcp.ReadReg("M12"));
+
+                // a listen of many counter values is read in packages whose length fits the frame
+                plc.Memory["C150"] = 7;
+                tcp.BeginListen("CC0~CC199", 20);
+                Assert.True(TestNet.WaitUntil(() => tcp.ListenReg.ContainsKey("CC150") && tcp.ListenReg["CC150"].Value == 7));
             }
         }
     }
