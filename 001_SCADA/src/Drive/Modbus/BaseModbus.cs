@@ -314,12 +314,12 @@ namespace SCADA.Drive.Modbus
             if (bufferCmd == null)
             {
                 //modbus最后两位是范围
-                var aaa= Regex.Replace(regNameRange, @"\.\d{1,2}", "");
+                var wordRangeName= Regex.Replace(regNameRange, @"\.\d{1,2}", "");
 
-                var regRange = aaa.ModbusRangeParse();
+                var regRange = wordRangeName.ModbusRangeParse();
                 var regArea = GetRegArea(regNameRange);
-                if (regArea.AddressType == AddressType.MixHex) regArea.ParentRegArea = GetRegArea(aaa);
-                bufferCmd = CreateCmd(aaa, DataDirect.Read, regRange.RangeLength);
+                if (regArea.AddressType == AddressType.MixHex) regArea.ParentRegArea = GetRegArea(wordRangeName);
+                bufferCmd = CreateCmd(wordRangeName, DataDirect.Read, regRange.RangeLength);
                 (bufferCmd as BaseModbusCmd).IsFiveBitAddress = regNameRange.IsFivBitAddress();
                 bufferCmd.RegArea = regArea;
                 bufferCmd.RegRange = regRange;

@@ -139,11 +139,11 @@ namespace SCADA.Instrument.Ainuo
                         }
                         else
                         {
-                            string xx = Regex.Match(itemTextData, @"\d{1,}").Value;
-                            if (xx.Length == 3)
+                            string digits = Regex.Match(itemTextData, @"\d{1,}").Value;
+                            if (digits.Length == 3)
                             {
                                 int itemdata = itemTextData[0] - '0';
-                                items.Add((int)(itemdata * Math.Pow(10, xx.Length)) + int.Parse(xx));
+                                items.Add((int)(itemdata * Math.Pow(10, digits.Length)) + int.Parse(digits));
                             }
                             else
                             {

@@ -39,13 +39,13 @@ namespace SCADA.CommonCtrl.WpfControl.Charts
                 // Trailing samples that do not fill a whole subgroup are dropped. For example, 23
                 // samples with GroupSize 5 keep 20, which form four subgroups. Assigning null
                 // throws here.
-                var dd = _data.Take(_data.Count()-_data.Count()%GroupSize).ToList();
+                var groupedData = _data.Take(_data.Count()-_data.Count()%GroupSize).ToList();
                 
                 // The overall model is fed the trimmed list, so the grand mean and StDev use
                 // exactly the samples that are in subgroups.
-                XRCPK.SetSource(dd);
+                XRCPK.SetSource(groupedData);
                 DayCPKList.Clear();
-                for (int i = 0; i < dd.Count; i = i + GroupSize)
+                for (int i = 0; i < groupedData.Count; i = i + GroupSize)
                 {
                     // Each subgroup copies the specification and centre limits from the overall
                     // model, so those limits must be set on XRCPK before Data is assigned.
@@ -58,7 +58,7 @@ namespace SCADA.CommonCtrl.WpfControl.Charts
                         CplLimit = XRCPK.CplLimit,
                         CpuLimit = XRCPK.CpuLimit,
                     };
-                    cpkModel.SetSource(dd.Skip(i).Take(GroupSize));
+                    cpkModel.SetSource(groupedData.Skip(i).Take(GroupSize));
                     DayCPKList.Add(cpkModel);
                 }
                 // UCL and LCL depend on AvgRange over every subgroup, so they can only be given
