@@ -71,7 +71,7 @@ namespace SCADA.Tests.CoreJobs
                 Assert.True(TestNet.WaitUntil(() => plc.IsAlarmed));
                 plc.OnAlarmTrigger(new Alarm { AlarmCode = "HR5" }); // already active: nothing raised
                 Assert.True(plc.WriteReg("HR5", 0));
-                Assert.True(TestNet.WaitUntil(() => !plc.IsAlarmed));
+                Assert.True(TestNet.WaitUntil(() => !plc.IsAlarmed && raised.Count == 2));
                 Assert.Equal(new[] { "on HR5", "off HR5 closed" }, raised);
             }
         }
