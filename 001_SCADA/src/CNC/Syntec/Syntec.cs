@@ -209,25 +209,15 @@ namespace SCADA.CNC.Syntec
 
                     return true;
                 }
-                else
-                {
-                    foreach (var reg in ListenReg)
-                    {
-                        ListenReg[reg.Key].State = RegState.Bad;
-                    }
-                    ConnectState = ConnectStates.UnConnect;
-                }
-
-
             }
             catch (Exception)
             {
-                foreach (var reg in ListenReg)
-                {
-                    ListenReg[reg.Key].State = RegState.Bad;
-                }
-                ConnectState = ConnectStates.UnConnect;
             }
+            foreach (var reg in ListenReg)
+            {
+                ListenReg[reg.Key].State = RegState.Bad;
+            }
+            ConnectState = ConnectStates.UnConnect;
             return false;
         }
 
