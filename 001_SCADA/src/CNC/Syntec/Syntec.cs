@@ -37,7 +37,7 @@ namespace SCADA.CNC.Syntec
         /// <param name="comm">通讯方式</param>
         /// <param name="version">SyntecLib版本</param>
         /// <param name="addr">通讯地址</param>
-        public Syntec(IComm comm, SyntecVersion version, string addr) : this(comm, version, int.Parse(addr)) { }
+        public Syntec(IComm comm, SyntecVersion version, string addr) : this(comm, version, string.IsNullOrEmpty(addr) ? 0 : int.Parse(addr)) { }
         protected override bool OnScan()
         {
             DateTime now;
