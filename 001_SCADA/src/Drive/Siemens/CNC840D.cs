@@ -16,11 +16,6 @@ namespace SCADA.Drive.Siemens
         {
            
         }
-        private static int ParseAddress(string address)
-        {
-            int value;
-            return int.TryParse(address, out value) ? value : 1;
-        }
         public CNC840Dsl(Comm.IComm commWay, int address) : base(commWay,address)
         {
             TargetDevice = "CNC840Dsl";

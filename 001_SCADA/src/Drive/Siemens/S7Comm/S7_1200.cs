@@ -19,7 +19,7 @@ namespace SCADA.Drive.Siemens.S7Comm
     {
         protected bool PDUIsUpdate { get; set; } = false;
         public S7_1200(Comm.IComm commWay, string address)
-            : this(commWay, int.TryParse(address, out var station) ? station : 1)
+            : this(commWay, ParseAddress(address))
         {
         }
 

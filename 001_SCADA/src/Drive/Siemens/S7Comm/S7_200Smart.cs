@@ -48,7 +48,7 @@ namespace SCADA.Drive.Siemens.S7Comm
         {
         }
 
-        private static int ParseAddress(string address)
+        protected static int ParseAddress(string address)
         {
             int value;
             return int.TryParse(address, out value) ? value : 1;
