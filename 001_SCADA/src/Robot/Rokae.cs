@@ -78,7 +78,7 @@ namespace SCADA.Robot
             }
             catch(Exception ex)
             {
-                System.Diagnostics.Trace.WriteLine(ex);
+                ScadaExtersion.Print(ex);
             }
             return false;
         }

@@ -98,7 +98,7 @@ namespace SCADA.CNC.Haas
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.TraceError("Haas scan failed: {0}", ex);
+                ScadaExtersion.Print(ex);
             }
             ConnectState = ConnectStates.UnConnect;
             return false;
