@@ -280,7 +280,7 @@ namespace SCADA.CNC.Fanuc
         {
             var almMsg = new Focas1.ODBALMMSG2();
             short blk_no = -1;
-            short num = 1000;
+            short num = 10;
             var ret = Focas1.cnc_rdalmmsg2(hndl, blk_no, ref num, almMsg);
             Dictionary<string, string> alarmInfo = new Dictionary<string, string>();
             if (ret == (short)Focas1.focas_ret.EW_OK && num > 0)
