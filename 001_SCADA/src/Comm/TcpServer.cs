@@ -197,11 +197,13 @@ namespace SCADA.Comm
             var session = (Session)ar.AsyncState;
             try
             {
-                // A socket that is no longer connected is dropped from the table, and its receive
-                // chain ends here.
-                if (!session.Socket.Connected)
+                // A socket that is no longer connected, or that no driver uses and whose peer has
+                // closed it (readable with nothing to read), is dropped from the table and closed,
+                // and its receive chain ends here.
+                if (!session.Socket.Connected || (!session.IsUsed && session.Socket.Poll(0, SelectMode.SelectRead) && session.Socket.Available == 0))
                 {
                     this.Session.TryRemove(session.SessionID, out var removeSession);
+                    SocketEx.SafeClose(session.Socket);
                     return;
                 }
                 session.Socket.EndReceive(ar);

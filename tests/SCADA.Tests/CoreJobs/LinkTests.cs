@@ -43,6 +43,9 @@ namespace SCADA.Tests.CoreJobs
                     server.Broadcast(new byte[] { 7, 8 });
                     Assert.Equal(new byte[] { 7, 8 }, Receive(a, 2));
                     Assert.Equal(new byte[] { 7, 8 }, Receive(b, 2));
+                    // a device that closes its side gets its session closed by the server
+                    a.Client.Shutdown(SocketShutdown.Send);
+                    Assert.Equal(0, a.GetStream().Read(new byte[1], 0, 1));
                 }
             }
         }
