@@ -55,8 +55,12 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                             switch (RegArea.RegDataType)
                             {
                                 case RegDataType.Byte:
+                                    foreach (var Value in WriteParams)
+                                        SendStr += (Value & 0xFF).ToString("X2");
                                     break;
                                 case RegDataType.DoubleWord:
+                                    foreach (var Value in WriteParams)
+                                        SendStr += Value.ToString("X8");
                                     break;
                                 case RegDataType.Bit:
                                     for (int i = 0; i < WriteParams?.Count; i++)

@@ -58,7 +58,15 @@ namespace SCADA.Drive.Mitsubishi.SLMP
                             switch (RegArea.ParentRegArea.RegDataType)
                             {
                                 case RegDataType.Byte:
+                                    foreach (var param in WriteParams)
+                                        sendData.Add((byte)(param & 0xFF));
+                                    break;
                                 case RegDataType.DoubleWord:
+                                    foreach (var param in WriteParams)
+                                    {
+                                        for (byte i = 0; i < 4; i++)
+                                            sendData.Add((byte)((param >> 8 * i) & 0xFF));
+                                    }
                                     break;
                                 case RegDataType.Bit:
                                     for (var i = 0; i < WriteParams.Count; i += 2)
