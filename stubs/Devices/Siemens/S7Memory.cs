@@ -1,7 +1,8 @@
 // Stands in for the S7 protocol engine of a Siemens PLC / 840D sl NCK (not a real device): it takes
 // one S7 PDU (0x32 ...), answers setup communication, ReadVar and WriteVar of S7ANY items over a
 // byte memory per area (and per DB for area 0x84), and ReadVar of NCK items (syntax 0x82) from
-// the Nck memory. S7CommDevice (ISO-on-TCP) and PpiDevice (PPI) carry these PDUs.
+// the Nck memory. A PDU longer than MaxPdu is refused with error class 0x85. S7CommDevice
+// (ISO-on-TCP) and PpiDevice (PPI) carry these PDUs.
 using System;
 using System.Collections.Generic;
 
@@ -34,6 +35,7 @@ namespace StandIns
         public byte[] Process(byte[] f, int at)
         {
             int parLen = U16(f, at + 6), p = at + 10, fn = f[p];
+            if (fn != 0xF0 && 10 + parLen + U16(f, at + 8) > MaxPdu) return new byte[] { 0x32, 0x03, 0, 0, f[at + 4], f[at + 5], 0, 0, 0, 0, 0x85, 0 };
             var par = new List<byte> { f[p], f[p + 1] };
             var data = new List<byte>();
             if (fn == 0xF0)

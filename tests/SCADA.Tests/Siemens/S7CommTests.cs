@@ -69,6 +69,11 @@ namespace SCADA.Tests.Siemens
                 Assert.Equal(7, (int?)plc.ReadReg("DB2.DBB1"));
                 Assert.Equal(1000, (int?)plc.ReadReg("DB2.DBW4"));
                 Assert.Equal("ab", plc.ReadNReg("DB2.STRING10[20]")["DB2.STRING10[20]"].StringValue);
+                // 20 separate words need more than one 240-byte PDU
+                var many = new Dictionary<string, object[]>();
+                for (int i = 0; i < 20; i++) many["DB3.DBW" + i * 4] = new object[] { (short)(i + 1) };
+                Assert.True(plc.WriteMulReg(many));
+                Assert.Equal(20, (int?)plc.ReadReg("DB3.DBW76"));
             }
         }
 

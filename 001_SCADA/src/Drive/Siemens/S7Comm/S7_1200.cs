@@ -603,13 +603,14 @@ namespace SCADA.Drive.Siemens.S7Comm
                                 {
                                     totalByte += regCmdLength[item2.Key];
                                 }
-                                if (totalByte <= needWriteData[v].Key.RegArea.OnceReadCnt)
+                                if (totalByte + regCmdLength[needWriteData[v].Key] <= needWriteData[v].Key.RegArea.OnceReadCnt)
                                 {
                                     writeSpan.Add(needWriteData[v].Key, regValues[needWriteData[v].Key]);
                                     regValues.Remove(needWriteData[v].Key);
                                 }
                             }
                         }
+                        break;
                     }
                 }
                 var status = WriteMulReg(writeSpan);
