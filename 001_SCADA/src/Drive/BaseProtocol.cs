@@ -668,7 +668,7 @@ namespace SCADA.Drive
             {
                 return true;
             }
-            return new ExecuteResult<bool>() { IsSucceed = true, ReturnValue = false, ErrorMessage = msg.ErrorMsg };
+            return new ExecuteResult<bool>() { IsSucceed = false, ReturnValue = false, ErrorMessage = msg.ErrorMsg };
         }
         /// <summary>
         /// 进行单位读操作

@@ -57,6 +57,7 @@ namespace SCADA.Tests.Mitsubishi
             {
                 var res = mc.WriteReg("D2000", 1);
                 Assert.False(res.ReturnValue);
+                Assert.False(res.IsSucceed);
                 Assert.Contains("0x56", $"{res.ErrorMessage}");
                 Assert.False(mute.WriteReg("D1", 1).ReturnValue);
             }
