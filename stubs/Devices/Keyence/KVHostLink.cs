@@ -1,7 +1,7 @@
 // Stands in for a Keyence KV-5000 PLC on its host link (upper link) TCP port: ASCII commands
 // ended by CR LF. RDS/WRS read and write devices (bits of R/MR/LR/CR as word + two-digit bit,
 // words in decimal); MBS registers timer/counter devices and MBR reads their current values,
-// which are the TC/CC words.
+// which are the TC/CC words. A write to a device in WriteProtected is refused with E4.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -12,6 +12,7 @@ namespace StandIns
     public class KVHostLink : StandInServer
     {
         public readonly Dictionary<string, int> Memory = new Dictionary<string, int>();
+        public readonly HashSet<string> WriteProtected = new HashSet<string>();
         private List<string> monitored = new List<string>();
 
         static readonly string[] BitAreas = { "R", "MR", "LR", "CR" };
@@ -32,6 +33,7 @@ namespace StandIns
                     break;
                 case "WRS":
                     var keys = Devices(parts[1], int.Parse(parts[2]));
+                    if (keys.Any(WriteProtected.Contains)) { reply = "E4"; break; }
                     for (int i = 0; i < keys.Count; i++) Memory[keys[i]] = int.Parse(parts[3 + i]);
                     reply = "OK";
                     break;

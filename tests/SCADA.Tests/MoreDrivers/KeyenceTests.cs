@@ -25,6 +25,9 @@ namespace SCADA.Tests.MoreDrivers
 
                 Assert.True(kv.WriteReg("CC3", 42));
                 Assert.Equal(42, (int?)kv.ReadReg("C3"));
+
+                plc.WriteProtected.Add("DM7");
+                Assert.False(kv.WriteReg("DM7", 1));
             }
         }
     }

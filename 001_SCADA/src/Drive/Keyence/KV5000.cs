@@ -509,6 +509,7 @@ namespace SCADA.Drive.Keyence
                     this.ErrorMsg = "E5 单元错误";
                     return;
                 }
+                if (this.ErrorMsg == null) this.ErrorMsg = this.MessageStr.Trim();
             }
             else if (this.MessageStr.StartsWith("OK"))
             {
