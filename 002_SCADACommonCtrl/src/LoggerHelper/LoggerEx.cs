@@ -190,7 +190,8 @@ public static class LoggerEx
                 (s, e) =>
                 {
                     string path = ((log4net.Repository.Hierarchy.Hierarchy)LogManager.GetRepository()).Root.Appenders.OfType<FileAppender>().FirstOrDefault(t =>
-                        t.File.EndsWith("INFO.txt")).File;
+                        t.File.EndsWith("INFO.txt"))?.File;
+                    if (path == null) return;
                     try
                     {
                         System.Diagnostics.Process.Start("notepad++", "\"" + path + "\"");

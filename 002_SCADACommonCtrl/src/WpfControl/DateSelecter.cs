@@ -315,9 +315,19 @@ namespace SCADA.CommonCtrl.WpfControl
                             d2.StartDateTime = d2.Schedual.CurrentClassesStartDate;
                             break;
                         case DateRangeInterval.当天:
+                        case DateRangeInterval.近1天:
                             // Preset spans end at the current shift's end. For example, if the
                             // shift ends at 08:00, 当天 starts at 08:00 on the previous day.
                             d2.StartDateTime = d2.Schedual.CurrentClassesEndDate.AddDays(-1);
+                            break;
+                        case DateRangeInterval.本周:
+                        case DateRangeInterval.本月:
+                        case DateRangeInterval.本年:
+                            // 本周, 本月 and 本年 start at the shift end's time on the Monday, the
+                            // first of the month or the first of the year of 当天's start.
+                            var dayStart = d2.Schedual.CurrentClassesEndDate.AddDays(-1);
+                            d2.StartDateTime = dayStart.AddDays(d2.TimeInterval == DateRangeInterval.本周 ? -(((int)dayStart.DayOfWeek + 6) % 7)
+                                : d2.TimeInterval == DateRangeInterval.本月 ? 1 - dayStart.Day : 1 - dayStart.DayOfYear);
                             break;
                         case DateRangeInterval.近3天:
                             d2.StartDateTime = d2.Schedual.CurrentClassesEndDate.AddDays(-3);

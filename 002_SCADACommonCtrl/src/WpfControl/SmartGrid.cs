@@ -1139,7 +1139,7 @@ namespace SCADA.CommonCtrl.WpfControl
             parent?.AnimationConfig.Show();
             Task<string> exportTask = Task.Run(() =>
             {
-                bool isDataView = ItemsSource.GetType() == typeof(DataView);
+                bool isDataView = Dispatcher.Invoke(() => ItemsSource.GetType() == typeof(DataView));
                 IFont headerFont = xlsheet.Workbook.CreateFont();
                 headerFont.IsBold = true;
                 headerStyle.SetFont(headerFont);
@@ -1172,7 +1172,7 @@ namespace SCADA.CommonCtrl.WpfControl
                                 object value;
                                 if (columnInfo[c].IsComboboxColumn && !columnInfo[c].IsEnum)
                                 {
-                                    value = (Columns[columnInfo[c].ColumnIndex].GetCellContent(Items[r]) as ComboBox).Text;
+                                    value = Dispatcher.Invoke(() => (Columns[columnInfo[c].ColumnIndex].GetCellContent(Items[r]) as ComboBox).Text);
                                 }
                                 else
                                 {

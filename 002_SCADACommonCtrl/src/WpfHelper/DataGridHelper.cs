@@ -40,9 +40,9 @@ namespace SCADA.CommonCtrl.WpfHelper
             DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
             if (cell == null)
             {
-                foreach (DataGridCell c in presenter.Items)
+                foreach (object item in presenter.Items)
                 {
-                    if (presenter.ItemContainerGenerator.IndexFromContainer(c) == columnIndex)
+                    if (item is DataGridCell c && presenter.ItemContainerGenerator.IndexFromContainer(c) == columnIndex)
                     {
                         cell = c;
                         break;
