@@ -273,7 +273,7 @@ namespace SCADA.Comm
             string filterString = "";
             if (port == 0)
             {
-                filterString = ar.ToString();
+                filterString = $"{ar}:";
             }
             else
             {
@@ -368,7 +368,7 @@ namespace SCADA.Comm
                 foreach (var responseInfo in ResponseInfos)
                 {
                     responseInfo.ReceiveBuffer = session.ReceiveBuffer;
-                    this.ReceivingSessionResponseInfo.Add(session.SessionID, responseInfo);
+                    this.ReceivingSessionResponseInfo[session.SessionID] = responseInfo;
                     // A single receive can hold several frames. The loop raises one DataReceived
                     // per complete frame, with the session as sender, and stops at the first
                     // incomplete one.

@@ -28,14 +28,21 @@ namespace SCADA.Tests.CoreJobs
             int port = TestNet.FreePort();
             using (var server = new TcpServer(port, new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 0x0A } }))
             {
-                int sessions = 0;
+                int sessions = 0, failed = 0;
                 server.NewSessionAccepted += (s, e) => Interlocked.Increment(ref sessions);
-                // each framed line is answered upper-cased on the session it came from
-                server.DataReceived += (s, e) => ((Session)s).SendBytes(Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(e.ReceivedData.ToArray()).ToUpper()));
+                // each framed line is answered upper-cased on the session it came from; a handler that throws on "!" does not stop the session's later frames
+                server.DataReceived += (s, e) =>
+                {
+                    var text = Encoding.ASCII.GetString(e.ReceivedData.ToArray());
+                    if (text == "!\n") { Interlocked.Increment(ref failed); throw new InvalidOperationException(); }
+                    ((Session)s).SendBytes(Encoding.ASCII.GetBytes(text.ToUpper()));
+                };
                 using (var a = new TcpClient("127.0.0.1", port))
                 using (var b = new TcpClient("127.0.0.1", port))
                 {
                     Assert.True(TestNet.WaitUntil(() => sessions == 2));
+                    a.GetStream().Write(Encoding.ASCII.GetBytes("!\n"), 0, 2);
+                    Assert.True(TestNet.WaitUntil(() => failed == 1));
                     a.GetStream().Write(Encoding.ASCII.GetBytes("ab\n"), 0, 3);
                     b.GetStream().Write(Encoding.ASCII.GetBytes("cd\n"), 0, 3);
                     Assert.Equal("AB\n", Encoding.ASCII.GetString(Receive(a, 3)));
@@ -56,8 +63,11 @@ namespace SCADA.Tests.CoreJobs
             int port = TestNet.FreePort();
             using (var server = new TcpServer(port))
             using (var comm = new TcpServerComm("127.0.0.1", 0) { TcpServer = server })
+            using (var other = new TcpClient(new IPEndPoint(IPAddress.Parse("127.0.0.10"), 0)))
             {
                 Assert.NotEqual(ConnectStates.Connected, comm.ConnectState);
+                // a device at 127.0.0.10 connects first; the comm for 127.0.0.1 must not take it
+                other.Connect("127.0.0.1", port);
                 using (var device = new TcpClient("127.0.0.1", port))
                 {
                     Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected, 10000));
