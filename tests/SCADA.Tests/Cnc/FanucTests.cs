@@ -27,6 +27,7 @@ namespace SCADA.Tests.Cnc
                 cnc.Aut = 1; cnc.Feed = 1200; cnc.Speed = 3000; cnc.SpindleLoad = 35; cnc.Program = "O1234";
                 cnc.Macros[3901] = 12; cnc.Macros[3902] = 100; cnc.Macros[4120] = 5;
                 cnc.Alarms.Add((6, 401, "SERVO ALARM"));
+                cnc.Alarms.Add((6, 401, "SERVO ALARM")); // the same alarm on a second axis
                 fanuc.BeginListen(new List<string>(), 100);
                 Assert.True(TestNet.WaitUntil(() => fanuc.IsReady, 5000));
                 var r = fanuc.ListenReg;

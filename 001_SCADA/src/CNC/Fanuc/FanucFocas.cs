@@ -288,43 +288,43 @@ namespace SCADA.CNC.Fanuc
                 ListenReg[AlarmMessage].StringValue = $"{(FanucAlarmType)almMsg.msg1.type}{almMsg.msg1.alm_no}  {almMsg.msg1.alm_msg.Trim()}";
                 if (num > 0)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg1.type}{almMsg.msg1.alm_no}", almMsg.msg1.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg1.type}{almMsg.msg1.alm_no}"] = almMsg.msg1.alm_msg;
                 }
                 if (num > 1)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg2.type}{almMsg.msg2.alm_no}", almMsg.msg2.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg2.type}{almMsg.msg2.alm_no}"] = almMsg.msg2.alm_msg;
                 }
                 if (num > 2)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg3.type}{almMsg.msg3.alm_no}", almMsg.msg3.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg3.type}{almMsg.msg3.alm_no}"] = almMsg.msg3.alm_msg;
                 }
                 if (num > 3)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg4.type}{almMsg.msg4.alm_no}", almMsg.msg4.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg4.type}{almMsg.msg4.alm_no}"] = almMsg.msg4.alm_msg;
                 }
                 if (num > 4)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg5.type}{almMsg.msg5.alm_no}", almMsg.msg5.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg5.type}{almMsg.msg5.alm_no}"] = almMsg.msg5.alm_msg;
                 }
                 if (num > 5)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg6.type}{almMsg.msg6.alm_no}", almMsg.msg6.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg6.type}{almMsg.msg6.alm_no}"] = almMsg.msg6.alm_msg;
                 }
                 if (num > 6)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg7.type}{almMsg.msg7.alm_no}", almMsg.msg7.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg7.type}{almMsg.msg7.alm_no}"] = almMsg.msg7.alm_msg;
                 }
                 if (num > 7)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg8.type}{almMsg.msg8.alm_no}", almMsg.msg8.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg8.type}{almMsg.msg8.alm_no}"] = almMsg.msg8.alm_msg;
                 }
                 if (num > 8)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg9.type}{almMsg.msg9.alm_no}", almMsg.msg9.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg9.type}{almMsg.msg9.alm_no}"] = almMsg.msg9.alm_msg;
                 }
                 if (num > 9)
                 {
-                    alarmInfo.Add($"{(FanucAlarmType)almMsg.msg10.type}{almMsg.msg10.alm_no}", almMsg.msg10.alm_msg);
+                    alarmInfo[$"{(FanucAlarmType)almMsg.msg10.type}{almMsg.msg10.alm_no}"] = almMsg.msg10.alm_msg;
                 }
             }
             else
