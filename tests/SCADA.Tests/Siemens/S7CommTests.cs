@@ -74,6 +74,10 @@ namespace SCADA.Tests.Siemens
                 for (int i = 0; i < 20; i++) many["DB3.DBW" + i * 4] = new object[] { (short)(i + 1) };
                 Assert.True(plc.WriteMulReg(many));
                 Assert.Equal(20, (int?)plc.ReadReg("DB3.DBW76"));
+                many.Clear();
+                for (int i = 0; i < 20; i++) many["DB3.DBX" + (100 + i) + ".1"] = new object[] { true };
+                Assert.True(plc.WriteMulReg(many));
+                Assert.Equal(2, (int?)plc.ReadReg("DB3.DBB119"));
             }
         }
 

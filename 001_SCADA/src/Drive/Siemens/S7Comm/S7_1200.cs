@@ -581,7 +581,8 @@ namespace SCADA.Drive.Siemens.S7Comm
             var regCmdLength = new Dictionary<RegInfo, int>();
             foreach (var item in regValues)
             {
-                regCmdLength[item.Key] = 16 + item.Value.Count * ((int)item.Key.RegArea.RegDataType / 8);
+                int dataBytes = Math.Max(item.Value.Count * ((int)item.Key.RegArea.RegDataType / 8), item.Value.Count);
+                regCmdLength[item.Key] = 16 + dataBytes + dataBytes % 2;
             }
             var needWriteData = regValues.ToList();
             do
@@ -603,7 +604,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                                 {
                                     totalByte += regCmdLength[item2.Key];
                                 }
-                                if (totalByte + regCmdLength[needWriteData[v].Key] <= needWriteData[v].Key.RegArea.OnceReadCnt)
+                                if (totalByte + regCmdLength[needWriteData[v].Key] <= PDUSize - 12)
                                 {
                                     writeSpan.Add(needWriteData[v].Key, regValues[needWriteData[v].Key]);
                                     regValues.Remove(needWriteData[v].Key);
