@@ -118,7 +118,7 @@ namespace SCADA.CommonCtrl.WpfControl
                 }
 
             }
-            this.Progress = 0;
+            this.SetCurrentValue(ProgressProperty, 0);
 
         }
     }

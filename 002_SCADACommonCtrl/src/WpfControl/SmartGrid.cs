@@ -1127,7 +1127,7 @@ namespace SCADA.CommonCtrl.WpfControl
             List<ExportColumnInfo> columnInfo = Columns.Where(t => t.Visibility == Visibility.Visible).Select((t, idx) => new ExportColumnInfo()
             {
                 Header = string.Format("{0}", t.Header),
-                ColumnIndex = idx,
+                ColumnIndex = Columns.IndexOf(t),
                 BindingPath = GetBindingPath(t),
                 IsComboboxColumn = t is DataGridComboBoxColumn
             }).ToList();
@@ -1172,7 +1172,9 @@ namespace SCADA.CommonCtrl.WpfControl
                                 object value;
                                 if (columnInfo[c].IsComboboxColumn && !columnInfo[c].IsEnum)
                                 {
-                                    value = Dispatcher.Invoke(() => (Columns[columnInfo[c].ColumnIndex].GetCellContent(Items[r]) as ComboBox).Text);
+                                    // A row that is not drawn has no cell, so its bound value is exported.
+                                    value = Dispatcher.Invoke(() => (Columns[columnInfo[c].ColumnIndex].GetCellContent(Items[r]) as ComboBox)?.Text)
+                                        ?? (isDataView ? ((DataRowView)Items[r])[path] : Items[r]?.GetValueByPath(path));
                                 }
                                 else
                                 {
@@ -1235,7 +1237,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     parent?.AnimationConfig.Hide();
                     try
                     {
-                        using (FileStream fs = new FileStream(fileAddress, File.Exists(fileAddress) ? FileMode.Open : FileMode.Create))
+                        using (FileStream fs = new FileStream(fileAddress, FileMode.Create))
                         {
                             xlsheet.Workbook.Write(fs);
                         }
