@@ -327,12 +327,14 @@ namespace SCADA
         {
             // Clearing IsBeginScan first lets the scan loop leave its 10 ms wait steps and exit at
             // its next loop check. The timers and Comm are disposed before the join, so no further
-            // pulse ticks are raised.
+            // pulse ticks are raised. A running loop's pause gate is opened, so a paused loop wakes and
+            // exits.
             IsBeginScan = false;
             tickTimer50?.Dispose();
             tickTimer500?.Dispose();
             tickTimer30s?.Dispose();
             Comm?.Dispose();
+            if (ScanThread?.IsAlive == true) PauseLock.Set();
             var stopwatch = new Stopwatch();
             stopwatch.Start();
             // Waits at most 3 s for the scan thread; on timeout only a console line is written and
@@ -371,9 +373,9 @@ namespace SCADA
         /// </summary>
         public void Resume()
         {
-            // Comm is resumed before the gate opens, so the next OnScan after the pause finds the
-            // transport already resumed.
-            Comm.Resume();
+            // Comm, when there is one, is resumed before the gate opens, so the next OnScan after
+            // the pause finds the transport already resumed.
+            Comm?.Resume();
             PauseLock.Set();
             RunState = RunState.Runing;
         }

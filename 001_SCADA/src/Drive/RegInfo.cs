@@ -1153,9 +1153,11 @@ namespace SCADA.Drive
                         {
                             var bytesList = new List<byte>();
                             // For 16-bit areas whose byte order differs from the annotation's,
-                            // each byte pair is exchanged: A B C D becomes B A D C.
+                            // each byte pair is exchanged: A B C D becomes B A D C. An odd
+                            // length is first padded with a zero byte.
                             if ((int)RegArea.RegDataType / 8 ==2 && Comment.ByteSequence != (int)(RegArea?.TowByteSeq ?? TowByteSeq.Default))
                             {
+                                Array.Resize(ref writeBytes1, (writeBytes1.Length + 1) / 2 * 2);
                                 for (int i = 0; i < writeBytes1.Length; i += 2)
                                 {
                                     bytesList.Add(writeBytes1[i + 1]);
@@ -1163,9 +1165,11 @@ namespace SCADA.Drive
                                 }
                             }
                             // For 32-bit areas each four-byte group goes through TowByteSwap with
-                            // the address width.
+                            // the address width, after zero bytes pad the length to a multiple of
+                            // four.
                             if ((int)RegArea.RegDataType / 8 == 4 && Comment.ByteSequence != (int)(RegArea?.FourByteSeq ?? FourByteSeq.Default))
                             {
+                                Array.Resize(ref writeBytes1, (writeBytes1.Length + 3) / 4 * 4);
                                 for (int i = 0; i < writeBytes1.Length; i+=4)
                                 {
                                     bytesList.AddRange(new byte[] { writeBytes1[i], writeBytes1[i + 1], writeBytes1[i + 2], writeBytes1[i + 3] }.TowByteSwap(addressWidth));

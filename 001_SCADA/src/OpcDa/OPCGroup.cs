@@ -622,7 +622,7 @@ namespace SCADA.OpcDa
         {
             if (ClientId != hGroup) return;
             var e = new DataChangeEventArgs(hGroup, dwTransid, hrMasterquality, hrMastererror, ConvertToOPCItemValue(pClientIdItems, pvValues, pwQualities, pftTimeStamps, ppErrors));
-            OnDataChanged(e);
+            OnReadCompleted(e);
         }
 
         public void OnWriteComplete(int dwTransid, int hGroup, int hrMastererr, int dwCount, int[] pClienthandles, int[] ppErrors)

@@ -15,6 +15,7 @@ namespace SCADA.SECS
 
         public S7F5(List<byte> bytes) : base(bytes)
         {
+            PPID = MessageBody.Message;
         }
 
         /// <summary>

@@ -889,7 +889,8 @@ namespace SCADA.CommonCtrl.WpfControl
         /// <summary>
         /// 删除选中的行
         /// </summary>
-        public void DeleteSelectedRow()
+        /// <returns>false when the rows could not be deleted</returns>
+        public bool DeleteSelectedRow()
         {
             try
             {
@@ -898,7 +899,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     if (SourceTable == null)
                     {
                         MessageBox.Show("进行数据库删除时sourcetable不能为null");
-                        return;
+                        return false;
                     }
                     var path = GetBindingPath(ParimaryKey);
                     if (path == null)
@@ -933,7 +934,12 @@ namespace SCADA.CommonCtrl.WpfControl
 
 
                     DataSource = null;
-                    SourceTable.DataBase.BatchDelete(pkValue, SourceTable.TableName, path);
+                    if (!SourceTable.DataBase.BatchDelete(pkValue, SourceTable.TableName, path))
+                    {
+                        DataSource = dt;
+                        MessageBox.Show("删除操作失败", "SmartGrid");
+                        return false;
+                    }
                     //批量删除之前先设置数据原始来源 为null 批量删除之后 会重置DataView 与 DataTable 的关系
                     foreach (var item in rows)
                     {
@@ -959,11 +965,12 @@ namespace SCADA.CommonCtrl.WpfControl
                     }
 
                 }
-
+                return true;
             }
             catch (Exception e)
             {
                 Debug.Print(e.Message);
+                return false;
             }
         }
 
@@ -1020,8 +1027,8 @@ namespace SCADA.CommonCtrl.WpfControl
                                 tag = row;
                             }
 
-                            DeleteSelectedRow();
-                            RowDeleted?.Invoke(this, args1);
+                            if (DeleteSelectedRow())
+                                RowDeleted?.Invoke(this, args1);
                         }
                     }
                 }

@@ -43,6 +43,14 @@ namespace SCADA.Tests.Core
                 Assert.NotEqual(7, master.ListenReg["HR1"].Value);
                 master.Resume();
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR1"].Value == 7));
+                // a paused scan ends on Dispose, once the cycle under way has reached the pause gate
+                var paused = System.DateTime.Now;
+                master.Pause();
+                TestNet.WaitUntil(() => master.SystemReg[SysTagNames.SystemTag_ScanPeriod].LastUpdateTime > paused, 3000);
+                System.Threading.Thread.Sleep(200);
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                master.Dispose();
+                Assert.True(watch.ElapsedMilliseconds < 2000);
             }
         }
 

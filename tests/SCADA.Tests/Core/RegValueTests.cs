@@ -29,8 +29,9 @@ namespace SCADA.Tests.Core
                     new RegAnnotation { RegName = "HR11", Scale = 1, Offset = 0, ViewType = RegViewType.Short, ByteSequence = (int)TowByteSeq.BA },
                     new RegAnnotation { RegName = "HR14", Scale = 1, Offset = 0, ViewType = RegViewType.Long, ByteSequence = (int)OCTByteSeq.ABCDEFGH },
                     new RegAnnotation { RegName = "HR0", Scale = 1, Offset = 0, ViewType = RegViewType.Long, ByteSequence = (int)OCTByteSeq.EFGHABCD },
+                    new RegAnnotation { RegName = "HR18", Scale = 1, Offset = 0, ViewType = RegViewType.String, ByteSequence = (int)TowByteSeq.BA },
                 });
-                master.BeginListen("HR4,HR6,HR8,HR5,HR10,HR11,HR14,HR0", 50);
+                master.BeginListen("HR4,HR6,HR8,HR5,HR10,HR11,HR14,HR0,HR18", 50);
                 Assert.True(TestNet.WaitUntil(() => master.ConnectState == ConnectStates.Connected));
 
                 // scale: 12.5 is written as 125 and read back as 12.5
@@ -53,6 +54,9 @@ namespace SCADA.Tests.Core
                 Assert.True(master.ListenReg["HR0"].WriteReg("1"));
                 Assert.Equal(new int?[] { 0, 1, 0, 0 }, new[] { 0, 1, 2, 3 }.Select(i => slave.ListenReg["HR" + i].Value));
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR0"].ScaleValue == 1));
+                // BA text of odd length: the last byte is padded and swapped with it
+                Assert.True(master.ListenReg["HR18"].WriteReg("ABC"));
+                Assert.Equal(new int?[] { 0x4142, 0x4300 }, new[] { 18, 19 }.Select(i => slave.ListenReg["HR" + i].Value));
                 // views
                 Assert.True(master.ListenReg["HR6"].WriteReg("3.5"));
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR6"].ScaleValue == 3.5));

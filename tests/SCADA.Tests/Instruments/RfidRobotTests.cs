@@ -13,7 +13,7 @@ namespace SCADA.Tests.Instruments
         /// <summary>
         /// IQT1 reader with a tag in range: ASCII command, sum checksum, ETX; answers "0" + data + checksum + ETX.
         /// </summary>
-        static byte[] Iqt1(byte[] q, byte[] tagId, byte[] memory)
+        static byte[] Iqt1(byte[] q, byte[] tagId, byte[] memory, string address)
         {
             byte[] Answer(IEnumerable<byte> data)
             {
@@ -26,6 +26,8 @@ namespace SCADA.Tests.Instruments
             if (q.Length < 4 || q[q.Length - 1] != 0x03 || q[q.Length - 2] != q.Take(q.Length - 2).Aggregate((byte)0, (s, b) => (byte)(s + b)))
                 return new byte[] { 0x34, 0x34, 0x03 };
             string cmd = Encoding.ASCII.GetString(q, 0, 2);
+            if (address != null && Encoding.ASCII.GetString(q, 2, 2) != address) return null;
+            if (address != null) q = q.Take(2).Concat(q.Skip(4)).ToArray();
             if (cmd == "VE") return Answer(Encoding.ASCII.GetBytes("\r\nIQT1-FP-R4-V1\r\n150734\r\nSW20\r\n2021-03-01"));
             if (cmd == "SF") return Answer(tagId);
             int word = Convert.ToInt32(Encoding.ASCII.GetString(q, 2, 4), 16), count = Convert.ToInt32(Encoding.ASCII.GetString(q, 6, 2), 16);
@@ -34,14 +36,16 @@ namespace SCADA.Tests.Instruments
             return Answer(new byte[0]);
         }
 
-        [Fact]
-        public void IQT1ReadsVersionAndIdAndWritesUserDataThatReadsBack()
+        [Theory]
+        [InlineData(0, null)]
+        [InlineData(5, "05")]
+        public void IQT1ReadsVersionAndIdAndWritesUserDataThatReadsBack(int address, string addressText)
         {
             var memory = new byte[64];
             using (var peer = new Peer())
-            using (var rfid = new IQT1_X_R4_V1(peer.Comm, 0))
+            using (var rfid = new IQT1_X_R4_V1(peer.Comm, address) { ContainAddress = addressText != null })
             {
-                peer.Reply = q => Iqt1(q, new byte[] { 0xE0, 0x04, 0x01, 0x50, 0x12, 0x34, 0x56, 0x78 }, memory);
+                peer.Reply = q => Iqt1(q, new byte[] { 0xE0, 0x04, 0x01, 0x50, 0x12, 0x34, 0x56, 0x78 }, memory, addressText);
 
                 var version = rfid.ReadVersion<IQT1_X_R4_V1Version>();
                 Assert.Equal("IQT1-FP-R4-V1", version.TypeCode);

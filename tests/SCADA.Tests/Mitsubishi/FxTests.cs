@@ -95,6 +95,10 @@ namespace SCADA.Tests.Mitsubishi
             {
                 Assert.True(fx0.WriteReg("D1", 5));
                 Assert.Equal(5, (int?)fx1.ReadReg("D1"));
+                // counter values have their own block, apart from the Y outputs
+                Assert.True(fx0.WriteReg("CC0", 1));
+                Assert.Equal(1, (int?)fx1.ReadReg("CC0"));
+                Assert.Equal(0, (int?)fx1.ReadReg("Y0"));
             }
         }
     }

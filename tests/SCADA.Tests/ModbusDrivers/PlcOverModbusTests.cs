@@ -15,9 +15,9 @@ namespace SCADA.Tests.ModbusDrivers
     /// </summary>
     public class PlcOverModbusTests
     {
-        // XinJie XD: M 0, Y 0x6000, T 0xA000, D 0, TD 0x8000, CD 0x9000.
+        // XinJie XD: M 0, Y 0x6000, T 0xA000, D 0, TD 0x8000, CD 0x9000, HTD 0xBC80.
         // Delta DVP: Y 1280, M 2048, D 4096; AH500/DVPES3: Y 40960, M 0, D 0.
-        const string Listen = "C0-C10,C1280-C1290,C2048-C2060,C24576-C24580,C40960-C40970,HR0-HR10,HR4096-HR4110,HR32768-HR32770,HR36864-HR36870";
+        const string Listen = "C0-C10,C1280-C1290,C2048-C2060,C24576-C24580,C40960-C40970,HR0-HR10,HR4096-HR4110,HR32768-HR32770,HR36864-HR36870,HR48256-HR48260";
 
         [Theory]
         [InlineData(typeof(XinJieRtu), false, 24577, 3, 5)]
@@ -66,6 +66,8 @@ namespace SCADA.Tests.ModbusDrivers
                 Assert.True(plc.WriteReg("CD2", 22));
                 Assert.Equal(11, peer.Slave.ListenReg["HR32770"].Value);
                 Assert.Equal(22, peer.Slave.ListenReg["HR36866"].Value);
+                Assert.True(plc.WriteReg("HTD3", 33));
+                Assert.Equal(33, peer.Slave.ListenReg["HR48259"].Value);
                 peer.Slave.ListenReg["C40967"].Value = 1;            // T7 at 0xA000, not SM's 0x9000
                 Assert.Equal(1, (int?)plc.ReadReg("T7"));
             }

@@ -25,6 +25,10 @@ namespace SCADA.Tests.Opc
             var device = new OpcDaDevice(new OpcDaComm(config), 0);
             device.BeginListen("Random.Int1", 50);
             Assert.True(TestNet.WaitUntil(() => device.ConnectState == ConnectStates.UnConnect));
+            // the device has no Comm, and it pauses and resumes
+            device.Pause();
+            device.Resume();
+            Assert.Equal(RunState.Runing, device.RunState);
             device.Dispose();
         }
 
@@ -61,7 +65,7 @@ namespace SCADA.Tests.Opc
             group.InitAsyn();
             var read = new List<OPCItemValue>();
             WriteCompleteEventArgs written = null;
-            group.DataChanged += (s, e) => read.AddRange(e.Values);
+            group.ReadCompleted += (s, e) => read.AddRange(e.Values);
             group.WriteCompleted += (s, e) => written = e;
             var handle = group.AddItems(new[] { Item("A", 21) }, false)[0].ServerId;
 

@@ -47,6 +47,7 @@ namespace SCADA.Tests.SecsSmt
 
             Assert.Equal(2, RoundTrip(new S3F7 { MF = 2, QUA = 5u, MID = "M1" }, b => new S3F7(b)).MF);
             Assert.Equal(4, RoundTrip(new S7F4 { ACKC7 = 4 }, b => new S7F4(b)).ACKC7);
+            Assert.Equal("PGM-7", (string)RoundTrip(new S7F5 { PPID = "PGM-7" }, b => new S7F5(b)).PPID);
             var s4f21 = RoundTrip(new S4F21 { TRJOBID = new List<byte> { 1 }, TRCMDNAME = "GO", Parameters = { new Parameter { CPNAME = "A", CPVAL = 1 } } }, b => new S4F21(b));
             Assert.Equal(new object[] { "A", 1 }, s4f21.Parameters.SelectMany(p => new object[] { p.CPNAME, p.CPVAL }));
             Assert.Empty(RoundTrip(new S6F11 { DATAID = 0u, CEID = 1u }, b => new S6F11(b)).Reports);

@@ -96,7 +96,7 @@ namespace SCADA.Drive.XinJie
                 //HSD:连续范围  ：0～1023
                 [XinJieAddressType.HSD] = new Dictionary<RegRange, int> { { new RegRange(0, 1023), 0xB880 + 0x0000 } },
                 //HTD:连续范围  ：0～1023
-                [XinJieAddressType.HTD] = new Dictionary<RegRange, int> { { new RegRange(0, 1023), 0xDC80 + 0x0000 } },
+                [XinJieAddressType.HTD] = new Dictionary<RegRange, int> { { new RegRange(0, 1023), 0xBC80 + 0x0000 } },
                 //HCD:连续范围  ：0～1023
                 [XinJieAddressType.HCD] = new Dictionary<RegRange, int> { { new RegRange(0, 1023), 0xC080 + 0x0000 } },
                 //HSCD:连续范围  ：0～1023

@@ -41,7 +41,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
         {
             try
             {
-                IQT1_X_R4_V1Cmd cmd = new IQT1_X_R4_V1Cmd() { CommandType = CommandType.VE, ContainAddress = ContainAddress };
+                IQT1_X_R4_V1Cmd cmd = new IQT1_X_R4_V1Cmd() { CommandType = CommandType.VE, ContainAddress = ContainAddress, DeviceAddress = DeviceAddress };
                 var bytes = Comm.ReadBytes(cmd.Encoding(), new ResponseInfo(ResponseType.EndFlag) { EndFlags = new byte[] { 0x03 } });
                 bytes.RemoveRange(bytes.Count - 2, 2);
                 string[] datas = Regex.Split(bytes.ListToString(), "\r\n");
@@ -98,6 +98,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
             {
                 CommandType = CommandType.SW,
                 ContainAddress = ContainAddress,
+                DeviceAddress = DeviceAddress,
                 ContainParameter = true,
                 Address = regRange.Min,
                 DataLength = @params.Length,
@@ -128,6 +129,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
                 IQT1_X_R4_V1Cmd dataCmd = new IQT1_X_R4_V1Cmd()
                 {
                     ContainAddress = ContainAddress,
+                    DeviceAddress = DeviceAddress,
                     CommandType = CommandType.SF,
                     RegArea = RegAreas.Where(t => t.AreaName == "ID").First(),
                     DataDirect = DataDirect.Read,
@@ -149,6 +151,7 @@ namespace SCADA.RFID.PEPPERL_FUCHS
                 IQT1_X_R4_V1Cmd cmd = new IQT1_X_R4_V1Cmd()
                 {
                     ContainAddress = ContainAddress,
+                    DeviceAddress = DeviceAddress,
                     CommandType = CommandType.SR,
                     ContainParameter = true,
                     Address = regRange.Min,

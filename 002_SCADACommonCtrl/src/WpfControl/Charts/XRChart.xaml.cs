@@ -104,8 +104,8 @@ namespace SCADA.CommonCtrl.WpfControl.Charts
                     Ele_LSL.Visibility = Visibility.Visible;
                     Ele_UCL.Visibility = Visibility.Visible;
                     Ele_USL.Visibility = Visibility.Visible;
-                    AxisY.MaxValue = XRModel.YAxisMaxVal;
-                    AxisY.MinValue = XRModel.YAxisMinVal;
+                    AxisY.MaxValue = XRModel?.YAxisMaxVal ?? double.NaN;
+                    AxisY.MinValue = XRModel?.YAxisMinVal ?? double.NaN;
 
                 }
                 else
@@ -123,8 +123,9 @@ namespace SCADA.CommonCtrl.WpfControl.Charts
                     Ele_USL.Visibility = Visibility.Collapsed;
 
                     // The axis runs from 0 to 10% above the largest range; for example, a maximum
-                    // range of 0.5 gives an axis maximum of 0.55.
-                    AxisY.MaxValue = XRModel.DayCPKList.Any() ? XRModel.DayCPKList.Max(t => t.Range) * 1.1 : double.NaN;
+                    // range of 0.5 gives an axis maximum of 0.55. With no model or no days the
+                    // maximum is left to the chart.
+                    AxisY.MaxValue = XRModel?.DayCPKList.Any() == true ? XRModel.DayCPKList.Max(t => t.Range) * 1.1 : double.NaN;
                     AxisY.MinValue = 0;
                 }
             });

@@ -78,7 +78,7 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.M,256},
                     {FxAddressType.C,448},
                     {FxAddressType.D,4096},
-                    {FxAddressType.CC,160},
+                    {FxAddressType.CC,2560},
                     {FxAddressType.CT,3072},
                     {FxAddressType.TC,2048}
                 }
@@ -93,7 +93,7 @@ namespace SCADA.Drive.Mitsubishi.FX
                     {FxAddressType.M,256},
                     {FxAddressType.C,448},
                     {FxAddressType.D,4096},
-                    {FxAddressType.CC,160},
+                    {FxAddressType.CC,2560},
                     {FxAddressType.CT,3072},
                     {FxAddressType.TC,2048}
                 }
