@@ -11,6 +11,12 @@ namespace SCADA
     static class XmlHelper
     {
         private static readonly ConcurrentDictionary<Tuple<Type, string>, XmlSerializer> _rootSerializers = new ConcurrentDictionary<Tuple<Type, string>, XmlSerializer>();
+
+        /// <summary>A serializer with its own root is built once per type and root, and kept.</summary>
+        private static XmlSerializer RootSerializer(Type type, string root)
+        {
+            return _rootSerializers.GetOrAdd(Tuple.Create(type, root), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
+        }
         public static string Serializer<T>(this T obj, string root = null)
         {
             if (obj == null)
@@ -25,7 +31,7 @@ namespace SCADA
             }
             else
             {
-                xz = _rootSerializers.GetOrAdd(Tuple.Create(obj.GetType(), root), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
+                xz = RootSerializer(obj.GetType(), root);
             }
             using (XmlWriter writer = XmlWriter.Create(sb, new XmlWriterSettings
             {
@@ -66,7 +72,7 @@ namespace SCADA
                     }
                     else
                     {
-                        xmldes = _rootSerializers.GetOrAdd(Tuple.Create(type, root), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
+                        xmldes = RootSerializer(type, root);
 
                     }
                     return xmldes.Deserialize(sr);
@@ -221,7 +227,7 @@ namespace SCADA
             }
             else
             {
-                xz = _rootSerializers.GetOrAdd(Tuple.Create(type, rootName), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
+                xz = RootSerializer(type, rootName);
             }
             return xz.Deserialize(xElement.CreateReader());
         }
