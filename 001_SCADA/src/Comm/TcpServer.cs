@@ -329,7 +329,7 @@ namespace SCADA.Comm
             else
             {
                 var sessions = from t in this.Session
-                               where t.Key.StartsWith(filterString)
+                               where port == 0 ? t.Key.StartsWith(filterString) : t.Key == filterString
                                orderby t.Value.CreateTime
                                select t;
                 if (sessions == null)

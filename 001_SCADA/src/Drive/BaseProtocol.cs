@@ -615,7 +615,13 @@ namespace SCADA.Drive
                     {
                         ScadaExtersion.PrintDebugLine(package.PackageName + " 获取数据时发生错误,错误信息是\r\n " + ex.ToString());
                         package.ErrorMsg = ex.ToString();
-                        package.Regs.ForEach(t => ListenReg[t.RegName].State = RegState.Bad);
+                        package.Regs.ForEach(t =>
+                        {
+                            if (ListenReg.TryGetValue(t.RegName, out var reg))
+                            {
+                                reg.State = RegState.Bad;
+                            }
+                        });
                     }
                     finally
                     {

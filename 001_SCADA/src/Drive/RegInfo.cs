@@ -782,10 +782,8 @@ namespace SCADA.Drive
                 return Protocol.ResetBit(RegName);
             else if (RegArea.RegDataType == RegDataType.Bit)
             {
-                // In a Bit area a non-zero index does not pick a bit; it toggles the whole
-                // register: 1 is reset, any other value is set.
-                if (Value == 1) return ResetBit();
-                else return SetBit();
+                // In a Bit area a non-zero index does not pick a bit; the whole register is reset.
+                return ResetBit();
             }
             else return Protocol.WriteReg(RegName, BitHelper.ReSetBit(Value.Value, bitIndex));
         }
@@ -810,7 +808,7 @@ namespace SCADA.Drive
         {
             // Index 0 sets the whole bit register; any other index writes back the current word
             // with that bit set, so Value must have a value; unlike ResetBit there is no Bit-area
-            // toggle.
+            // case.
             if (bitIndex == 0)
                 return Protocol.SetBit(RegName);
             else return Protocol.WriteReg(RegName, BitHelper.SetBit(Value.Value, bitIndex));
@@ -948,9 +946,14 @@ namespace SCADA.Drive
             }
             else
             {
-                // A null string is treated as empty, which fails the numeric parse and leaves the
-                // source at 0.
+                // A null string is treated as empty; outside the String view, text that is not a
+                // number is refused.
                 writeStr = writeStr ?? "";
+                if (RegViewType.String != Comment.ViewType && !double.TryParse(writeStr, out _))
+                {
+                    ScadaExtersion.PrintTraceError("写入的值不是数字,寄存器:" + Protocol?.DeviceID + "." + this.RegName);
+                    return false;
+                }
                 var addressWidth = 1;
                 if (RegArea != null)
                 {
@@ -960,8 +963,7 @@ namespace SCADA.Drive
                 }
                 double writeSource = 0;
                 // This reverses ScaleValue: Scale 0.1, Offset 5, input 17.5 gives (17.5 − 5) / 0.1
-                // = 125. Integer views round the result, float and double keep the fraction, and
-                // text that does not parse leaves writeSource at 0, which is then written.
+                // = 125. Integer views round the result, float and double keep the fraction.
                 if (RegViewType.String != Comment.ViewType && double.TryParse(writeStr, out var srcData) )
                 {
                     if (Comment.ViewType != RegViewType.Float && Comment.ViewType != RegViewType.Double)

@@ -162,7 +162,7 @@ public static class LoggerEx
         LogFilterConfig(level, logName, richTextBoxAppender);
 
         if (richTextBox.ContextMenu == null ||
-            richTextBox.ContextMenu.Items.Cast<MenuItem>().Any(t => t.Command == DeleteAll) == false)
+            richTextBox.ContextMenu.Items.OfType<MenuItem>().Any(t => t.Command == DeleteAll) == false)
         {
             MenuItem menuItem = new MenuItem
             {

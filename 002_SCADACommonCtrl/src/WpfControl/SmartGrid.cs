@@ -789,7 +789,7 @@ namespace SCADA.CommonCtrl.WpfControl
                 {
                     result = result || CompareString(cellText, filterText);
                 }
-                if (result)
+                if (result && !matchAll)
                 {
                     return result;
                 }
@@ -1006,7 +1006,7 @@ namespace SCADA.CommonCtrl.WpfControl
                         if (MessageBox.Show("当前行将被删除", "DataGrid", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                         {
                             DeleteCurrentRow();
-                            RowDeleted?.Invoke(this, new DataGridRowDeletedEventArgsEx() { DeletedItem = GetCurrentItem(), DeletedItems = new List<object>() { GetCurrentItem() } });
+                            RowDeleted?.Invoke(this, new DataGridRowDeletedEventArgsEx() { DeletedItem = args.DeletedItem, DeletedItems = args.DeletedItems });
                         }
                     }
                     else
@@ -1787,8 +1787,15 @@ namespace SCADA.CommonCtrl.WpfControl
         }
         #endregion
         #region Set ContextMenu
+        // The handlers of the last menu, taken off before a new menu is set.
+        private MouseButtonEventHandler columnMenuRightButtonDown;
+        private EventHandler<DataGridColumnReorderingEventArgs> columnMenuReordering;
+        private EventHandler<DataGridColumnEventArgs> columnMenuReordered;
         private void SetColumnContextMenu()
         {
+            MouseRightButtonDown -= columnMenuRightButtonDown;
+            ColumnReordering -= columnMenuReordering;
+            ColumnReordered -= columnMenuReordered;
 
             ContextMenu cm = new ContextMenu();
             VisibilityToBoolConverter resultConvert = new VisibilityToBoolConverter();
@@ -1857,7 +1864,7 @@ namespace SCADA.CommonCtrl.WpfControl
                     menuItem.SetResourceReference(MenuItem.FontSizeProperty, "DefaultFontSize");
                 }
             }
-            MouseRightButtonDown += (s, e) =>
+            MouseRightButtonDown += columnMenuRightButtonDown = (s, e) =>
             {
                 DependencyObject dep = e.OriginalSource as DependencyObject;
                 // iteratively traverse the visual tree
@@ -1887,13 +1894,13 @@ namespace SCADA.CommonCtrl.WpfControl
             int startColumnIndex = 0;
             int endColumnIndex = 0;
             object tmpMenuItem = null;
-            this.ColumnReordering += (s, e) =>
+            this.ColumnReordering += columnMenuReordering = (s, e) =>
             {
                 startColumnIndex = e.Column.DisplayIndex;
                 tmpMenuItem = cm.Items[startColumnIndex];
                 cm.Items.RemoveAt(startColumnIndex);
             };
-            this.ColumnReordered += (s, e) =>
+            this.ColumnReordered += columnMenuReordered = (s, e) =>
             {
                 endColumnIndex = e.Column.DisplayIndex;
                 cm.Items.Insert(endColumnIndex, tmpMenuItem);
@@ -2127,8 +2134,8 @@ namespace SCADA.CommonCtrl.WpfControl
                             {
                                 if (item.IsShow)
                                 {
-                                    var xml = types.Elements("Type").Where(t => t.Attribute("From").Value == item.DataType.Split('(')[0]).FirstOrDefault();
-                                    if (item.DataType != null && Type.GetType(item.DataType) != null)
+                                    var xml = types.Elements("Type").Where(t => t.Attribute("From").Value == item.DataType?.Split('(')[0]).FirstOrDefault();
+                                    if (item.DataType != null && (xml != null || Type.GetType(item.DataType) != null))
                                     {
                                         DataGridBoundColumn col = null;
                                         var paraType = xml == null ? Type.GetType(item.DataType) : Type.GetType(xml?.Attribute("To")?.Value);
@@ -2232,9 +2239,9 @@ namespace SCADA.CommonCtrl.WpfControl
                         col.ElementStyle = DataGridCheckColumnStyle;
                     }
                 }
-                SetColumnContextMenu();
 
             }
+            SetColumnContextMenu();
 
             if (cb_ColumnsName != null)
             {

@@ -17,7 +17,7 @@ namespace SCADA.Tests.Core
             using (var slave = new ModbusSlaveTcp(slaveComm))
             using (var master = new ModbusTcp(new TcpComm("127.0.0.1", port)))
             {
-                slave.BeginListen("HR0-HR19");
+                slave.BeginListen("HR0-HR19,C0-C3");
                 Assert.True(TestNet.WaitConnected(slaveComm, master.Comm));
                 master.SetRegAnnotation(new[]
                 {
@@ -31,7 +31,7 @@ namespace SCADA.Tests.Core
                     new RegAnnotation { RegName = "HR0", Scale = 1, Offset = 0, ViewType = RegViewType.Long, ByteSequence = (int)OCTByteSeq.EFGHABCD },
                     new RegAnnotation { RegName = "HR18", Scale = 1, Offset = 0, ViewType = RegViewType.String, ByteSequence = (int)TowByteSeq.BA },
                 });
-                master.BeginListen("HR4,HR6,HR8,HR5,HR10,HR11,HR14,HR0,HR18", 50);
+                master.BeginListen("HR4,HR6,HR8,HR5,HR10,HR11,HR14,HR0,HR18,C3", 50);
                 Assert.True(TestNet.WaitUntil(() => master.ConnectState == ConnectStates.Connected));
 
                 // scale: 12.5 is written as 125 and read back as 12.5
@@ -49,6 +49,9 @@ namespace SCADA.Tests.Core
                 Assert.True(master.ListenReg["HR11"].WriteReg("258"));
                 Assert.Equal(513, slave.ListenReg["HR11"].Value);
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR11"].ScaleValue == 258));
+                // text that is no number is refused and nothing is written
+                Assert.False(master.ListenReg["HR11"].WriteReg("x"));
+                Assert.Equal(513, slave.ListenReg["HR11"].Value);
                 Assert.True(master.ListenReg["HR14"].WriteReg("-2"));
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR14"].ScaleValue == -2));
                 Assert.True(master.ListenReg["HR0"].WriteReg("1"));
@@ -70,6 +73,9 @@ namespace SCADA.Tests.Core
                 Assert.True(master.ResetBit("HR12.3"));
                 Assert.Equal(0, slave.ListenReg["HR12"].Value);
                 Assert.False(master.ReadBit("HR12.3").ReturnValue);
+                // a coil that is off stays off when reset by index
+                Assert.True(master.ListenReg["C3"].ResetBit(1));
+                Assert.Equal(0, slave.ListenReg["C3"].Value);
             }
         }
     }

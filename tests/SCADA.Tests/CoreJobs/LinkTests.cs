@@ -71,6 +71,9 @@ namespace SCADA.Tests.CoreJobs
                 using (var device = new TcpClient("127.0.0.1", port))
                 {
                     Assert.True(TestNet.WaitUntil(() => comm.ConnectState == ConnectStates.Connected, 10000));
+                    // a port is matched whole: port 45 is not the device at port 45xxx
+                    var devicePort = ((IPEndPoint)device.Client.LocalEndPoint).Port.ToString();
+                    Assert.Null(server.GetSocket("127.0.0.1", int.Parse(devicePort.Substring(0, 2))));
                     // the device answers a 2-byte request with the bytes incremented
                     var peer = new Thread(() => { var r = Receive(device, 2); device.GetStream().Write(new[] { (byte)(r[0] + 1), (byte)(r[1] + 1) }, 0, 2); }) { IsBackground = true };
                     peer.Start();

@@ -85,6 +85,8 @@ namespace SCADA.Tests.SecsSmt
             Assert.Equal(("P001", new DateTime(2024, 1, 2, 3, 4, 5), 30, "OK"), (checkout.PanelID, checkout.Time, checkout.CriticalMslRemainingTime, checkout.PanelStatus));
             Assert.Equal(new[] { "F01", "F02" }, ((FEEDERUSAGE)cmds[3]).FeederUsageInfos.Select(f => f.FeederID));
             Assert.Equal(4, ((PRODCOMPLETED)cmds[10]).BlockCount);
+            // the program changes encode their time as they parse it
+            Assert.All(cmds.Skip(6).Take(2), c => Assert.Contains($"\t{T}\t", Encoding.ASCII.GetString(c.Encoding().ToArray())));
         }
 
         [Fact]

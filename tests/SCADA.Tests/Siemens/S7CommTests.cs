@@ -54,6 +54,10 @@ namespace SCADA.Tests.Siemens
                 Assert.Equal(-5, (int?)plc.ReadReg("DB1.DBD4"));
                 Assert.True(plc.WriteReg("DB1.STRING10[20]", "hello"));
                 Assert.Equal("hello", plc.ReadNReg("DB1.STRING10[20]")["DB1.STRING10[20]"].StringValue);
+                // text longer than the declared length is cut to it: DBB36 after STRING30[4] stays 0
+                Assert.True(plc.WriteReg("DB1.STRING30[4]", "abcdefgh"));
+                Assert.Equal("abcd", plc.ReadNReg("DB1.STRING30[4]")["DB1.STRING30[4]"].StringValue);
+                Assert.Equal(0, (int?)plc.ReadReg("DB1.DBB36"));
                 Assert.True(plc.WriteReg("DB1.DTL40", "2024-05-06 07:08:09"));
                 Assert.Equal("2024-05-06 07:08:09.000", plc.ReadNReg("DB1.DTL40")["DB1.DTL40"].StringValue);
             }

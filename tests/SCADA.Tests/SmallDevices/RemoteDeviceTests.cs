@@ -17,7 +17,7 @@ namespace SCADA.Tests.SmallDevices
             {
                 node["DM10"] = 42;
                 Assert.True(TestNet.WaitConnected(comm));
-                remote.BeginListen("DM10,DM11", 100);
+                remote.BeginListen("DM10,DM11,DM12", 100);
                 // 轮询带回节点上的新值,设备状态来自 GetDeviceInfo
                 Assert.True(TestNet.WaitUntil(() => remote.ListenReg["DM10"].Value == 42
                     && remote.ListenReg["DM11"].State == SCADA.Drive.RegState.Bad, 5000));
@@ -35,6 +35,14 @@ namespace SCADA.Tests.SmallDevices
                 Assert.True(TestNet.WaitUntil(() => remote.ListenReg["DM11"].State == SCADA.Drive.RegState.Bad));
                 Assert.Equal(SCADA.Drive.RegState.Bad, remote.ListenReg["DM10"].State);
                 Assert.Equal(ConnectStates.UnConnect, remote.ConnectState);
+                // 重连后全部重取: DM10 的新值到来, 节点上没有的 DM12 仍为坏
+                node["DM10"] = 43;
+                node.DeviceConnected = true;
+                Assert.True(TestNet.WaitUntil(() => remote.ListenReg["DM10"].Value == 43 && remote.ListenReg["DM12"].State == SCADA.Drive.RegState.Bad));
+
+                // 字符串注释没有缩放和偏移, 转换后仍为空
+                RegAnnotationDto dto = new SCADA.Drive.RegAnnotation { RegName = "DM12", ViewType = SCADA.Drive.RegViewType.String };
+                Assert.Null(dto.Scale);
             }
         }
 

@@ -83,8 +83,8 @@ namespace SCADA.Drive.Remote
         {
             return new RegAnnotationDto()
             {
-                Scale = annotation.Scale.Value,
-                Offset = annotation.Offset.Value,
+                Scale = annotation.Scale,
+                Offset = annotation.Offset,
                 Annotation = annotation.Annotation,
                 Unit = annotation.Unit,
                 Variable = annotation.Variable,
@@ -319,6 +319,7 @@ namespace SCADA.Drive.Remote
                 else
                 {
                     this.LastValueChangeTime = DateTime.MinValue;
+                    lastUpdateDate = DateTime.MinValue;
                     this.ConnectState = ConnectStates.UnConnect;
                     foreach (var i in ListenReg)
                     {

@@ -51,7 +51,7 @@ namespace SCADA.SMT.NXT
         public override List<byte> Encoding()
         {
             var values = new StringBuilder();
-            values.Append(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}", CommandName,
+            values.Append(string.Format("{0}\t{1}\t{2:yyyyMMddHHmmss}\t{3}\t{4}\t{5}\t{6}\t{7}", CommandName,
                 this.SeqID,
                 this.Time,
                 this.LineName,

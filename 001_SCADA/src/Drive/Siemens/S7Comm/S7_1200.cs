@@ -266,7 +266,7 @@ namespace SCADA.Drive.Siemens.S7Comm
                         {
                             var addrAndLength = Regex.Match(regName, @"\d{1,}\[\d{1,}").Value.Split('[');
                             addrNo = int.Parse(addrAndLength[0]) + 1;
-                            var writeString = @params.Take(250).TakeWhile(t => t != 0).ToList();
+                            var writeString = @params.Take(int.Parse(addrAndLength[1])).TakeWhile(t => t != 0).ToList();
                             writeString.Insert(0, writeString.Count);
                             @params = writeString.ToArray();
                         }
