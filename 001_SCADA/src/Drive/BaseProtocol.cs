@@ -884,6 +884,10 @@ namespace SCADA.Drive
                         }
 
                     }
+                    else
+                    {
+                        throw new FormatException("写入的值不是数字,寄存器:" + reg.RegName);
+                    }
                 }
                 switch (anno.ViewType)
                 {

@@ -1014,7 +1014,7 @@ namespace SCADA.CommonCtrl.WpfControl
                         DataGridRowDeletedEventArgsEx args1 = new DataGridRowDeletedEventArgsEx()
                         {
                             DeletedItem = this.SelectedItems[0],
-                            DeletedItems = this.SelectedItems
+                            DeletedItems = this.SelectedItems.Cast<object>().ToList()
                         };
                         if (MessageBox.Show($"选中的{SelectedItems.Count} 行将被删除,删除后数据可能无法恢复", "DataGrid", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                         {

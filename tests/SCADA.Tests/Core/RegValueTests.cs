@@ -51,6 +51,7 @@ namespace SCADA.Tests.Core
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR11"].ScaleValue == 258));
                 // text that is no number is refused and nothing is written
                 Assert.False(master.ListenReg["HR11"].WriteReg("x"));
+                Assert.Throws<System.FormatException>(() => master.WriteMulReg(new System.Collections.Generic.Dictionary<string, string> { { "HR11", "x" } }));
                 Assert.Equal(513, slave.ListenReg["HR11"].Value);
                 Assert.True(master.ListenReg["HR14"].WriteReg("-2"));
                 Assert.True(TestNet.WaitUntil(() => master.ListenReg["HR14"].ScaleValue == -2));
